@@ -1,0 +1,48 @@
+using System;
+using System.Globalization;
+using System.Windows.Data;
+using CyneNorServer.Models;
+
+namespace CyneNor.Converters
+{
+    public class TranactionTypeToStringConverter : IMultiValueConverter
+    {
+        public object Convert(
+            object[] values,
+            Type targetType,
+            object parameter,
+            CultureInfo culture )
+        {
+            var result = string.Empty;
+
+            if ( values[ 0 ] == null || string.IsNullOrEmpty( values[ 1 ] as string ) )
+                return result;
+
+            switch ( (TransactionType)values[ 0 ] )
+            {
+                case TransactionType.Deposit:
+                    result = Dic.Get( "TransactionDeposit" );
+                    break;
+
+                case TransactionType.Withdrawal:
+                    result = Dic.Get( "TransactionWithdrawal" );
+                    break;
+
+                case TransactionType.ReceivedMoney:
+                    result = Dic.Get( "TransactionReceivedMoney" ) + " " + values[ 1 ];
+                    break;
+
+                case TransactionType.SentMoney:
+                    result = Dic.Get( "TransactionSentMoney" ) + " " + values[ 1 ];
+                    break;
+            }
+
+            return result;
+        }
+
+        public object[] ConvertBack( object value, Type[] targetTypes, object parameter, CultureInfo culture )
+        {
+            throw new NotSupportedException();
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace CyneNorServer
+{
+	public class AvatarUploadResponse
+	{
+		public string AvatarUrl;
+ 		public string AvatarFilename;
+	}
+}

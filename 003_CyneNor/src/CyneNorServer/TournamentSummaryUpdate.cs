@@ -1,0 +1,12 @@
+using System;
+
+namespace CyneNorServer
+{
+	[Serializable]
+	public class TournamentSummaryUpdate : ICustomMessage
+	{
+		public CustomMessageType Type => CustomMessageType.TournamentSummaryUpdated;
+
+		public TournamentSummary Summary { get; set; }
+	}
+}

@@ -1,0 +1,12 @@
+namespace CyneNor.Models
+{
+    public enum BoardBlockType
+    {
+        Hidden,
+        OneBlockShip,
+        TwoBlocksShip,
+        ThreeBlocksShip,
+        Watter,
+        Rock
+    }
+}

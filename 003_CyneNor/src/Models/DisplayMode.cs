@@ -1,0 +1,8 @@
+namespace CyneNor.Models
+{
+    public enum DisplayMode
+    {
+        Undefined,
+        GameCommands
+    }
+}

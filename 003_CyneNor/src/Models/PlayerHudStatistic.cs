@@ -1,0 +1,7 @@
+namespace CyneNor.Models
+{
+    public class PlayerHudStatistic:HudStatistic
+    {
+        public int PlayerId { get; set; }
+    }
+}

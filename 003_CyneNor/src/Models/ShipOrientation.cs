@@ -1,0 +1,8 @@
+namespace CyneNor.Models
+{
+    public enum ShipOrientation
+    {
+        Vertical = 1,
+        Horizontal = 2
+    }
+}

@@ -1,0 +1,17 @@
+namespace CyneNor.Models
+{
+    public enum MultiDayTournamentEndsOn
+    {
+        NotDefined,
+        BlindLevel,
+        PlayersLeft
+    }
+
+    public enum MultiDayTournamentLevel
+    {
+        NotSet,
+        FirstLevel,
+        MidLevel,
+        TopLevel
+    }
+}

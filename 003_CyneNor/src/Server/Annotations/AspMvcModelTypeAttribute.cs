@@ -1,0 +1,11 @@
+using System;
+
+namespace CyneNor.Server.Annotations;
+
+/// <summary>
+/// ASP.NET MVC attribute. Indicates that a parameter is an MVC model type.
+/// </summary>
+[AttributeUsage(AttributeTargets.Parameter)]
+public sealed class AspMvcModelTypeAttribute : Attribute
+{
+}

@@ -1,0 +1,11 @@
+namespace CyneNor.Server
+{
+    public enum AutoRebuyTrigger
+    {
+        Off,
+        OutOfChips,
+        UnderTableMin,
+        UnderTableDefault,
+        UnderTableMax
+    }
+}

@@ -1,0 +1,10 @@
+namespace CyneNor.Server
+{
+    public enum CardSuit
+    {
+        Heart,
+        Diamond,
+        Club,
+        Spade
+    }
+}

@@ -1,0 +1,118 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.Serialization;
+
+namespace CyneNor.Server
+{
+    [DataContract]
+    public class CurrencyInfo
+    {
+        [DataMember(EmitDefaultValue = true)]
+        public int Id;
+        [DataMember(EmitDefaultValue = false)]
+        public string Code;
+        [DataMember(EmitDefaultValue = false)]
+        public string Name;
+        [DataMember(EmitDefaultValue = false)]
+        public string Symbol;
+        [DataMember(EmitDefaultValue = true)]
+        public bool IsVisibleToClient;
+        [DataMember]
+        public bool SymbolAfter;
+        [DataMember(EmitDefaultValue = true)]
+        public int Multiplier;
+        [DataMember(EmitDefaultValue = true)]
+        public int NbDecimalVisible;
+        [DataMember(EmitDefaultValue = false)]
+        public string Iso;
+        [DataMember(EmitDefaultValue = false)]
+        public decimal DepositMin;
+        [DataMember(EmitDefaultValue = false)]
+        public decimal DepositMax;
+        [DataMember(EmitDefaultValue = false)]
+        public decimal WithdrawMin;
+        [DataMember(EmitDefaultValue = false)]
+        public decimal WithdrawMax;
+        public bool Internal;
+        public Currency Currency
+        {
+            get
+            {
+                return (Currency)Id;
+            }
+        }
+        public CurrencyInfo(Currency code, string name, string symbol, bool symbolAfter, int multipler, int nbDecimal, string isoCode = null)
+        {
+            Id = (int)code;
+            Code = code.ToString();
+            Name = name;
+            Symbol = symbol;
+            SymbolAfter = symbolAfter;
+            Multiplier = multipler;
+            NbDecimalVisible = nbDecimal;
+            Iso = isoCode ?? Code;
+        }
+
+        static Dictionary<Currency, CurrencyInfo> _dic;
+
+        public static CurrencyInfo GetCurrencyInfo(Currency currency)
+        {
+            if(_dic == null)
+            {
+                _dic = All.ToDictionary(info => (Currency)info.Id, info => info);
+            }
+            CurrencyInfo currencyInfo;
+            // Server value can be different from client value, could be used for conversion
+            if (!OBROZO.Current.CurrencyInfo.TryGetValue(currency, out currencyInfo))
+                currencyInfo = _dic[currency];
+            return currencyInfo;
+        }
+
+        public static IEnumerable<Currency> Parse(string strCurrecies)
+        {
+            return
+                strCurrecies
+                .Split(",".ToCharArray(), StringSplitOptions.RemoveEmptyEntries)
+                .Select(strCurrency => (Currency)Enum.Parse(typeof(Currency), strCurrency));
+        }
+        public static List<CurrencyInfo> All = new List<CurrencyInfo>{
+            new CurrencyInfo(Currency.PlayMoney, "Play Money", "$", false, 10000, 2) { Internal = true },
+            new CurrencyInfo(Currency.USD, "United States Dollars", "$", false, 10000, 2),
+            new CurrencyInfo(Currency.Euro, "Euro", "€", false, 10000, 2, "EUR"),
+            new CurrencyInfo(Currency.IndianRupee, "Indian Rupees", "₹", false, 100, 0, "INR"),
+            new CurrencyInfo(Currency.TDS, "Tax deductible at source", "", false, 100, 0) { Internal = true },
+            new CurrencyInfo(Currency.ChipNoDecimal, "Chip", "", false, 100, 0) { Internal = true },
+            new CurrencyInfo(Currency.Chip, "Chip", "", false, 10000, 2) { Internal = true },
+            new CurrencyInfo(Currency.IRR, "Rial", "", false, 100, 0),
+            new CurrencyInfo(Currency.AUD, "Australian Dollars", "$", false, 10000, 2),
+            new CurrencyInfo(Currency.MNT, "Tögrög", "₮", false, 1, 0),
+            new CurrencyInfo(Currency.UAH, "Ukrainian hryvnia", "₴", false, 100, 0),
+            new CurrencyInfo(Currency.BRL, "Brazilian real", "B$", false, 10000, 2),
+            new CurrencyInfo(Currency.TRY, "Turkish lira", "₺", false, 10000, 2),
+            new CurrencyInfo(Currency.TND, "Tunisian dinar", "TND ", false, 10000, 2),
+            new CurrencyInfo(Currency.Bitcoin, "Bitcoin", "μBTC", true, 100, 1, "BTC"),
+            new CurrencyInfo(Currency.BitcoinCash, "Bitcoin Cash", "mBCH", true, 100000, 1, "BCH"),
+            new CurrencyInfo(Currency.Ethereum, "Ethereum", "mETH", true, 100000, 2, "ETH"),
+            new CurrencyInfo(Currency.Toman, "Toman", "", true, 100, 0),
+            new CurrencyInfo(Currency.BDT, "Bangladeshi Takas", "৳", false, 100, 0),
+            new CurrencyInfo(Currency.ILS, "shekel", "₪", false, 10000, 2),
+            new CurrencyInfo(Currency.SOL, "Solana", "Sol", true, 100000, 3, "SOL"),
+            new CurrencyInfo(Currency.USDT, "Tether", "₮", false, 100, 0),
+            new CurrencyInfo(Currency.ZAR, "South African Rand", "R", false, 10000, 2),
+            new CurrencyInfo(Currency.BGN, "Bulgarian lev", "Лв", true, 10000, 2),
+            new CurrencyInfo(Currency.VEF, "Bolívares", "Bs", false, 1000, 1),
+            new CurrencyInfo(Currency.ARS, "Argentine peso", "$Ar", false, 1000, 1),
+            new CurrencyInfo(Currency.LBP, "Lebanese pound", "LL ", false, 1, 0),
+            new CurrencyInfo(Currency.XGCS, "xGalaxy", "", false, 100, 0) { Internal = true },
+            new CurrencyInfo(Currency.Z4L, "Z4L", "", false, 10000, 2) { Internal = true },
+            new CurrencyInfo(Currency.TCJ, "TCJ", "", false, 100, 0) { Internal = true },
+            new CurrencyInfo(Currency.Points, "Points", "pts", true, 1, 0) { Internal = true },
+            new CurrencyInfo(Currency.BB, "BB", "BB", true, 1, 1) { Internal = true },
+            new CurrencyInfo(Currency.Tournament, "Tournament", "", false, 1, 0) { Internal = true },
+            new CurrencyInfo(Currency.Emotiken, "Emotiken", "em$", true, 1, 0),
+            new CurrencyInfo(Currency.Diamond, "Diamond", "d$", true, 1, 0),
+            new CurrencyInfo(Currency.RingChip, "RingChip", "rc$", true, 1, 0),
+        };
+    }
+}

@@ -1,0 +1,10 @@
+namespace CyneNor.Server
+{
+    public enum GameLayoutTypes
+    {
+        Unknown,
+        Desktop,
+        Landscape,
+        Portrait
+    }
+}

@@ -1,0 +1,8 @@
+namespace CyneNor.Server
+{
+    public enum GiftProviderType
+    {
+        ChainOfReferer,
+        Skin
+    }
+}

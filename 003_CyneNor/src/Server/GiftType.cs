@@ -1,0 +1,12 @@
+namespace CyneNor.Server
+{
+    public enum GiftType
+    {
+        Unknown,
+        SignupBonus,
+        DepositBonus,
+        RakeBack,
+        ReferAFriendRegister,
+        ReferAFriendReferrer
+    }
+}

@@ -1,0 +1,9 @@
+namespace CyneNor.Server
+{
+    using System;
+
+    public interface ICustomMessage
+    {
+        CustomMessageType Type { get; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace CyneNor.Server
+{
+    public enum LimitType
+    {
+        Undefined,
+        NoLimit,
+        PotLimit,
+        FixedLimit = 4
+    }
+}

@@ -1,0 +1,9 @@
+namespace CyneNor.Server
+{
+    public enum MemberStatus
+    {
+        Unverified,
+        Pending,
+        Verified
+    }
+}

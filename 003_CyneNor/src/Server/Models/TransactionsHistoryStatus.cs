@@ -1,0 +1,10 @@
+namespace CyneNor.Server.Models
+{
+    public enum TransactionsHistoryStatus
+    {
+        NotDefined,
+        Confirmed,
+        Pending,
+        Canceled
+    }
+}

@@ -1,0 +1,11 @@
+namespace CyneNor.Server
+{
+    public enum NewAvatarUploadStatus
+    {
+        Submit,
+        Approved,
+        Reject,
+        Canceled,
+        Archived
+    }
+}

@@ -1,0 +1,11 @@
+namespace CyneNor.Server
+{
+    public enum PhoneStatus
+    {
+        Unverified,
+        Rejected,
+        Locked,
+        Verified,
+        Duplicated
+    }
+}

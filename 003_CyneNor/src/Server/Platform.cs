@@ -1,0 +1,16 @@
+namespace CyneNor.Server
+{
+    public enum Platform
+    {
+        Unknown,
+        Windows,
+        Html,
+        Android,
+        iOs,
+        Api,
+        Admin,
+        Mac,
+        Bot,
+        Abo
+    }
+}

@@ -1,0 +1,8 @@
+namespace CyneNor.Server {
+	public enum SpeedType {
+		Undefined,
+		Normal,
+		Fast,
+		Hyper
+	}
+}

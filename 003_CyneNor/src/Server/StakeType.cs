@@ -1,0 +1,9 @@
+namespace CyneNor.Server {
+	public enum StakeType {
+		Undefined,
+		Micro,
+		Low,
+		Med,
+		High
+	}
+}

@@ -1,0 +1,8 @@
+namespace CyneNor
+{
+    public enum TournamentChange
+    {
+        Chips = 1,
+        NbRebuy = 3
+    }
+}

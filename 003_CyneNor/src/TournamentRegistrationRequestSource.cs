@@ -1,0 +1,9 @@
+namespace CyneNor
+{
+    public enum TournamentRegistrationRequestSource
+    {
+        None,
+        WinLobby,
+        WinTournamentLobby
+    }
+}
