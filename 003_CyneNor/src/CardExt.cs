@@ -1,5 +1,3 @@
-using CyneNor.Helpers;
-using CyneNor.Helpers.Settings;
 using CyneNor.Server;
 using System;
 using System.Collections.Concurrent;
@@ -30,10 +28,12 @@ namespace CyneNor {
 		private static readonly ConcurrentDictionary<string, BitmapImage> CacheCard = new ConcurrentDictionary<string, BitmapImage>();
 		private static BitmapImage _imageBack;
 
+		public static string ThemeAssemblyName { get; set; } = SettingsProgram.ThemeAssemblyName;
+
 		public static BitmapImage ImageBack {
 			get {
 				if (_imageBack == null)
-					_imageBack = Util.SafeCreateBitmapImage(Util.PathToAppUri("/Theme;component/images/Cards/"
+					_imageBack = Util.SafeCreateBitmapImage(Util.PathToAppUri("/" + ThemeAssemblyName + ";component/images/Cards/"
 						+ GetCardBackName(SettingsUser.Current.CardsBack) + ".png"));
 				return _imageBack;
 			}
@@ -112,7 +112,7 @@ namespace CyneNor {
 			CacheCard.Clear();
 		}
 
-		public static void AddCards(StackPanel container, IEnumerable<Card> cards) {
+		public static void AddCards(this StackPanel container, IEnumerable<Card> cards) {
 			foreach (var card in cards.ToList()) {
 				Image img = new Image();
 				img.Source = GetImageCropped(card);
@@ -121,7 +121,7 @@ namespace CyneNor {
 			}
 		}
 
-		public static void AddRealCards(StackPanel container, IEnumerable<Card> cards) {
+		public static void AddRealCards(this StackPanel container, IEnumerable<Card> cards) {
 			foreach (var card in cards.ToList()) {
 				Image img = new Image {
 					Source = GetImage(card, null, true),
@@ -166,7 +166,7 @@ namespace CyneNor {
 			return new DrawingImage(drawingVisual.Drawing);
 		}
 
-		public static ImageSource GetImage(Card card, int? cardsTheme = null, bool forceVisible = false) {
+		public static ImageSource GetImage(this Card card, int? cardsTheme = null, bool forceVisible = false) {
 			if (card == null)
 				return null;
 			if (!forceVisible && card.IsHidden)
@@ -194,7 +194,7 @@ namespace CyneNor {
 
 		public static ImageSource GetCardBack(int cardBack) {
 			return Util.SafeCreateBitmapImage(Util.PathToAppUri(string.Format("/{0};component/images/Cards/{1}.png",
-							"Theme", GetCardBackName(cardBack))));
+							ThemeAssemblyName, GetCardBackName(cardBack))));
 		}
 
 		private static string CardThemeToFolderName(int? theme) {

@@ -5,7 +5,7 @@
  * override rows replace main rows. The language chosen is the set override, else the thread
  * culture's two-letter code if that column exists, else English.
  */
-using CyneNorServer.IO;
+using CyneNor.Server.IO;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -26,7 +26,7 @@ namespace CyneNor
         /// </summary>
         public static string LangOverided { get; set; }
 
-        private static string Lang {
+        public static string Lang {
             get 
             {
                 if (!string.IsNullOrWhiteSpace(LangOverided))

@@ -1,4 +1,4 @@
-using CyneNorServer;
+using CyneNor.Server;
 
 namespace CyneNor
 {

@@ -8,6 +8,7 @@
  * set and show failures in a message box.
  */
 using Newtonsoft.Json;
+using Formatting = CyneNor.Server.Formatting;
 using CyneNor.Server;
 using System;
 using System.Collections.Generic;

@@ -239,13 +239,16 @@ namespace CyneNor
             {
                 try
                 {
-                    Application.Current.Exit += Current_Exit;
+                    HookApplicationExit();
                 }
                 catch (Exception)
                 {
                     //Suppress Error
                 }
             }
+
+            // a method of its own, so that a process without WPF fails inside the try above
+            void HookApplicationExit() => Application.Current.Exit += Current_Exit;
         }
 
         public static void ChangeCurrent(OBROZO obrozo)
@@ -472,10 +475,10 @@ namespace CyneNor
                 OnReconnecting?.Invoke();
 
                 bool reconnected = await RetryReconnectAsync(
-                    delayInitial: 1000,             // Initial delay of 1 second
-                    delayMax: 10000,                // Maximum delay of 10 seconds
-                    maxRetries: -1,                 // Infinite retries
-                    cancellationToken: default      // No cancellation token provided
+                    initialDelayMs: 1000,             // Initial delay of 1 second
+                    maxDelayMs: 10000,               // Maximum delay of 10 seconds
+                    maxAttempts: -1,                // Infinite retries
+                    token: default     // No cancellation token provided
                 );
 
                 if (!reconnected) return;
@@ -1176,7 +1179,7 @@ namespace CyneNor
             }
             else if (msg.Type != ServerMsgType.Error)
             {
-                Send(ClientMsg.MTTView(msg.IdTournament));
+                Send(ClientMsg.MTTView(msg.IdTournament, true));
             }
         }
 
@@ -1356,7 +1359,7 @@ namespace CyneNor
 
                     default:
                         Error error = msg.ErrorCode;
-                        if (error == Error.Empty)
+                        if (error == Error.NoError)
                             error = (Error)(int)msg.Value;
 
                         WPFMessageBox.Show(string.Format("{0} {1}", error, msg.Text), "Whoops! Unexpected error",
@@ -1659,7 +1662,7 @@ namespace CyneNor
         {
             return SettingsProgram.FiatCurrency switch
             {
-                Currency.None => decimal.Zero,
+                Currency.PlayMoney => decimal.Zero,
                 Currency.USD => ConvertToUsd(mainCurrency, amount),
                 _ => throw new NotImplementedException($"There is no converter for fiat currency: {SettingsProgram.FiatCurrency}")
             };

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Json;
 using Newtonsoft.Json;
+using Formatting = CyneNor.Server.Formatting;
 using CyneNor.Server;
 using CyneNor.Models;
 

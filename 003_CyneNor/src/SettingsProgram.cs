@@ -1,4 +1,3 @@
-using CustomChromeLibrary;
 using CyneNor;
 using CyneNor.Server;
 using System.Windows;

@@ -10,10 +10,8 @@ using System.Windows;
 using System.Windows.Threading;
 using CyneNor.Models;
 using CyneNor.Server;
-using CyneNor.Server.Annotations;
-using CyneNor.Server.Domain;
+using CyneNor.Annotations;
 using CyneNor.Server.Models;
-using SharedTheme;
 
 namespace CyneNor
 {

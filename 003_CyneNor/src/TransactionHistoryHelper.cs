@@ -13,16 +13,16 @@ namespace CyneNor
         public static void TestCode()
         {
             OBROZO.Current.OnCustomMessage += Current_OnCustomMessage; ;
-            OBROZO.Current.Send(new CyneNorServer.ClientMsg { Type = CyneNorServer.ClientMsgType.RequestTransactionHistory,
-                Currency = CyneNorServer.Currency.IndianRupee
+            OBROZO.Current.Send(new CyneNor.Server.ClientMsg { Type = CyneNor.Server.ClientMsgType.RequestTransactionHistory,
+                Currency = CyneNor.Server.Currency.IndianRupee
             });
         }
 
-        private static void Current_OnCustomMessage(OBROZO sender, CyneNorServer.CustomMessageType type, object msg)
+        private static void Current_OnCustomMessage(OBROZO sender, CyneNor.Server.CustomMessageType type, object msg)
         {
-            if(type == CyneNorServer.CustomMessageType.TransactionsHistory)
+            if(type == CyneNor.Server.CustomMessageType.TransactionsHistory)
             {
-                var t = msg as List<CyneNorServer.Models.TransactionsHistory>;
+                var t = msg as List<CyneNor.Server.Models.TransactionsHistory>;
                 foreach(var transaction in t)
                 {
 

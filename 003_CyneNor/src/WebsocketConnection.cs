@@ -503,7 +503,7 @@ namespace CyneNor
             if (!IsConnected || ForceDisconnect || data == null)
                 return;
 
-            string jsonString = JObject.FromObject(data).ToString(Formatting.None);
+            string jsonString = JObject.FromObject(data).ToString(Newtonsoft.Json.Formatting.None);
             var encoded = Encoding.UTF8.GetBytes(jsonString);
 
             try

@@ -10,6 +10,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using Newtonsoft.Json;
+using Formatting = CyneNor.Server.Formatting;
 using CyneNor.Models;
 using CyneNor.Server;
 using CyneNor.Server.Models;

@@ -1,6 +1,4 @@
 using CyneNor.Server;
-using CyneNor.Server.Domain;
-using SharedTheme;
 using System.Windows;
 using System.Windows.Controls;
 

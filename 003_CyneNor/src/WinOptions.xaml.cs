@@ -1,4 +1,3 @@
-using CustomChromeLibrary;
 using CyneNor.Models;
 using CyneNor.Server;
 using CyneNor.uc;

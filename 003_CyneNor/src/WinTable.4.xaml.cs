@@ -2,8 +2,6 @@ using CustomChromeLibrary;
 using Newtonsoft.Json;
 using CyneNor.Common;
 using CyneNor.Server;
-using CyneNor.SignalR;
-using CyneNor.Spectate;
 using CyneNor.uc;
 using System;
 using System.Collections.Generic;

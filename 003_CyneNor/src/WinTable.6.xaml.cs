@@ -10,15 +10,12 @@ using System.Windows.Media.Animation;
 using System.Timers;
 using System.Windows.Threading;
 using Newtonsoft.Json;
+using Formatting = CyneNor.Server.Formatting;
 using CyneNor.Common;
-using CyneNor.Dtos;
-using CyneNor.Helpers;
 using CyneNor.Models;
-using CyneNor.Models.BusinessEvents;
 using CyneNor.Services;
 using CyneNor.Server;
 using CyneNor.uc;
-using CyneNor.WPF.Windows;
 using Action = System.Action;
 
 namespace CyneNor

@@ -86,7 +86,7 @@ namespace CyneNor
         {
             get
             {
-                string[] parts = Server.Dic.Get("BonusTrbUnlockRate").Split(new string[] { "{0}%" }, 2, StringSplitOptions.None);
+                string[] parts = Dic.Get("BonusTrbUnlockRate").Split(new string[] { "{0}%" }, 2, StringSplitOptions.None);
 
                 return parts.Length == 2
                     ? parts
@@ -98,7 +98,7 @@ namespace CyneNor
 
         public string TrbPayoutStatus =>
             Bonuses != null && Bonuses.Count > 0 && Bonuses.All(x => x.StillLocked == 0)
-                ? Server.Dic.Get("BonusFullyUnlocked")
+                ? Dic.Get("BonusFullyUnlocked")
                 : string.Empty;
 
         public DateTime? TrbNextUnlock
@@ -122,23 +122,23 @@ namespace CyneNor
 
         private void Translate()
         {
-            Title = Server.Dic.Get("GlobalBonusesAndTickets");
-            lblRakeback.Text = Server.Dic.Get("GlobalRakeback");
-            lblBonuses.Text = Server.Dic.Get("GlobalBonuses");
-            lblTickets.Text = Server.Dic.Get("LobbyTickets") ?? "";
+            Title = Dic.Get("GlobalBonusesAndTickets");
+            lblRakeback.Text = Dic.Get("GlobalRakeback");
+            lblBonuses.Text = Dic.Get("GlobalBonuses");
+            lblTickets.Text = Dic.Get("LobbyTickets") ?? "";
 
-            txtPointsAvailable.Text = Server.Dic.Get("GlobalPoints");
-            txtPointsRequired.Text = Server.Dic.Get("GlobalPointsRequired");
+            txtPointsAvailable.Text = Dic.Get("GlobalPoints");
+            txtPointsRequired.Text = Dic.Get("GlobalPointsRequired");
 
-            txtBonusName.Text = txtRBBonusName.Text = Server.Dic.Get("LobbyName");
-            txtRBBonusValue.Text = Server.Dic.Get("LobbyValue");
-            txtBonusValue.Text = Server.Dic.Get("BonusTotal");
-            txtBonusClaimed.Text = Server.Dic.Get("BonusClaimed");
-            txtBonusLocked.Text = Server.Dic.Get("BonusStillLocked");
+            txtBonusName.Text = txtRBBonusName.Text = Dic.Get("LobbyName");
+            txtRBBonusValue.Text = Dic.Get("LobbyValue");
+            txtBonusValue.Text = Dic.Get("BonusTotal");
+            txtBonusClaimed.Text = Dic.Get("BonusClaimed");
+            txtBonusLocked.Text = Dic.Get("BonusStillLocked");
 
-            txtTicketName.Text = Server.Dic.Get("LobbyName");
-            txtTicketValue.Text = Server.Dic.Get("LobbyValue");
-            txtTicketQuantity.Text = Server.Dic.Get("LobbyQuantity");
+            txtTicketName.Text = Dic.Get("LobbyName");
+            txtTicketValue.Text = Dic.Get("LobbyValue");
+            txtTicketQuantity.Text = Dic.Get("LobbyQuantity");
         }
 
         public long PlayerBalance

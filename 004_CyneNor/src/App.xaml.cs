@@ -1,7 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Threading;
-using CyneNorServer;
+using CyneNor.Server;
 using System.Threading;
 
 namespace CyneNor

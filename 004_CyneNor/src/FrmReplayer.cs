@@ -6,7 +6,7 @@
  */
 using System;
 using System.Windows.Forms;
-using CyneNorServer;
+using CyneNor.Server;
 
 namespace CyneNor
 {

@@ -1,6 +1,6 @@
 using System;
 using System.Windows.Data;
-using CyneNorServer;
+using CyneNor.Server;
 
 
 namespace CyneNor

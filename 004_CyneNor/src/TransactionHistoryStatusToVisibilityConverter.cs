@@ -1,7 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Data;
-using CyneNorServer.Models;
+using CyneNor.Server.Models;
 
 namespace CyneNor
 {

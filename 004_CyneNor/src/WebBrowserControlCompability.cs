@@ -1,5 +1,5 @@
 using Microsoft.Win32;
-using CyneNorServer;
+using CyneNor.Server;
 using System;
 using System.Diagnostics;
 using System.IO;

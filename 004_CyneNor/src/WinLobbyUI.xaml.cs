@@ -19,7 +19,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
 using Microsoft.Win32;
-using CyneNorServer;
+using CyneNor.Server;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Diagnostics;
@@ -27,7 +27,7 @@ using System.ComponentModel;
 using System.Windows.Interop;
 using System.Resources;
 using System.Windows.Input;
-using CyneNorServer.Models;
+using CyneNor.Server.Models;
 using System.Windows.Documents;
 using CyneNor.Behaviors;
 using System.Windows.Navigation;
@@ -1854,23 +1854,23 @@ namespace CyneNor
                     {
                         // The tournament-specific branches read tour.Summary.Name, so they rely on
                         // the message carrying a known tournament id.
-                        case CyneNorServer.Error.TourneyHasStarted:
+                        case CyneNor.Server.Error.TourneyHasStarted:
                             msg.Handled();
                             WPFMessageBox.Show(this, Dic.Get("LobbyPrivate"),
                                                       Dic.Get("GlobalTournament") + " " + tour.Summary.Name,
                                                       MessageBoxButton.OK, MessageBoxImage.Warning);
                             break;
-                        case CyneNorServer.Error.Error_ListRefresh:
+                        case CyneNor.Server.Error.Error_ListRefresh:
                             // Error_ListRefresh re-sends the current filter request on the UI
                             // thread.
                             this.Dispatcher.BeginInvoke(new Action(() => RefreshTables()), null);
                             msg.Handled();
                             break;
-                        case CyneNorServer.Error.NotEnoughMoney:
+                        case CyneNor.Server.Error.NotEnoughMoney:
                             WPFMessageBox.Show(this, "Not enough funds.", Dic.Get("GlobalTournament") + " " + tour.Summary.Name, MessageBoxButton.OK, MessageBoxImage.Warning);
                             msg.Handled();
                             break;
-                        case CyneNorServer.Error.OnlyAvailableToPlayerParticipatingToCashGameCoupon:
+                        case CyneNor.Server.Error.OnlyAvailableToPlayerParticipatingToCashGameCoupon:
                             WPFMessageBox.Show(this, Dic.Get("LobbyPlayersWithDepositOnly"), Dic.Get("GlobalTournament") + " " + tour.Summary.Name, MessageBoxButton.OK, MessageBoxImage.Warning);
                             msg.Handled();
                             break;
@@ -1878,15 +1878,15 @@ namespace CyneNor
                             WPFMessageBox.Show(this, Dic.Get("LobbyPlayersWithRakebackOnly"), Dic.Get("GlobalTournament") + " " + tour.Summary.Name, MessageBoxButton.OK, MessageBoxImage.Warning);
                             msg.Handled();
                             break;
-                        case CyneNorServer.Error.MaximumNumberOfPlayersReached:
+                        case CyneNor.Server.Error.MaximumNumberOfPlayersReached:
                             WPFMessageBox.Show(this, "Tournament has reach the maximum number of players.", Dic.Get("GlobalTournament") + " " + tour.Summary.Name, MessageBoxButton.OK, MessageBoxImage.Warning);
                             msg.Handled();
                             break;
-                        case CyneNorServer.Error.TournamentEnded:
+                        case CyneNor.Server.Error.TournamentEnded:
                             WPFMessageBox.Show(this, "Tournament registrations are closed", "Tournament " + tour.Summary.Name, MessageBoxButton.OK, MessageBoxImage.Warning);
                             msg.Handled();
                             break;
-                        case CyneNorServer.Error.ServerInitError:
+                        case CyneNor.Server.Error.ServerInitError:
                             WPFMessageBox.Show(this, Dic.Get("ErrorSameComputer"), Dic.Get("GlobalError"), MessageBoxButton.OK, MessageBoxImage.Hand);
                             msg.Handled();
                             break;

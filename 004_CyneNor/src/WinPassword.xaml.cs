@@ -1,4 +1,4 @@
-using CyneNorServer;
+using CyneNor.Server;
 using System;
 using System.Windows;
 

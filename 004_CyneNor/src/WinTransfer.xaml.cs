@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
-using CyneNorServer;
+using CyneNor.Server;
 
 namespace CyneNor
 {
@@ -17,7 +17,7 @@ namespace CyneNor
 
             foreach (Currency c in SettingsLocal.Current.Currencies)
             {
-                lstCurrency.Items.Add(CyneNorServer.Formatting.FormatCurrency(c));
+                lstCurrency.Items.Add(CyneNor.Server.Formatting.FormatCurrency(c));
             }
 
             lstCurrency.SelectedIndex = 0;
@@ -63,7 +63,7 @@ namespace CyneNor
             }
 
             _currency = SettingsLocal.Current.Currencies[lstCurrency.SelectedIndex];
-            long n = CyneNorServer.Formatting.ParseNumber(amount, _currency);
+            long n = CyneNor.Server.Formatting.ParseNumber(amount, _currency);
             if (n <= 0)
             {
                 lstError.Text = "Amount of money must be positive";
@@ -94,8 +94,8 @@ namespace CyneNor
                         break;
                     case Error.P2PLimit:
                         WPFMessageBox.Show(this, string.Format(Dic.Get("TransferP2PLimit", null),
-                            CyneNorServer.Formatting.FormatNumberWithUnit(msg.Value2, _currency, FormatingMode.None),
-                            CyneNorServer.Formatting.FormatNumberWithUnit(msg.Value3, _currency, FormatingMode.ShortLim)),
+                            CyneNor.Server.Formatting.FormatNumberWithUnit(msg.Value2, _currency, FormatingMode.None),
+                            CyneNor.Server.Formatting.FormatNumberWithUnit(msg.Value3, _currency, FormatingMode.ShortLim)),
                             Dic.Get("CashierTransferToAnotherPlayer", null), MessageBoxButton.OK, MessageBoxImage.Stop);
                         msg.Handled();
                         break;

@@ -12,21 +12,21 @@ namespace CyneNor.Converters
     {
         public static long ShopCurrency { get; set; }
 
-        private static readonly Lazy<ImageSource> _imgDiamonds = new Lazy<ImageSource>(() => CyneNor.Common.Util.LoadEmbededImage("/SharedTheme;component/Images/Shop/shop_icon_diamonds.png"));
+        private static readonly Lazy<ImageSource> _imgDiamonds = new Lazy<ImageSource>(() => Util.LoadEmbededImage("/SharedTheme;component/Images/Shop/shop_icon_diamonds.png"));
 
-        private static readonly Lazy<ImageSource> _imgCoinBalance = new Lazy<ImageSource>(() => CyneNor.Common.Util.LoadEmbededImage("/SharedTheme;component/Images/Shop/coin_ballance.png"));
+        private static readonly Lazy<ImageSource> _imgCoinBalance = new Lazy<ImageSource>(() => Util.LoadEmbededImage("/SharedTheme;component/Images/Shop/coin_ballance.png"));
 
-        private static readonly Lazy<ImageSource> _imgOffer1 = new Lazy<ImageSource>(() => CyneNor.Common.Util.LoadEmbededImage("/SharedTheme;component/Images/Shop/offer_1.png"));
+        private static readonly Lazy<ImageSource> _imgOffer1 = new Lazy<ImageSource>(() => Util.LoadEmbededImage("/SharedTheme;component/Images/Shop/offer_1.png"));
 
-        private static readonly Lazy<ImageSource> _imgOffer2 = new Lazy<ImageSource>(() => CyneNor.Common.Util.LoadEmbededImage("/SharedTheme;component/Images/Shop/offer_2.png"));
+        private static readonly Lazy<ImageSource> _imgOffer2 = new Lazy<ImageSource>(() => Util.LoadEmbededImage("/SharedTheme;component/Images/Shop/offer_2.png"));
 
-        private static readonly Lazy<ImageSource> _imgOffer3 = new Lazy<ImageSource>(() => CyneNor.Common.Util.LoadEmbededImage("/SharedTheme;component/Images/Shop/offer_3.png"));
+        private static readonly Lazy<ImageSource> _imgOffer3 = new Lazy<ImageSource>(() => Util.LoadEmbededImage("/SharedTheme;component/Images/Shop/offer_3.png"));
 
-        private static readonly Lazy<ImageSource> _imgOffer4 = new Lazy<ImageSource>(() => CyneNor.Common.Util.LoadEmbededImage("/SharedTheme;component/Images/Shop/offer_4.png"));
+        private static readonly Lazy<ImageSource> _imgOffer4 = new Lazy<ImageSource>(() => Util.LoadEmbededImage("/SharedTheme;component/Images/Shop/offer_4.png"));
 
-        private static readonly Lazy<ImageSource> _imgOffer5 = new Lazy<ImageSource>(() => CyneNor.Common.Util.LoadEmbededImage("/SharedTheme;component/Images/Shop/offer_5.png"));
+        private static readonly Lazy<ImageSource> _imgOffer5 = new Lazy<ImageSource>(() => Util.LoadEmbededImage("/SharedTheme;component/Images/Shop/offer_5.png"));
 
-        private static readonly Lazy<ImageSource> _imgOffer6 = new Lazy<ImageSource>(() => CyneNor.Common.Util.LoadEmbededImage("/SharedTheme;component/Images/Shop/offer_6.png"));
+        private static readonly Lazy<ImageSource> _imgOffer6 = new Lazy<ImageSource>(() => Util.LoadEmbededImage("/SharedTheme;component/Images/Shop/offer_6.png"));
 
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {

@@ -11,7 +11,7 @@ namespace CyneNor.Converters
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             string result = string.Empty;
-            string langId = Server.Dic.LangOverided;
+            string langId = Dic.LangOverided;
             GatewayResponse gateway = value as GatewayResponse;
             if (gateway != null)
             {

@@ -1,7 +1,7 @@
 using System;
 using System.Globalization;
 using System.Windows.Data;
-using CyneNorServer.Models;
+using CyneNor.Server.Models;
 
 namespace CyneNor.Converters
 {
@@ -28,11 +28,11 @@ namespace CyneNor.Converters
                     result = Dic.Get( "TransactionWithdrawal" );
                     break;
 
-                case TransactionType.ReceivedMoney:
+                case TransactionType.TransferIn:
                     result = Dic.Get( "TransactionReceivedMoney" ) + " " + values[ 1 ];
                     break;
 
-                case TransactionType.SentMoney:
+                case TransactionType.TransferOut:
                     result = Dic.Get( "TransactionSentMoney" ) + " " + values[ 1 ];
                     break;
             }

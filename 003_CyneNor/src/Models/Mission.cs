@@ -234,7 +234,7 @@ namespace CyneNor.Models
 				{
 					return "";
 				}
-				foreach (var language in new[] { Server.Dic.Lang, "en" })
+				foreach (var language in new[] { Dic.Lang, "en" })
 				{
 					foreach (var description in descriptions)
 					{
@@ -379,7 +379,7 @@ namespace CyneNor.Models
 	{
 		public static string Get(string key)
 		{
-			return Server.Dic.Get(key);
+			return Dic.Get(key);
 		}
 
 		public static string Format(string key, params object[] values)

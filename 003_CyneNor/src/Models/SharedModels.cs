@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using CyneNor.Common;
 using CyneNor.Server;
 using Newtonsoft.Json;
+using Formatting = CyneNor.Server.Formatting;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Runtime.Serialization;

@@ -2,6 +2,7 @@ namespace CyneNor.Server
 {
     public enum CardSuit
     {
+        Unknown = -1,
         Heart,
         Diamond,
         Club,

@@ -9,6 +9,7 @@ namespace CyneNor.Server
         SkipDecimalIfZero = 0x01,
         DisplayZero = 0x04,
         Pad = 0x08,
-        DoNotDisplayFraction = 0x10
+        DoNotDisplayFraction = 0x10,
+        ChipInK = 0x20
     }
 }

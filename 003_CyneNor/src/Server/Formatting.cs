@@ -281,7 +281,7 @@ namespace CyneNor.Server
         /// <param name="currency">The currency.</param>
         /// <param name="smart">if set to <c>true</c> [smart].</param>
         /// <returns>amount</returns>
-        public static string FormatNumber(long amount, Currency currency, bool smart = false)
+        public static string FormatNumber(this long amount, Currency currency, bool smart = false)
         {
             // this is a special function to hide the decimals if 0
             return Formatting.FormatNumber(amount, currency, smart ? Formatting.SmartMode : FormatingMode.None);
@@ -307,7 +307,7 @@ namespace CyneNor.Server
             return res;
         }
 
-        public static long DoubleToNumber(decimal amountRaw, Currency currency)
+        public static long DoubleToNumber(this decimal amountRaw, Currency currency)
         {
             return (long)(amountRaw * (decimal)Multiplier(currency));
         }
@@ -364,6 +364,11 @@ namespace CyneNor.Server
 
             if (NeverShowDecimal)
                 return ((int)amount).ToString();
+
+            // chips from a thousand on read as thousands: 15,500 -> 15.5K
+            if (mode.HasFlag(FormatingMode.ChipInK) && Math.Abs(amount) >= 1000
+                && (currency == Currency.Chip || currency == Currency.ChipNoDecimal || currency == Currency.Tournament))
+                return (amount / 1000).ToString("0.#", System.Globalization.CultureInfo.InvariantCulture) + "K";
 
             var invariant = System.Globalization.CultureInfo.InvariantCulture;
 
@@ -424,7 +429,7 @@ namespace CyneNor.Server
         /// <param name="currency">The currency.</param>
         /// <param name="mode"></param>
         /// <returns></returns>
-        public static string FormatNumberWithUnit(long amount, Currency currency, FormatingMode mode = FormatingMode.None)
+        public static string FormatNumberWithUnit(this long amount, Currency currency, FormatingMode mode = FormatingMode.None)
         {
             decimal amountDisplay;
             Currency currencyDisplay;

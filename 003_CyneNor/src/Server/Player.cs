@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Runtime.Serialization;
 using CyneNor.Models;
-using CyneNor.Server.Annotations;
+using CyneNor.Annotations;
 
 namespace CyneNor.Server
 {
@@ -492,7 +492,7 @@ namespace CyneNor.Server
         /// <summary>
         /// Informational - indicate of the player has request device to be reloaded automatically
         /// </summary>
-        public bool AutoReload => AutoRebuyTrigger != AutoRebuyTrigger.None;
+        public bool AutoReload => AutoRebuyTrigger != AutoRebuyTrigger.Off;
 
         /// <summary>
         /// This is the mode that it currently is on. 

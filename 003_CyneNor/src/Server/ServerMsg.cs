@@ -80,8 +80,6 @@ namespace CyneNor.Server
         //SYSTEM
         [DataMember(EmitDefaultValue = false, Order = 14)]
         public TableInfo Info { get; set; }
-        [DataMember(EmitDefaultValue = false)]
-        public Animation Animation;
         [DataMember(EmitDefaultValue = false, Order = 17)]
         public string Text2 { get; set; }
 

@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using CyneNor.Localization;
 using CyneNor.Models;
 using System;
 using System.Collections.Generic;

@@ -969,6 +969,55 @@ public class TournamentSummary : INotifyPropertyChanged
 		}
 	}
 
+	/// <summary>
+	/// Copies what a summaries list refreshes onto this summary, which may hold more detail.
+	/// </summary>
+	public void CopyDataFrom(TournamentSummary summary)
+	{
+		Name = summary.Name;
+		Description = summary.Description;
+		DescriptionExt = summary.DescriptionExt;
+		Status2 = summary.Status2;
+		DateStarting = summary.DateStarting;
+		MaxPlayers = summary.MaxPlayers;
+		NbPlayerRegistered = summary.NbPlayerRegistered;
+		NbPlayersActive = summary.NbPlayersActive;
+		PrizeGuaranteed = summary.PrizeGuaranteed;
+		BlindLevel = summary.BlindLevel;
+		Blind = summary.Blind;
+		Ante = summary.Ante;
+		BringIn = summary.BringIn;
+		ImRegistered = summary.ImRegistered;
+		ImEliminated = summary.ImEliminated;
+		ImSitOnTheTable = summary.ImSitOnTheTable;
+		StartIn = summary.StartIn;
+		RegistrationsStartIn = summary.RegistrationsStartIn;
+		RegistrationEndIn = summary.RegistrationEndIn;
+		BlindIncreaseIn = summary.BlindIncreaseIn;
+		BreakIn = summary.BreakIn;
+		BreakEndIn = summary.BreakEndIn;
+		EndedSince = summary.EndedSince;
+		ReBuyEndIn = summary.ReBuyEndIn;
+		NextRotationIn = summary.NextRotationIn;
+		NextVariant = summary.NextVariant;
+		CalculateTimers();
+	}
+
+	/// <summary>
+	/// Turns the server's counters, in seconds from now, into the local dates the screens count down to.
+	/// </summary>
+	public void CalculateTimers()
+	{
+		DateTime At(int seconds) => seconds > 0 ? DateTime.Now.AddSeconds(seconds) : DateTime.MinValue;
+		DateRegisterAt = At(RegistrationsStartIn);
+		DateRegisterUntil = At(RegistrationEndIn);
+		DateNextBlindChange = At(BlindIncreaseIn);
+		DateNextPause = At(BreakIn);
+		DateRebuyUntil = At(ReBuyEndIn);
+		DateNextVariantChange = At(NextRotationIn);
+		IsInBreak = BreakEndIn != 0;
+	}
+
 	public long SatelliteAmount => PrizeTicketValue;
 
 	public bool IsSnGOrSpinnG

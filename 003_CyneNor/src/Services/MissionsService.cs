@@ -602,7 +602,7 @@ namespace CyneNor.Services
             {
                 if (message.IdPlayer != 0 && message.IdPlayer != sender.MyId)
                     return;
-                if (message.ErrorCode != ErrCode.NoError)
+                if (message.ErrorCode != Error.NoError)
                 {
                     int code = (int)message.ErrorCode;
                     Fail(code >= 830 && code <= 836 ? "MissionsError" + code : "MissionsLoadError");

@@ -28,8 +28,8 @@ namespace CyneNor.Win
 
         private void Translate()
         {
-            this.Title = Server.Dic.Get("About");
-            this.btnOK.Content = Server.Dic.Get("GlobalOk");
+            this.Title = Dic.Get("About");
+            this.btnOK.Content = Dic.Get("GlobalOk");
             this.txtAppName.Text = SettingsProgram.Name;
             this.txtWebSite.Text = SettingsProgram.WebSite;
             this.txtVersion.Text = Assembly.GetEntryAssembly().GetName().Version.ToString(4);

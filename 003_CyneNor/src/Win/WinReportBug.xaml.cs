@@ -58,15 +58,15 @@ namespace CyneNor.Win
         }
         private void Translate()
         {
-            this.Title = Server.Dic.Get("ReportBug");
-            this.txtGamePlace.Text = Server.Dic.Get("SelectReportBugPlace");
-            this.txtEnterDescription.Text = Server.Dic.Get("ReportBugEnterDescription");
-            this.lblScreenshot.Text = Server.Dic.Get("ScreenshotOptional");
-            this.btnBrowse.Content = Server.Dic.Get("GlobalBrowse");
-            this.runImageFormats.Text = Server.Dic.Get("AccountImageFormats");
-            this.runImageSize.Text = Server.Dic.Get("AccountImageSize");
-            this.btnSubmit.Content = Server.Dic.Get("GlobalSubmit");
-            this.btnCancel.Content = Server.Dic.Get("GlobalCancel");
+            this.Title = Dic.Get("ReportBug");
+            this.txtGamePlace.Text = Dic.Get("SelectReportBugPlace");
+            this.txtEnterDescription.Text = Dic.Get("ReportBugEnterDescription");
+            this.lblScreenshot.Text = Dic.Get("ScreenshotOptional");
+            this.btnBrowse.Content = Dic.Get("GlobalBrowse");
+            this.runImageFormats.Text = Dic.Get("AccountImageFormats");
+            this.runImageSize.Text = Dic.Get("AccountImageSize");
+            this.btnSubmit.Content = Dic.Get("GlobalSubmit");
+            this.btnCancel.Content = Dic.Get("GlobalCancel");
         }
 
         private void btnBrowse_Click(object sender, RoutedEventArgs e)

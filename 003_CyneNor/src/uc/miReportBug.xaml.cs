@@ -13,7 +13,7 @@ namespace CyneNor.uc
         {
             InitializeComponent();
 
-            this.Header = Server.Dic.Get("ReportBug");
+            this.Header = Dic.Get("ReportBug");
 
             var show = (OBROZO.Current.Profile.BugReportingStatus == Server.BugReportingStatus.Enabled);
             Util.SetVisible(this, show);
@@ -30,11 +30,11 @@ namespace CyneNor.uc
                     break;
 
                 case Server.BugReportingStatus.Blocked:
-                    WPFMessageBox.Show(Application.Current.MainWindow, Server.Dic.Get("BugAlreadyReported"), Server.Dic.Get("ReportBug"), MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                    WPFMessageBox.Show(Application.Current.MainWindow, Dic.Get("BugAlreadyReported"), Dic.Get("ReportBug"), MessageBoxButton.OK, MessageBoxImage.Asterisk);
                     break;
 
                 case Server.BugReportingStatus.Disabled:
-                    WPFMessageBox.Show(Application.Current.MainWindow, Server.Dic.Get("GlobalDisabled"), Server.Dic.Get("ReportBug"), MessageBoxButton.OK, MessageBoxImage.Hand);
+                    WPFMessageBox.Show(Application.Current.MainWindow, Dic.Get("GlobalDisabled"), Dic.Get("ReportBug"), MessageBoxButton.OK, MessageBoxImage.Hand);
                     break;
             }
         }

@@ -25,7 +25,7 @@ namespace CyneNor.uc
                 Translate();
             }
 
-            if (SettingsProgram.FiatCurrency == CyneNor.Server.FiatCurrency.None)
+            if (SettingsProgram.FiatCurrency == Currency.PlayMoney)
             {
                 cmdFoldFiatValue.Visibility = Visibility.Collapsed;
                 cmdCallFiatValue.Visibility = Visibility.Collapsed;
@@ -150,16 +150,16 @@ namespace CyneNor.uc
 
         void Translate()
         {
-            cmdFoldLabel.Text = Server.Dic.Get("BiddingFold");
-            cmdCheckLabel.Text = Server.Dic.Get("BiddingCheck");
-            chkCheck.Content = Server.Dic.Get("PreBiddingCheck");
-            chkCall.Content = Server.Dic.Get("PreBiddingCall");
-            chkCallAny.Content = Server.Dic.Get("PreBiddingCallAny");
-            chkRaiseAny.Content = Server.Dic.Get("PreBiddingRaiseAny");
-            chkAllIn.Content = Server.Dic.Get("PreBiddingAllIn");
-            tbConfirmationAllIn.Text = Server.Dic.Get("OptionAllInConfirmation");
-            btnConfirmAllIn.Content = Server.Dic.Get("BiddingAllIn");
-            btnCancelAllIn.Content = Server.Dic.Get("GlobalCancel");
+            cmdFoldLabel.Text = Dic.Get("BiddingFold");
+            cmdCheckLabel.Text = Dic.Get("BiddingCheck");
+            chkCheck.Content = Dic.Get("PreBiddingCheck");
+            chkCall.Content = Dic.Get("PreBiddingCall");
+            chkCallAny.Content = Dic.Get("PreBiddingCallAny");
+            chkRaiseAny.Content = Dic.Get("PreBiddingRaiseAny");
+            chkAllIn.Content = Dic.Get("PreBiddingAllIn");
+            tbConfirmationAllIn.Text = Dic.Get("OptionAllInConfirmation");
+            btnConfirmAllIn.Content = Dic.Get("BiddingAllIn");
+            btnCancelAllIn.Content = Dic.Get("GlobalCancel");
         }
 
         #endregion
@@ -236,14 +236,14 @@ namespace CyneNor.uc
                             return;
                         }
                         cmdFold.Visibility = _isBringIn ? Visibility.Collapsed : Visibility.Visible;
-                        cmdCallLabel.Text = _isBringIn ? Server.Dic.Get("BiddingBringIn") : Server.Dic.Get("BiddingCall");
+                        cmdCallLabel.Text = _isBringIn ? Dic.Get("BiddingBringIn") : Dic.Get("BiddingCall");
 
                         // Handle bet/raise2
                         if (IsSevenStudVariant(_context.Variant) && msg.Values != null)
                         {
                             _raiseTo2 = msg.Values[7];
                             Util.SetVisibleDispatch(cmdRaise2, _raiseTo2 > 0);
-                            lblRaise2.Text = Server.Dic.Get("BiddingBet");
+                            lblRaise2.Text = Dic.Get("BiddingBet");
                             SetButtonAmountText(cmdRaiseValue2, cmdRaiseCurrency2, cmdRaiseFiatValue2, _raiseTo2);
                         }
                     }
@@ -306,11 +306,11 @@ namespace CyneNor.uc
 
                             if (raiseBB == 1)
                             {
-                                content = Context.Limit == Server.LimitType.NoLimit ? Server.Dic.Get("BiddingAllIn") : Server.Dic.Get("GlobalPot");
+                                content = Context.Limit == Server.LimitType.NoLimit ? Dic.Get("BiddingAllIn") : Dic.Get("GlobalPot");
                             }
                             else if (raiseBB == -1)
                             {
-                                content = Server.Dic.Get("GlobalPot");
+                                content = Dic.Get("GlobalPot");
                             }
                             else
                             {
@@ -372,12 +372,12 @@ namespace CyneNor.uc
                                 content = PostFlopOptionToString(raisePP);
                                 if(raisePP == PostFlopOption.AllIn)
                                 {
-                                    content = Context.Limit == Server.LimitType.NoLimit ? Server.Dic.Get("BiddingAllIn") : Server.Dic.Get("GlobalPot");
+                                    content = Context.Limit == Server.LimitType.NoLimit ? Dic.Get("BiddingAllIn") : Dic.Get("GlobalPot");
                                     amount = MaximumBid;
                                 }
                                 else if (raisePP == PostFlopOption.Pot)
                                 {
-                                    content = Server.Dic.Get("GlobalPot");
+                                    content = Dic.Get("GlobalPot");
                                     amount = pot;
                                 }
                                 else
@@ -502,17 +502,17 @@ namespace CyneNor.uc
             // Check/Fold
             if ((MinimumBid == me.MoneyBid) && ((me.MoneyBid == 0) || (me.IsBigBlind && me.MoneyBid == (Context.BlindCurrent * 2) && me.MoneyBidTotal == 0)) )
             {
-                chkFold.Content = Server.Dic.Get("BiddingCheck") + "/" + Server.Dic.Get("BiddingFold");
+                chkFold.Content = Dic.Get("BiddingCheck") + "/" + Dic.Get("BiddingFold");
                 Util.SetVisible(chkCheckContainer, true);
                 chkCallContainer.Visibility = Visibility.Collapsed;
             }
             else
             {
-                chkFold.Content = Server.Dic.Get("BiddingFold");
+                chkFold.Content = Dic.Get("BiddingFold");
                 var cs = GetCurrencySymbol();
                 var ba = GetValueAmountText(HighestBet - me.MoneyBid);
 
-                chkCall.Content = Server.Dic.Get("PreBiddingCall") + " " + cs + ba;
+                chkCall.Content = Dic.Get("PreBiddingCall") + " " + cs + ba;
                 if(chkCall.IsChecked.Value && MinimumBid != PrePlayAmount)
                     chkCall.IsChecked = false;
                 chkCheckContainer.Visibility = Visibility.Collapsed;
@@ -525,7 +525,7 @@ namespace CyneNor.uc
             // Treat pot-limit AllIn as Pot
             if (Context.Limit == LimitType.PotLimit)
             {
-                chkAllIn.Content = Server.Dic.Get("GlobalPot");
+                chkAllIn.Content = Dic.Get("GlobalPot");
             }
 
             if (Context.Limit == LimitType.FixedLimit)
@@ -575,8 +575,8 @@ namespace CyneNor.uc
             {
                 chkRaiseAnyContainer.Visibility = Visibility.Visible;
                 chkRaiseAny.Content = isExactAllIn
-                    ? Server.Dic.Get("PreBiddingAllIn")
-                    : Server.Dic.Get("PreBiddingRaiseAny");
+                    ? Dic.Get("PreBiddingAllIn")
+                    : Dic.Get("PreBiddingRaiseAny");
             }
         }
 
@@ -698,9 +698,9 @@ namespace CyneNor.uc
             {
                 var mbr = WPFMessageBox.Show(
                     Window.GetWindow(this),
-                    Server.Dic.Get("BiddingFreeCheck"),
-                    Server.Dic.Get("BiddingFold"),
-                    new[] { Server.Dic.Get("BiddingFold"), Server.Dic.Get("BiddingCheck") },
+                    Dic.Get("BiddingFreeCheck"),
+                    Dic.Get("BiddingFold"),
+                    new[] { Dic.Get("BiddingFold"), Dic.Get("BiddingCheck") },
                     MessageBoxButton.YesNoCancel,
                     MessageBoxImage.Question
                 );
@@ -722,9 +722,9 @@ namespace CyneNor.uc
 
         void cmdCheck_Click(object sender, RoutedEventArgs e)
         {
-            if (_askBidConfirm && WPFMessageBox.Show(Window.GetWindow(this), Server.Dic.Get("GlobalAreYouSure") + " "
-                + Server.Dic.Get("BiddingCheck") + "?",
-                    Server.Dic.Get("GlobalConfirmation"), new[] { Server.Dic.Get("BiddingCheck"), Server.Dic.Get("GlobalCancel") },
+            if (_askBidConfirm && WPFMessageBox.Show(Window.GetWindow(this), Dic.Get("GlobalAreYouSure") + " "
+                + Dic.Get("BiddingCheck") + "?",
+                    Dic.Get("GlobalConfirmation"), new[] { Dic.Get("BiddingCheck"), Dic.Get("GlobalCancel") },
                     MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.No)
                 return;
 
@@ -741,9 +741,9 @@ namespace CyneNor.uc
 
         void cmdCall_Click(object sender, RoutedEventArgs e)
         {
-            if (_askBidConfirm && WPFMessageBox.Show(Window.GetWindow(this), Server.Dic.Get("GlobalAreYouSure") + " "
-                + Server.Dic.Get("BiddingCall") + "?",
-                    Server.Dic.Get("GlobalConfirmation"), new[] { Server.Dic.Get("BiddingCall"), Server.Dic.Get("GlobalCancel") },
+            if (_askBidConfirm && WPFMessageBox.Show(Window.GetWindow(this), Dic.Get("GlobalAreYouSure") + " "
+                + Dic.Get("BiddingCall") + "?",
+                    Dic.Get("GlobalConfirmation"), new[] { Dic.Get("BiddingCall"), Dic.Get("GlobalCancel") },
                     MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.No)
                 return;
 
@@ -757,9 +757,9 @@ namespace CyneNor.uc
 
         void cmdRaise_Click(object sender, RoutedEventArgs e)
         {
-            if (_askBidConfirm && WPFMessageBox.Show(Window.GetWindow(this), Server.Dic.Get("GlobalAreYouSure") + " "
-                + Server.Dic.Get("BiddingRaise") + "?",
-                    Server.Dic.Get("GlobalConfirmation"), new[] { Server.Dic.Get("BiddingRaise"), Server.Dic.Get("GlobalCancel") },
+            if (_askBidConfirm && WPFMessageBox.Show(Window.GetWindow(this), Dic.Get("GlobalAreYouSure") + " "
+                + Dic.Get("BiddingRaise") + "?",
+                    Dic.Get("GlobalConfirmation"), new[] { Dic.Get("BiddingRaise"), Dic.Get("GlobalCancel") },
                     MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.No)
                 return;
 
@@ -1024,15 +1024,15 @@ namespace CyneNor.uc
                 var raiseTo = (long)sliderBid.Value;
                 if (MinimumBid == 0)
                 {
-                    lblRaise.Text = Server.Dic.Get("BiddingBet");
+                    lblRaise.Text = Dic.Get("BiddingBet");
                     SetButtonAmountText(cmdRaiseValue, cmdRaiseCurrency, cmdRaiseFiatValue, raiseTo);
                 }
                 else
                 {
                     if (raiseTo == Context.Me.Money + Context.Me.MoneyBid)
-                        lblRaise.Text = Server.Dic.Get("BiddingAllIn");
+                        lblRaise.Text = Dic.Get("BiddingAllIn");
                     else
-                        lblRaise.Text = Server.Dic.Get("BiddingRaiseTo");
+                        lblRaise.Text = Dic.Get("BiddingRaiseTo");
                     SetButtonAmountText(cmdRaiseValue, cmdRaiseCurrency, cmdRaiseFiatValue, raiseTo);
                 }
 
@@ -1055,7 +1055,7 @@ namespace CyneNor.uc
                 // All-in
                 if (MaximumBid == Context.Me.Money + Context.Me.MoneyBid)
                 {
-                    cmdAllInLabel.Text = Server.Dic.Get("BiddingAllIn");
+                    cmdAllInLabel.Text = Dic.Get("BiddingAllIn");
                     SetButtonAmountText(cmdAllInValue, cmdAllInCurrency, cmdAllInFiatValue,
                         MaximumBid - Context.Me.MoneyBid);
                 }
@@ -1066,8 +1066,8 @@ namespace CyneNor.uc
                     else
                     {
                         cmdAllInLabel.Text = Context.Limit == LimitType.FixedLimit
-                            ? (MinimumBid == Context.Me.MoneyBid || IsSevenStudVariant(Context.Variant) ? Server.Dic.Get("BiddingBet") : Server.Dic.Get("BiddingRaise"))
-                            : Server.Dic.Get("GlobalPot");
+                            ? (MinimumBid == Context.Me.MoneyBid || IsSevenStudVariant(Context.Variant) ? Dic.Get("BiddingBet") : Dic.Get("BiddingRaise"))
+                            : Dic.Get("GlobalPot");
                         SetButtonAmountText(cmdAllInValue, cmdAllInCurrency, cmdAllInFiatValue, MaximumBid);
                     }
                 }
@@ -1084,7 +1084,7 @@ namespace CyneNor.uc
                 var cs = GetCurrencySymbol();
                 var ba = GetValueAmountText(HighestBet - Context.Me.MoneyBid);
 
-                chkCall.Content = Server.Dic.Get("PreBiddingCall") + " " + cs + ba;
+                chkCall.Content = Dic.Get("PreBiddingCall") + " " + cs + ba;
             }
         }
 

@@ -6,8 +6,8 @@
  * else shows a count in its header. Both translate their labels once, at construction.
  */
 using CyneNor.Converters;
-using CyneNorServer;
-using CyneNorServer.Models;
+using CyneNor.Server;
+using CyneNor.Server.Models;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -18,7 +18,7 @@ namespace CyneNor.uc
         {
             InitializeComponent();
 
-            tbRegister.Text = Server.Dic.Get("LobbyRegister");
+            tbRegister.Text = Dic.Get("LobbyRegister");
 
             CyneNor.BroadcastMessage.MessageChanged += OnMessageChanged;
         }

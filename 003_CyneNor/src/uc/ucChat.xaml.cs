@@ -12,7 +12,7 @@ namespace CyneNor.uc
         {
             InitializeComponent();
 
-            txtChat.Text = Server.Dic.Get("TableChatWatermark");
+            txtChat.Text = Dic.Get("TableChatWatermark");
 
             btnSend.IsEnabled = false;
         }
@@ -26,7 +26,7 @@ namespace CyneNor.uc
             if (!isSitAtTable)
             {
                 // disable chat when you're watching a table
-                txtDisableReason.Text = Server.Dic.Get("TableChatDisabledNotSit");
+                txtDisableReason.Text = Dic.Get("TableChatDisabledNotSit");
                 Util.SetVisible(txtDisableReason, !SettingsLocal.Current.ChatTextDisabled);
                 chatPanel.Opacity = 0.2;
             }
@@ -35,7 +35,7 @@ namespace CyneNor.uc
                 if (someoneIsAllIn)
                 {
                     // disable the chat when someone is all in
-                    txtDisableReason.Text = Server.Dic.Get("TableChatDisabledAllIn");
+                    txtDisableReason.Text = Dic.Get("TableChatDisabledAllIn");
                     Util.SetVisible(txtDisableReason, !SettingsLocal.Current.ChatTextDisabled);
                     chatPanel.Opacity = 0.2;
                 }
@@ -171,7 +171,7 @@ namespace CyneNor.uc
         {
             if (string.IsNullOrWhiteSpace(txtChat.Text))
             {
-                txtChat.Text = Server.Dic.Get("TableChatWatermark");
+                txtChat.Text = Dic.Get("TableChatWatermark");
                 btnSend.IsEnabled = false;
             }
         }

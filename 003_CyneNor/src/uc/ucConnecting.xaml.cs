@@ -25,7 +25,7 @@ namespace CyneNor.uc
 
         private void Translate()
         {
-            lblConnecting.Text = Server.Dic.Get("LoginConnectingToServer") + "...";
+            lblConnecting.Text = Dic.Get("LoginConnectingToServer") + "...";
         }
 
         private void UcConnecting_Unloaded(object sender, RoutedEventArgs e)
@@ -107,7 +107,7 @@ namespace CyneNor.uc
                     lblError.Text = string.Format("#{0} {1}. {2}", _nbRetryCount, ex.Message, OBROZO.Current.LastError);
                     if (_nbRetryCount > 1)
                     {
-                        lblError.Text += Environment.NewLine + Server.Dic.Get("ErrorConnectionExtra");
+                        lblError.Text += Environment.NewLine + Dic.Get("ErrorConnectionExtra");
                     }
                     imgConnecting.Visibility = Visibility.Collapsed;
                     imgError.Visibility = Visibility.Visible;

@@ -1,9 +1,7 @@
 using CyneNor.Common;
-using CyneNor.Logging;
 using CyneNor.Models;
 using CyneNor.Server;
 using CyneNor.Server.Models;
-using CyneNor.Server.Models.EventArgs;
 using System;
 using System.Collections.Generic;
 using System.Web;

@@ -1,4 +1,3 @@
-using CyneNor.Forms;
 using CyneNor.Server;
 using System;
 using System.Collections.Generic;

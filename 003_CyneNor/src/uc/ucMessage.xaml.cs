@@ -68,7 +68,6 @@ namespace CyneNor.uc
                             break;
 
                         case PlayerStatus.Ready:
-                        case PlayerStatus.Playing:
                             if (MsgType == MessageType.ImBack)
                             {
                                 HideDispatch();

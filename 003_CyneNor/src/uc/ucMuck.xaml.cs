@@ -34,9 +34,9 @@ namespace CyneNor.uc
 
         private void Translate()
         {
-            lblMuckTitle.Text = Server.Dic.Get("TableMuckText") + "?";
-            cmdHideCard.Content = Server.Dic.Get("TableMuckMuck");
-            cmdShowCard.Content = Server.Dic.Get("TableMuckShow");
+            lblMuckTitle.Text = Dic.Get("TableMuckText") + "?";
+            cmdHideCard.Content = Dic.Get("TableMuckMuck");
+            cmdShowCard.Content = Dic.Get("TableMuckShow");
         }
 
         public void Display(ServerMsg msg, long handNumber)

@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
-using CustomChromeLibrary;
-using CyneNorServer;
+using CyneNor.Server;
 
 namespace CyneNor.uc {
 	/// <summary>

@@ -16,7 +16,6 @@ using CyneNor.Converters;
 using CyneNor.Events;
 using CyneNor.Models;
 using CyneNor.Server;
-using WpfAnimatedGif;
 using Card = CyneNor.Server.Card;
 using ClientMsg = CyneNor.Server.ClientMsg;
 using ServerMsg = CyneNor.Server.ServerMsg;

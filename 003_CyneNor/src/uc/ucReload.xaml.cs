@@ -30,18 +30,18 @@ public partial class ucReload
 
     private void Translate()
     {
-        lblTitle.Text = Server.Dic.Get("ReloadGetChips");
-        lblTextAvailableMoney.Content = Server.Dic.Get("GlobalAvailable");
-        lblCurrentChipsText.Content = Server.Dic.Get("ReloadCurrentChips");
-        lblOtherTableText.Content = Server.Dic.Get("ReloadOnOtherTables");
-        lblTextEnterCredit.Content = Server.Dic.Get("ReloadEnterCredit");
-        lblTotalText.Content = Server.Dic.Get("GlobalTotal");
-        cmdCancel.Content = Server.Dic.Get("GlobalCancel");
-        cmdOk.Content = Server.Dic.Get("GlobalOk");
-        cmdOpenCashier.Content = Server.Dic.Get("ReloadOpenCashier") + @"...";
+        lblTitle.Text = Dic.Get("ReloadGetChips");
+        lblTextAvailableMoney.Content = Dic.Get("GlobalAvailable");
+        lblCurrentChipsText.Content = Dic.Get("ReloadCurrentChips");
+        lblOtherTableText.Content = Dic.Get("ReloadOnOtherTables");
+        lblTextEnterCredit.Content = Dic.Get("ReloadEnterCredit");
+        lblTotalText.Content = Dic.Get("GlobalTotal");
+        cmdCancel.Content = Dic.Get("GlobalCancel");
+        cmdOk.Content = Dic.Get("GlobalOk");
+        cmdOpenCashier.Content = Dic.Get("ReloadOpenCashier") + @"...";
         
-        runAdd.Text = Server.Dic.Get("GlobalAdd");
-        runToThisTable.Text = Server.Dic.Get("GlobalToThisTable") + "?";
+        runAdd.Text = Dic.Get("GlobalAdd");
+        runToThisTable.Text = Dic.Get("GlobalToThisTable") + "?";
     }
 
     public Table Context { private get; set; } = null!;
@@ -99,8 +99,8 @@ public partial class ucReload
             btnMin.IsEnabled = _buyInMin != 0;
             btnMax.IsEnabled = _buyInMax != 0;
 
-            btnMin.Content = $"{Server.Dic.Get("GlobalMin")}: {Formatting.FormatNumberWithUnit(_buyInMin, Context.Currency, FormatingMode.SkipDecimalIfZero)}";
-            btnMax.Content = $"{Server.Dic.Get("GlobalMax")}: {Formatting.FormatNumberWithUnit(_buyInMax, Context.Currency, FormatingMode.SkipDecimalIfZero)}";
+            btnMin.Content = $"{Dic.Get("GlobalMin")}: {Formatting.FormatNumberWithUnit(_buyInMin, Context.Currency, FormatingMode.SkipDecimalIfZero)}";
+            btnMax.Content = $"{Dic.Get("GlobalMax")}: {Formatting.FormatNumberWithUnit(_buyInMax, Context.Currency, FormatingMode.SkipDecimalIfZero)}";
 
             if (amountProposed == 0) {
                 // Nothing proposed. Use default.
@@ -280,12 +280,12 @@ public partial class ucReload
                 lblTotal.Foreground = Brushes.Red;
                 blinkAnimation?.Begin(lblTotal);
                 lblWarning.Visibility = Visibility.Visible;
-                lblWarning.Text = Server.Dic.Get("ReloadTotalExceeded") + " [" + Formatting.FormatNumberWithUnit(_tableMin, Context.Currency, FormatingMode.SkipDecimalIfZero) + ", " + Formatting.FormatNumberWithUnit(_tableMax, Context.Currency, FormatingMode.SkipDecimalIfZero) + "]";
+                lblWarning.Text = Dic.Get("ReloadTotalExceeded") + " [" + Formatting.FormatNumberWithUnit(_tableMin, Context.Currency, FormatingMode.SkipDecimalIfZero) + ", " + Formatting.FormatNumberWithUnit(_tableMax, Context.Currency, FormatingMode.SkipDecimalIfZero) + "]";
             } else if (isBalanceNull) {
                 lblAvailable.Foreground = Brushes.Red;
                 blinkAnimation?.Begin(lblAvailable);
                 lblWarning.Visibility = Visibility.Visible;
-                lblWarning.Text = Server.Dic.Get("ReloadNotEnoughCredit");
+                lblWarning.Text = Dic.Get("ReloadNotEnoughCredit");
                 if (!SettingsProgram.DisableCashier) {
                     cmdOpenCashier.Visibility = Visibility.Visible;
                 }

@@ -1,5 +1,5 @@
 using CyneNor.Server;
-using CyneNor.Server.ClientMsg;
+using static CyneNor.Server.ClientMsg;
 using System;
 using System.Linq;
 using System.Windows;

@@ -37,20 +37,20 @@ namespace CyneNor.uc
 
         private void Translate()
         {
-            lblTitle.Text = Server.Dic.Get("GlobalBuyIn");
-            lblBalanceLabel.Content = Server.Dic.Get("Balance");
-            lblCashDollarBalanceLabel.Content = $"C{Server.CurrencyInfo.GetCurrencyInfo(Context.Currency).Symbol} {Server.Dic.Get("Balance")}";
-            lblCurrentChipsText.Content = Server.Dic.Get("ReloadCurrentChips");
-            lblOtherTableText.Content = Server.Dic.Get("ReloadOnOtherTables");
-            lblTotalText.Content = Server.Dic.Get("GlobalTotal");
-            cmdMin.Content = Server.Dic.Get("GlobalMin");
-            cmdMax.Content = Server.Dic.Get("GlobalMax");
-            cmdCancel.Content = Server.Dic.Get("GlobalCancel");
-            cmdBuyIn.Content = Server.Dic.Get("GlobalBuyIn");
-            cmdOpenCashier.Content = $"{Server.Dic.Get("ReloadOpenCashier")}...";
-            runAdd.Text = $"{Server.Dic.Get("GlobalAdd")}";
-            runToThisTable.Text = $"{Server.Dic.Get("GlobalToThisTable")}?";
-            txtYouAlreadyHaveMaximumChips.Text = $"{Server.Dic.Get("YouAlreadyHaveMaximumChips")}";
+            lblTitle.Text = Dic.Get("GlobalBuyIn");
+            lblBalanceLabel.Content = Dic.Get("Balance");
+            lblCashDollarBalanceLabel.Content = $"C{Server.CurrencyInfo.GetCurrencyInfo(Context.Currency).Symbol} {Dic.Get("Balance")}";
+            lblCurrentChipsText.Content = Dic.Get("ReloadCurrentChips");
+            lblOtherTableText.Content = Dic.Get("ReloadOnOtherTables");
+            lblTotalText.Content = Dic.Get("GlobalTotal");
+            cmdMin.Content = Dic.Get("GlobalMin");
+            cmdMax.Content = Dic.Get("GlobalMax");
+            cmdCancel.Content = Dic.Get("GlobalCancel");
+            cmdBuyIn.Content = Dic.Get("GlobalBuyIn");
+            cmdOpenCashier.Content = $"{Dic.Get("ReloadOpenCashier")}...";
+            runAdd.Text = $"{Dic.Get("GlobalAdd")}";
+            runToThisTable.Text = $"{Dic.Get("GlobalToThisTable")}?";
+            txtYouAlreadyHaveMaximumChips.Text = $"{Dic.Get("YouAlreadyHaveMaximumChips")}";
         }
 
         public Table Context { private get; set; }
@@ -451,7 +451,7 @@ namespace CyneNor.uc
                 else if (!isValid)
                 {
                     lblWarning.Visibility = Visibility.Visible;
-                    lblWarning.Text = Server.Dic.Get("InvalidAmountFormat");
+                    lblWarning.Text = Dic.Get("InvalidAmountFormat");
                 }
                 else if (noMoneyLeftToTouFromTable)
                 {
@@ -468,14 +468,14 @@ namespace CyneNor.uc
                     lblTotal.Foreground = Brushes.Red;
                     blinkAnimation?.Begin(lblTotal);
                     lblWarning.Visibility = Visibility.Visible;
-                    lblWarning.Text = Server.Dic.Get("ReloadTotalExceeded") + " [" + Server.Formatting.FormatNumberWithUnit(_tableMin, Context.Currency, FormatingMode.SkipDecimalIfZero) + ", " + Server.Formatting.FormatNumberWithUnit(_tableMax, Context.Currency, FormatingMode.SkipDecimalIfZero) + "]";
+                    lblWarning.Text = Dic.Get("ReloadTotalExceeded") + " [" + Server.Formatting.FormatNumberWithUnit(_tableMin, Context.Currency, FormatingMode.SkipDecimalIfZero) + ", " + Server.Formatting.FormatNumberWithUnit(_tableMax, Context.Currency, FormatingMode.SkipDecimalIfZero) + "]";
                 }
                 else if (notEnoughCredit)
                 {
                     lblBalanceValue.Foreground = Brushes.Red;
                     blinkAnimation?.Begin(lblBalanceValue);
                     lblWarning.Visibility = Visibility.Visible;
-                    lblWarning.Text = Server.Dic.Get("ReloadNotEnoughCredit");
+                    lblWarning.Text = Dic.Get("ReloadNotEnoughCredit");
                     if (!SettingsProgram.DisableCashier)
                     {
                         cmdOpenCashier.Visibility = Visibility.Visible;

@@ -1,5 +1,4 @@
 using CyneNor.Server;
-using SharedTheme;
 using System;
 using System.Collections.Generic;
 using System.Windows;

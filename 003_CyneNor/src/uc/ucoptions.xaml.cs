@@ -13,7 +13,7 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
-using CyneNorServer;
+using CyneNor.Server;
 
 namespace CyneNor.uc
 {

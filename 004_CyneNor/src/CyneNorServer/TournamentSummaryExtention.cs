@@ -1,6 +1,6 @@
 using System;
 
-namespace CyneNorServer
+namespace CyneNor.Server
 {
     /// <summary>
     /// Extension rules for joining or leaving a tournament, read from a TournamentSummary.

@@ -1,4 +1,4 @@
-namespace CyneNorServer.Models
+namespace CyneNor.Server.Models
 {
     /// <summary>
     /// 교환 종류

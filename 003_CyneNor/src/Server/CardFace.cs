@@ -1,0 +1,8 @@
+namespace CyneNor.Server
+{
+    /// <summary>Card ranks as Card.Number holds them.</summary>
+    public enum CardFace
+    {
+        Two = 2,
+    }
+}
