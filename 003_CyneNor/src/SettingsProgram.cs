@@ -14,16 +14,16 @@ namespace CyneNor
         public static int Port = 14445;
         public static string ServerIP = DemoServer;
 
-        public static string Name;
-        public static string SkinId;
+        public static string Name = "WellaLix";
+        public static string SkinId = "WellaLix";
 
-        public static string DemoUrl;
-        public static string WebSite = "http://www.google.com";
+        public static string DemoUrl = "http://demo.telvaro.example/html/";
+        public static string WebSite = "http://wellalix.example";
         public static string WebSiteRake;
         public static string WebSiteTermsAndCondition;
         public static string Email;
 
-        public static string PointsName = "Points";
+        public static string PointsName = "thun";
 
         public static string GameLanguage = "en";
 
@@ -33,14 +33,14 @@ namespace CyneNor
 
         public static string Referral = "TelvaRo";
 
-        public static string[] TableBackgroundsFileName;
-        public static string[] TableBackgroundsDescriptions;
+        public static string[] TableBackgroundsFileName = { "Black", "Midnight", "RedCarpet", "Rocky", "Saloon", "Wooden" };
+        public static string[] TableBackgroundsDescriptions = { "Black", "Midnight", "Red Carpet", "Rocky", "Saloon", "Wooden" };
 
-        public static string[] TableImagesFileName;
-        public static string[] TableImagesDescriptions;
+        public static string[] TableImagesFileName = { "ClassicBlack", "ClassicBlue", "ClassicGreen", "ClassicRed", "Flame", "Galaxy", "Glory", "Golden", "Immortal", "Wild" };
+        public static string[] TableImagesDescriptions = { "Classic Black", "Classic Blue", "Classic Green", "Classic Red", "Flame", "Galaxy", "Glory", "Golden", "Immortal", "Wild" };
 
-        public static string DefaultBackground;
-        public static string DefaultTable;
+        public static string DefaultBackground = "RedCarpet";
+        public static string DefaultTable = "Golden";
 
         public static System.Collections.Generic.HashSet<string> DepositGateways = new System.Collections.Generic.HashSet<string>();
 
