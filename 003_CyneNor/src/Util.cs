@@ -473,6 +473,26 @@ namespace CyneNor
 
         #endregion
 
+        #region Cashier
+
+        #endregion
+
+
+        #region Table
+
+        #endregion
+
+
+        #region Tournaments
+
+        #endregion
+
+
+        #region Lobby
+
+        #endregion
+
+
         #region Win32
 
         public const int DWMWA_TRANSITIONS_FORCEDISABLED = 3;
