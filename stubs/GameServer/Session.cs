@@ -1,0 +1,105 @@
+using System.IO;
+using System.Net.WebSockets;
+using System.Text;
+using System.Threading;
+using System.Threading.Channels;
+using System.Threading.Tasks;
+using CyneNor.Server;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
+namespace CyneNor.GameServer
+{
+    /// <summary>One client connection: reads its ClientMsg frames and queues the frames it is sent.</summary>
+    public sealed class Session
+    {
+        private readonly Lobby _lobby;
+        private readonly WebSocket _socket;
+        private readonly Channel<string> _outbox = Channel.CreateUnbounded<string>(new UnboundedChannelOptions { SingleReader = true });
+
+        public Session(Lobby lobby, WebSocket socket, string host)
+        {
+            _lobby = lobby;
+            _socket = socket;
+            Host = host;
+        }
+
+        public string Host { get; }
+
+        public Account Account { get; set; }
+
+        public async Task RunAsync()
+        {
+            var writer = WriteLoopAsync();
+            var buffer = new byte[8192];
+            try
+            {
+                while (_socket.State == WebSocketState.Open)
+                {
+                    using var frame = new MemoryStream();
+                    WebSocketReceiveResult result;
+                    do
+                    {
+                        result = await _socket.ReceiveAsync(buffer, CancellationToken.None);
+                        frame.Write(buffer, 0, result.Count);
+                    } while (!result.EndOfMessage);
+
+                    if (result.MessageType == WebSocketMessageType.Close)
+                        break;
+
+                    ClientMsg msg;
+                    try
+                    {
+                        msg = JObject.Parse(Encoding.UTF8.GetString(frame.ToArray())).ToObject<ClientMsg>();
+                    }
+                    catch (JsonException ex)
+                    {
+                        _lobby.Log("unreadable frame: " + ex.Message);
+                        continue;
+                    }
+                    _lobby.Handle(this, msg);
+                }
+            }
+            catch (WebSocketException)
+            {
+            }
+            finally
+            {
+                _lobby.Disconnected(this);
+                _outbox.Writer.TryComplete();
+                await writer;
+            }
+        }
+
+        private async Task WriteLoopAsync()
+        {
+            try
+            {
+                await foreach (var frame in _outbox.Reader.ReadAllAsync())
+                    await _socket.SendAsync(Encoding.UTF8.GetBytes(frame), WebSocketMessageType.Text, true, CancellationToken.None);
+
+                if (_socket.State == WebSocketState.CloseReceived)
+                    await _socket.CloseAsync(WebSocketCloseStatus.NormalClosure, null, CancellationToken.None);
+            }
+            catch (WebSocketException)
+            {
+            }
+        }
+
+        public void Send(CustomMessageType type, object payload)
+        {
+            var name = type.ToString();
+            var frame = new JObject
+            {
+                ["Response"] = name,
+                [name] = payload == null ? JValue.CreateNull() : JToken.FromObject(payload)
+            };
+            _outbox.Writer.TryWrite(frame.ToString(Newtonsoft.Json.Formatting.None));
+        }
+
+        public void Send(params ServerMsg[] msgs)
+        {
+            Send(CustomMessageType.ServerMsg, msgs);
+        }
+    }
+}
