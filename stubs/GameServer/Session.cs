@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Net.WebSockets;
 using System.Text;
@@ -60,7 +61,7 @@ namespace CyneNor.GameServer
                     _lobby.Handle(this, msg);
                 }
             }
-            catch (WebSocketException)
+            catch (Exception ex) when (ex is WebSocketException || ex is OperationCanceledException)
             {
             }
             finally

@@ -26,13 +26,19 @@ namespace CyneNor.Tests
 
         public GameServerFixture()
         {
+            int port = FreePort();
+            _app = Program.Start(port);
+            SettingsProgram.ServerIP = "localhost";
+            SettingsProgram.Port = port;
+        }
+
+        public static int FreePort()
+        {
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             int port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
-            _app = Program.Start(port);
-            SettingsProgram.ServerIP = "localhost";
-            SettingsProgram.Port = port;
+            return port;
         }
 
         public void Dispose()
@@ -77,10 +83,10 @@ namespace CyneNor.Tests
         /// <summary>The client's context for its tables and tournaments: an OBROZO holding this player's profile.</summary>
         public OBROZO Context { get; } = new OBROZO(false);
 
-        public static async Task<Client> LoginAsync(string user, string password = "secret")
+        public static async Task<Client> LoginAsync(string user, string password = "secret", int port = 0)
         {
             var client = new Client(new WebsocketConnection());
-            await client.Connection.ConnectAsync("localhost", SettingsProgram.Port, true);
+            await client.Connection.ConnectAsync("localhost", port == 0 ? SettingsProgram.Port : port, true);
             client.Connection.Send(new ClientMsg { Type = ClientMsgType.Connect, Str1 = user, Str2 = password });
             client.AwaitLogin();
             return client;
@@ -119,12 +125,12 @@ namespace CyneNor.Tests
 
         public void Send(ClientMsg msg) => Connection.Send(msg);
 
-        public Table Open(TableSummary summary)
+        public Table Open(Table table)
         {
-            _table = Context.JoinTable(summary);
-            Send(ClientMsg.JoinTable(summary.Id));
+            _table = table;
+            Send(ClientMsg.JoinTable(table.Id));
             Next(ServerMsgType.Info);
-            return _table;
+            return table;
         }
 
         public T Next<T>(CustomMessageType type)
@@ -201,7 +207,7 @@ namespace CyneNor.Tests
             Assert.Contains(tables, t => t.Name == "Oak" && t.Blind == 500 && t.MaxPlayers == 6 && t.Variant2 == VariantType2.TexasHoldem);
             Assert.All(tables, t => Assert.Equal(Currency.USD, t.Currency));
 
-            var table = ann.Open(tables.First(t => t.Name == "Oak"));
+            var table = ann.Open(ann.Context.JoinTable(tables.First(t => t.Name == "Oak")));
             Assert.Equal((table.Id, GameStatus.WaitingPlayers), (table.Info.Id, table.Info.Status));
             Assert.Equal(10, table.Info.Players.Count);
             await ann.CloseAsync();
@@ -299,7 +305,7 @@ namespace CyneNor.Tests
             var bob = await Client.LoginAsync(Names.New("bob"));
             var oak = RingTables(ann).Single(t => t.Name == "Oak");
             long buyIn = oak.BB * oak.TakeSeatDefault;
-            var table = ann.Open(oak);
+            var table = ann.Open(ann.Context.JoinTable(oak));
             bob.Send(ClientMsg.JoinTable(oak.Id));
 
             ann.Send(ClientMsg.TakeSeat(oak.Id, 0));
@@ -375,14 +381,14 @@ namespace CyneNor.Tests
             var cy = await Client.LoginAsync(Names.New("cy"));
             var tables = RingTables(cy);
             var cedar = tables.Single(t => t.Name == "Cedar");
-            cy.Open(cedar);
+            cy.Open(cy.Context.JoinTable(cedar));
             cy.Send(ClientMsg.TakeSeat(cedar.Id, 0));
             cy.Send(ClientMsg.BuyChips(cedar.Id, cedar.BB * cedar.TakeSeatMax + 1));
             var over = cy.Next(ServerMsgType.Error);
             Assert.Equal((cedar.Id, Error.BuyChipsOverMaximumBuyIn), (over.IdTable, (Error)over.Value));
 
             var redwood = tables.Single(t => t.Name == "Redwood");
-            cy.Open(redwood);
+            cy.Open(cy.Context.JoinTable(redwood));
             cy.Send(ClientMsg.TakeSeat(redwood.Id, 0));
             cy.Send(ClientMsg.BuyChips(redwood.Id, redwood.BB * redwood.TakeSeatMin));
             var poor = cy.Next(ServerMsgType.Error);
@@ -434,6 +440,39 @@ namespace CyneNor.Tests
             Assert.False(tournament.Summary.ImRegistered);
             Assert.Equal(start, eve.Balance(Currency.USD));
             await eve.CloseAsync();
+        }
+
+        [Fact]
+        public async Task AtStartTimeTheRegisteredPlayersSitAtATournamentTable()
+        {
+            // a server of its own whose first tournament starts two seconds after it
+            var data = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "lobby.json")));
+            data["Tournaments"][0]["Summary"]["StartIn"] = 2;
+            string file = Path.GetTempFileName();
+            File.WriteAllText(file, data.ToString());
+            int port = GameServerFixture.FreePort();
+            var app = Program.Start(port, file);
+
+            var kim = await Client.LoginAsync(Names.New("kim"), port: port);
+            var lou = await Client.LoginAsync(Names.New("lou"), port: port);
+            var tournament = lou.Context.GetTournament(Tournament(lou, "Hold'em Ten"));
+            kim.Send(ClientMsg.MTTRegister(tournament.Id, true));
+            lou.Send(ClientMsg.MTTRegister(tournament.Id, true));
+
+            var assigned = lou.Next(ServerMsgType.MTTTableAssigned, lou.Id);
+            Assert.Equal(tournament.Id, assigned.IdTournament);
+            var table = lou.Open(lou.Context.JoinTableInTournament((int)assigned.Value, tournament));
+            Assert.True(table.IsTournament);
+            Assert.Equal(new[] { kim.Id, lou.Id }, table.Info.Players.Where(p => p != null).Select(p => p.Id).OrderBy(id => id));
+            Assert.Equal(2 * tournament.Summary.TournamentStartupChips, table.Info.Players.Where(p => p != null).Sum(p => p.Money + p.MoneyBid));
+
+            if (table.Info.HandNumber == 0)
+                lou.Next(ServerMsgType.HandStart);
+            Assert.Equal((tournament.Id, GameStatus.PreFlop), (table.Info.IdTournament, table.Info.Status));
+            await kim.CloseAsync();
+            await lou.CloseAsync();
+            await app.StopAsync();
+            File.Delete(file);
         }
 
         [Fact]

@@ -97,7 +97,7 @@ namespace CyneNor.Services
                 throw new ArgumentException("API path is required.", nameof(apiPath));
             }
 
-            string baseUrl = "https://" + SettingsProgram.ServerIP;
+            string baseUrl = SettingsProgram.ServerIP == "localhost" ? "http://localhost:" + SettingsProgram.Port : "https://" + SettingsProgram.ServerIP;
             string normalizedPath = apiPath.TrimStart('/');
             StringBuilder urlBuilder = new StringBuilder($"{baseUrl}/{normalizedPath}");
 
