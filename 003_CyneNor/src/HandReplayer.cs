@@ -40,7 +40,7 @@ namespace CyneNor
             {
                 var replayData = msg as HandReplayData;
 
-                if (replayData != null && replayData.Error != Error.Ok)
+                if (replayData != null && replayData.Error != Error.NoError)
                 {
                     WPFMessageBox.Show($"{Dic.Get("ReplayerYouCantOpenHand")} {replayData.HandNumber}" +
                         $"{Environment.NewLine}{Dic.Get("ReplayerYouWereNotParticipatingInHand")}");

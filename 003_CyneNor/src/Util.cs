@@ -480,6 +480,51 @@ namespace CyneNor
 
         #region Table
 
+        /// <summary>
+        /// Brings the table's window to the front, or opens one and joins the table; on a reconnection the
+        /// table is joined already and only its window opens.
+        /// </summary>
+        public static WinTable ShowTableWindow(TableSummary tableSummary, Tournament tournament, int idTable, bool reconnect)
+        {
+            if (tableSummary != null)
+                idTable = tableSummary.Id;
+            if (idTable == 0)
+                return null;
+
+            var window = FindWindowTable(idTable);
+            if (window != null)
+            {
+                ActivateWindow(window);
+                return window;
+            }
+
+            var table = OBROZO.Current.GetTable(idTable)
+                ?? (tableSummary == null ? OBROZO.Current.JoinTableInTournament(idTable, tournament) : OBROZO.Current.JoinTable(tableSummary));
+            window = new WinTable { Table = table };
+            if (Application.Current.MainWindow is CyneNor.Common.IWinLobby lobby)
+            {
+                lobby.NbTableOpen++;
+                window.Closed += (s, e) => lobby.NbTableOpen--;
+            }
+            window.Show();
+            ActivateWindow(window);
+            if (!reconnect)
+                OBROZO.Current.Send(ClientMsg.JoinTable(idTable));
+            return window;
+        }
+
+        /// <summary>The open window of the table, replays aside.</summary>
+        public static WinTable FindWindowTable(int idTable)
+        {
+            return Application.Current.Windows.OfType<WinTable>().FirstOrDefault(w => w.Table != null && !w.Table.IsReplay && w.Table.Id == idTable);
+        }
+
+        /// <summary>The name of a player seated at one of the open tables, else the id.</summary>
+        public static string GetNameFromPlayerId(long idPlayer)
+        {
+            return OBROZO.Current.Tables.Select(t => t.FindPlayer((int)idPlayer)).FirstOrDefault(p => p != null)?.Name ?? idPlayer.ToString();
+        }
+
         #endregion
 
 

@@ -18,7 +18,9 @@ namespace CyneNor
 {
     public partial class WinTable : CustomChromeWindow, INotifyPropertyChanged, IWinTable
     {
-        public async void OnTableMsg(ServerMsg msg)
+        private Player Me => Table.Me;
+
+        private async void Handle_OnTableInfo(Table table, ServerMsg msg, Player me)
         {
             ucDealerChat.OnTableMsg(msg);
             ucFolded.OnTableMsg(msg, Me);
@@ -462,7 +464,7 @@ namespace CyneNor
                         }
                         else if (msg.Values != null)
                         {
-                            ShowPause((int)msg.Value2, msg.Values.Select(CyneNor.Server.Util.GetNameFromPlayerId).ToList(), false);
+                            ShowPause((int)msg.Value2, msg.Values.Select(Util.GetNameFromPlayerId).ToList(), false);
                         }
                         break;
                     case ServerMsgType.AskPlayerReEntry:
@@ -744,39 +746,10 @@ namespace CyneNor
                             _playersUi[Table.GetPositionFromRank(Table.FindPlayer(win.IdPlayer).Rank)].ShowAs72Winner();
                         }
 
-                        await Task.Factory.StartNew(() =>
-                         {
-                             Thread.Sleep(TimeSpan.FromSeconds(3));
-                             Dispatcher.Invoke(() =>
-                             {
-                                 foreach (var win in winners72)
-                                 {
-                                     PotResult result = new PotResult();
-                                     PotDetail pot = new PotDetail();
-                                     pot.Amount = win.SeventyTwoAmount;
-                                     result.SeventyTwoPot = pot;
-                                     PotResultArgs args = new PotResultArgs(this.Table, 0, result);
-                                     OBROZO.Current.SoundPlay(SoundName.Enter);
-                                     this.MoveWinningPotToPlayer(Table, result, args);
-                                 }
-                             });
-                         });
-
-                        await Task.Factory.StartNew(() =>
-                         {
-                             System.Threading.Thread.Sleep(TimeSpan.FromSeconds(2));
-                             Dispatcher.Invoke(() =>
-                             {
-                                 foreach (var win in winners72)
-                                 {
-                                     ucPlayer uc = _playersUi[Table.GetPositionFromRank(Table.FindPlayer(win.IdPlayer).Rank)];
-                                     UpdateUIForPlayer(uc.CurrentPlayer, true);
-
-                                     uc.Re72();
-                                 }
-                             });
-                         });
-
+                        foreach (var info72 in winners72.Concat(loosers72))
+                        {
+                            _playersUi[Table.GetPositionFromRank(Table.FindPlayer(info72.IdPlayer).Rank)].Show72AnimatedAmount(info72.SeventyTwoAmount, Table);
+                        }
                         break;
                     case ServerMsgType.PlayerWaiting:
                         UpdateWaitingList(Table.SummaryRing.WaitingListName);

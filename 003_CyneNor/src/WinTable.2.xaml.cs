@@ -5,8 +5,10 @@ using CyneNor.Events;
 using CyneNor.Models;
 using CyneNor.Server;
 using CyneNor.uc;
+using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.Linq;
@@ -467,18 +469,39 @@ namespace CyneNor
         {
             this.Dispatcher.BeginInvoke(new Action(() =>
             {
-                if (type == CustomMessageType.SellInfoMessage)
+                switch (type)
                 {
-                    GeneralMessage generalMessage = (GeneralMessage)msg;
-                    FloatingMessages.ShowInfoMessage(generalMessage.MessageKey, generalMessage.MessageType);
-                }
-                else if (type == CustomMessageType.SellMessageAlert)
-                {
-                    FloatingMessages.ShowDedicatedAlert((CyneNor.Server.CustomMessage)msg);
-                }
-                else if (type == CustomMessageType.PurchaseConfirmation)
-                {
-                    FloatingMessages.HandlePurchaseConfirmation((CyneNor.Models.PendingPaymentData)msg);
+                    case CustomMessageType.CallTimeStatus:
+                        _callTimeStatuses = (List<PlayerCallTime>)msg;
+                        CheckCallTime(true);
+                        break;
+                    case CustomMessageType.TableHudStatistic:
+                        var hud = ((JToken)msg).ToObject<TableHudStatistic>();
+                        if (hud.TableId == Table.Id)
+                            _tableHudStatistic = hud;
+                        break;
+                    case CustomMessageType.TableStatistic:
+                        var stats = ((JToken)msg).ToObject<TableStatistic>();
+                        if (stats.TableId == Table.Id)
+                            ucPlayerStats.Init(Table.CurrencyPlay, OBROZO.Current.MyId, stats.PlayStatistics);
+                        break;
+                    case CustomMessageType.MixTableVariantUpdate:
+                        var update = (MixTableVariantUpdate)msg;
+                        if (update.IdTable == Table.Id)
+                        {
+                            _mixTableVariant = update.CurrentVariant;
+                            ucMixTableHandIndexInfo.ShowHandIndexInfo(update);
+                        }
+                        break;
+                    case CustomMessageType.HandHistory:
+                        if (Table.IsReplay)
+                        {
+                            Hands = new ObservableCollection<HandPlayed>(((HandHistory)msg).Hands);
+                            OnPropertyChanged(nameof(Hands));
+                            _selectedHand = Hands.FirstOrDefault(h => h.HandNumber == _replayData.HandNumber);
+                            OnPropertyChanged(nameof(SelectedHand));
+                        }
+                        break;
                 }
             }));
         }

@@ -332,7 +332,7 @@ namespace CyneNor
                 if (msg.IdTable == Table.Id || msg.Type == ServerMsgType.MuckCard)
                 {
                     _table.ProcessMessage(msg, OBROZO.Current);
-                    shouldWeUpdateCardsNow = ((msg.Type >= ServerMsgType.Flop && msg.Type <= ServerMsgType.River) || msg.Type == ServerMsgType.BidRock
+                    shouldWeUpdateCardsNow = (msg.Type == ServerMsgType.BidRock
                         || msg.Type == ServerMsgType.BidStraddle || msg.Type == ServerMsgType.GameStatusChanged
                         || msg.Type == ServerMsgType.Fold || msg.Type == ServerMsgType.PotSplitted
                         || msg.Type == ServerMsgType.PotResult

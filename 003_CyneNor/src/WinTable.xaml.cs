@@ -207,7 +207,7 @@ namespace CyneNor
         int _potResultCounter = 0;
         long _rabbitHuntingPrice = 0;
         int _rabbitHuntingFreeCounter = 0;
-        Currency _rabbitHuntingChargeCurrency = Currency.CHIP;
+        Currency _rabbitHuntingChargeCurrency = Currency.Chip;
 
         VariantType2? _mixTableVariant = null;
 

@@ -619,6 +619,14 @@ namespace CyneNor.Server
 
             return count*summary.HouseFee;
         }
+
+        /// <summary>
+        /// A copy of the player as the server sent it, sharing nothing with this one
+        /// </summary>
+        public Player Clone()
+        {
+            return Newtonsoft.Json.JsonConvert.DeserializeObject<Player>(Newtonsoft.Json.JsonConvert.SerializeObject(this));
+        }
         #endregion
         #region property change
 
