@@ -1,8 +1,8 @@
 /*
  * Runs the main lobby window. The constructor builds one currency toggle per configured currency,
  * subscribes to the OBROZO client's events and binds the two grids to the client's live summary
- * collections. Each filter control writes one field and calls RefreshTables, which ORs all fields
- * into a single RefreshTableOption request. Replies arrive through Client_OnCustomMessage and
+ * collections. Each filter control writes one field and calls RefreshTables, which puts all fields
+ * into a single TableFilters request. Replies arrive through Client_OnCustomMessage and
  * Current_OnServerMsg, which post most UI work to the Dispatcher to update grids, balances, detail
  * panels and popups. Table and tournament windows are found again by their Tag id, so each opens
  * only once. _init holds back refresh requests until Window_Loaded has set the default filters.
@@ -28,6 +28,8 @@ using System.Windows.Interop;
 using System.Resources;
 using System.Windows.Input;
 using CyneNor.Server.Models;
+using CyneNor.Common;
+using CyneNor.Models;
 using System.Windows.Documents;
 using CyneNor.Behaviors;
 using System.Windows.Navigation;
@@ -37,7 +39,7 @@ namespace CyneNor
     /// <summary>
     /// Interaction logic for WinLobbyUI.xaml
     /// </summary>
-    public partial class WinLobbyUI : Window, INotifyPropertyChanged
+    public partial class WinLobbyUI : Window, INotifyPropertyChanged, IWinLobby
     {
         /// <summary>
         /// Created at ApplicationIdle priority, so ticks run on the UI thread only when it is
@@ -47,7 +49,7 @@ namespace CyneNor
         private readonly DispatcherTimer _timerRefresh = new DispatcherTimer(DispatcherPriority.ApplicationIdle);
 
         /// <summary>
-        /// The list is replaced as a whole when a MostRecentHands custom message arrives, never
+        /// The list is replaced as a whole when a HandHistory custom message arrives, never
         /// changed in place. The auto-property does not notify, so that handler raises
         /// PropertyChanged itself to make the Replay menu's ItemsControl rebind.
         /// </summary>
@@ -158,7 +160,7 @@ namespace CyneNor
             // Unboxing with (long) works only if the bound Id arrives boxed as a long; any other
             // boxed type throws InvalidCastException. After this the flow is the same as
             // buttonReplay_Click.
-            HandReplayer.View((long)param);
+            HandReplayer.ViewReplay((long)param);
             CloseReplayerMenuAndAcitvateReplayerWindow();
         }
 
@@ -168,15 +170,15 @@ namespace CyneNor
         /// _money also decides which balances and gifts the right-hand panel shows.
         /// </summary>
         Currency _money = Currency.PlayMoney;
-        TableType _type = TableType.RingTable;
-        VariantType _variant = VariantType.All;
+        TableType _type = TableType.Ring;
+        VariantType2? _variant;
         bool _hideFullTable;
         bool _hideEmptyTable;
         bool _showPrivate;
-        RefreshTableOption _stakeSelection;
-        RefreshTableOption _limitSelection;
-        RefreshTableOption _speedSelection;
-        NumberOfSeats _seatsSelection;
+        StakeType _stakeSelection;
+        LimitType _limitSelection;
+        SpeedType _speedSelection;
+        int _seatsSelection;
 
         /// <summary>
         /// Set from the ring grid's selection; null whenever that grid has no selected row.
@@ -218,13 +220,13 @@ namespace CyneNor
 
             // These defaults equal what index 0 ("All") of each combo box produces. Window_Loaded
             // later selects index 0 again, which sets the same values through the handlers.
-            _stakeSelection = RefreshTableOption.AllStake;
-            _limitSelection = RefreshTableOption.EXPLoContainsAll;
-            _speedSelection = RefreshTableOption.SpeedNormal | RefreshTableOption.SpeedFast;
-            _seatsSelection = NumberOfSeats.Any; // No selection by default
+            _stakeSelection = StakeType.Undefined;
+            _limitSelection = LimitType.Undefined;
+            _speedSelection = SpeedType.Undefined;
+            _seatsSelection = 0; // No selection by default
 
-            _type = TableType.RingTable;
-            _variant = VariantType.All;
+            _type = TableType.Ring;
+            _variant = null;
 
             // One toggle-styled radio per configured currency, all in one group. Tag keeps the
             // Currency value, which radMoney_Checked and Translate read back.
@@ -304,7 +306,7 @@ namespace CyneNor
 
             // Startup request for the table summary listing; its reply is handled in
             // Client_OnCustomMessage.
-            OBROZO.Current.Send(new ClientMsg() { Type = ClientMsgType.LostingSummaryTables, Value = 1 });
+            OBROZO.Current.Send(new ClientMsg() { Type = ClientMsgType.GetTables, Value = 1 });
         }
 
         /// <summary>
@@ -339,7 +341,7 @@ namespace CyneNor
 
             // Asks the server for the custom messages; replies come back through
             // Client_OnCustomMessage.
-            OBROZO.Current.Send(new ClientMsg() { Type = ClientMsgType.CustomMessage });
+            OBROZO.Current.Send(new ClientMsg() { Type = ClientMsgType.SubscribeLiveLobby });
             SetBanners();
 
             // Window_Loaded is the only place the tick handler is attached and the timer started.
@@ -432,11 +434,11 @@ namespace CyneNor
             // The chained assignment gives all five "All" entries the same translated text.
             chkVariantAll.Content = itemStakeAll.Content = itemLimitAll.Content = itemSpeedAll.Content = itemSeatsAll.Content = Dic.Get("LobbyFilterAll");
 
-            chkHoldEm.Content = VariantTypeUtil.TypeToString(VariantType.holdEm, false);
-            chkOmaha.Content = VariantTypeUtil.TypeToString(VariantType.Omaha);
-            chkOmaha5.Content = VariantTypeUtil.TypeToString(VariantType.Omaha5);
-            chkSevenCardStud.Content = VariantTypeUtil.TypeToString(VariantType.SevenCardStud);
-            chkMixTable.Content = VariantTypeUtil.TypeToString(VariantType.MixHoidEmOmaha);
+            chkHoldEm.Content = VariantTypeUtil.TypeToString(VariantType2.TexasHoldem);
+            chkOmaha.Content = VariantTypeUtil.TypeToString(VariantType2.Omaha);
+            chkOmaha5.Content = VariantTypeUtil.TypeToString(VariantType2.Omaha5);
+            chkSevenCardStud.Content = VariantTypeUtil.TypeToString(VariantType2.SevenStud);
+            chkMixTable.Content = VariantTypeUtil.TypeToString(VariantType2.MixTable);
 
             itemStakeHigh.Content = Dic.Get("LobbyStakesHigh");
             itemStakeMedium.Content = Dic.Get("LobbyStakesMedium");
@@ -586,10 +588,10 @@ namespace CyneNor
                 new Action(() =>
                 {
                     long pointConversion = SettingsLocal.Current.SettingPointExchangeRatePoints;
-                    lblMoneyAvailable.Text = OBROZO.Current.GetMoneyBalance(_money, AccountType.CashAccount).FormatNumberWithUnit(_money, FormatingMode.CurrencyNoDecimal);
-                    lblMoneyOnTables.Text = OBROZO.Current.GetMoneyBalance(_money, AccountType.CashOnTable).FormatNumberWithUnit(_money, FormatingMode.CurrencyNoDecimal);
-                    lblPoints.Text = OBROZO.Current.GetMoneyBalance(_money, AccountType.RewardPointAccount).FormatNumberWithUnit(Currency.Points);
-                    var points = OBROZO.Current.GetMoneyBalance(_money, AccountType.RewardPointAccount);
+                    lblMoneyAvailable.Text = OBROZO.Current.GetMoneyBalance(_money, AccountType.CashAvailable).FormatNumberWithUnit(_money, FormatingMode.DoNotDisplayFraction);
+                    lblMoneyOnTables.Text = OBROZO.Current.GetMoneyBalance(_money, AccountType.CashOnTable).FormatNumberWithUnit(_money, FormatingMode.DoNotDisplayFraction);
+                    lblPoints.Text = OBROZO.Current.GetMoneyBalance(_money, AccountType.PointsToUnlock).FormatNumberWithUnit(Currency.Points);
+                    var points = OBROZO.Current.GetMoneyBalance(_money, AccountType.PointsToUnlock);
                     progressBarPoints.Value = points;
                     progressBarPoints.ToolTip = string.Format("{0} / {2:N0} ({1:p1})", points, 1.0 * points /pointConversion, pointConversion);
                     if (_money == Currency.PlayMoney)
@@ -629,7 +631,7 @@ namespace CyneNor
             this.Dispatcher.BeginInvoke(DispatcherPriority.Render,
                 new Action(() =>
             {
-                var gifts = OBROZO.Current.GetGifts(_money).Where(g => g.CanBeUnlocked);
+                var gifts = OBROZO.Current.GetGifts(_money).Where(g => g.AmountRemaining > 0);
                 if (!gifts.Any())
                 {
                     gridBonuses.Visibility = Visibility.Collapsed;
@@ -658,7 +660,7 @@ namespace CyneNor
         {
             var money = (Currency)(sender as RadioButton).Tag;
 
-            if (money == Currency.RealMoney && OBROZO.Current.Profile.Country == "US")
+            if (money == SettingsLocal.Current.RealMoney && OBROZO.Current.Profile.Country == "US")
             {
                 WPFMessageBox.Show(this, "Players from the United States cannot play with real money because of Goverment regulations.",
                     "Country Restriction", MessageBoxButton.OK, MessageBoxImage.Warning);
@@ -683,7 +685,7 @@ namespace CyneNor
 
         /// <summary>
         /// In the tournament modes this box carries the hide-tournament label, but it still sets
-        /// the same EXPHideFull flag.
+        /// the same hide-full filter.
         /// </summary>
         private void chkHideFull_Checked(object sender, RoutedEventArgs e)
         {
@@ -697,35 +699,35 @@ namespace CyneNor
         /// </summary>
         private void chkVariantAll_Checked(object sender, RoutedEventArgs e)
         {
-            _variant = VariantType.All;
+            _variant = null;
             RefreshTables();
         }
 
         private void chkHoldEm_Checked(object sender, RoutedEventArgs e)
         {
-            _variant = VariantType.holdEm;
+            _variant = VariantType2.TexasHoldem;
             RefreshTables();
         }
 
         private void chkOmaha_Checked(object sender, RoutedEventArgs e)
         {
-            _variant = VariantType.Omaha;
+            _variant = VariantType2.Omaha;
             RefreshTables();
         }
         private void chkOmaha5_Checked(object sender, RoutedEventArgs e)
         {
-            _variant = VariantType.Omaha5;
+            _variant = VariantType2.Omaha5;
             RefreshTables();
         }
         private void chkSevenCardStud_Checked(object sender, RoutedEventArgs e)
         {
-            _variant = VariantType.SevenCardStud;
+            _variant = VariantType2.SevenStud;
             RefreshTables();
 
         }
         private void chkMixTable_Checked(object sender, RoutedEventArgs e)
         {
-            _variant = VariantType.MixHoidEmOmaha;
+            _variant = VariantType2.MixTable;
             RefreshTables();
         }
 
@@ -738,19 +740,19 @@ namespace CyneNor
             switch (cbStake.SelectedIndex)
             {
                 case 1:
-                    _stakeSelection = RefreshTableOption.StakeHigh;
+                    _stakeSelection = StakeType.High;
                     break;
                 case 2:
-                    _stakeSelection = RefreshTableOption.StakeMedium;
+                    _stakeSelection = StakeType.Med;
                     break;
                 case 3:
-                    _stakeSelection = RefreshTableOption.StakeLow;
+                    _stakeSelection = StakeType.Low;
                     break;
                 case 4:
-                    _stakeSelection = RefreshTableOption.StakeMicro;
+                    _stakeSelection = StakeType.Micro;
                     break;
                 default:
-                    _stakeSelection = RefreshTableOption.AllStake;
+                    _stakeSelection = StakeType.Undefined;
                     break;
             }
             RefreshTables();
@@ -758,45 +760,43 @@ namespace CyneNor
 
         /// <summary>
         /// Indexes 1 to 3 follow the item order in the XAML; index 0 or no selection yields
-        /// EXPLoContainsAll.
+        /// any limit.
         /// </summary>
         private void cbLimit_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             switch (cbLimit.SelectedIndex)
             {
                 case 1:
-                    _limitSelection = RefreshTableOption.LoLimit;
+                    _limitSelection = LimitType.NoLimit;
                     break;
                 case 2:
-                    _limitSelection = RefreshTableOption.EXPLimit;
+                    _limitSelection = LimitType.PotLimit;
                     break;
                 case 3:
-                    _limitSelection = RefreshTableOption.Limit;
+                    _limitSelection = LimitType.FixedLimit;
                     break;
                 default:
-                    _limitSelection = RefreshTableOption.EXPLoContainsAll;
+                    _limitSelection = LimitType.Undefined;
                     break;
             }
             RefreshTables();
         }
 
         /// <summary>
-        /// The default sets both speed flags, so "All" sends SpeedNormal | SpeedFast and asks for
-        /// tables of either speed.
+        /// The default leaves the speed out, so "All" asks for tables of any speed.
         /// </summary>
         private void cbSpeed_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             switch (cbSpeed.SelectedIndex)
             {
                 case 1:
-                    _speedSelection = RefreshTableOption.SpeedNormal;
+                    _speedSelection = SpeedType.Normal;
                     break;
                 case 2:
-                    _speedSelection = RefreshTableOption.SpeedFast;
+                    _speedSelection = SpeedType.Fast;
                     break;
                 default:
-                    _speedSelection = (RefreshTableOption.SpeedNormal |
-                                                    RefreshTableOption.SpeedFast);
+                    _speedSelection = SpeedType.Undefined;
                     break;
             }
             RefreshTables();
@@ -811,34 +811,34 @@ namespace CyneNor
             switch (cbNumberOfSeats.SelectedIndex)
             {
                 case 1:
-                    _seatsSelection = NumberOfSeats.Seat10;
+                    _seatsSelection = 2;
                     break;
                 case 2:
-                    _seatsSelection = NumberOfSeats.Seat9;
+                    _seatsSelection = 3;
                     break;
                 case 3:
-                    _seatsSelection = NumberOfSeats.Seat8;
+                    _seatsSelection = 4;
                     break;
                 case 4:
-                    _seatsSelection = NumberOfSeats.Seat7;
+                    _seatsSelection = 5;
                     break;
                 case 5:
-                    _seatsSelection = NumberOfSeats.Seat6;
+                    _seatsSelection = 6;
                     break;
                 case 6:
-                    _seatsSelection = NumberOfSeats.Seat5;
+                    _seatsSelection = 7;
                     break;
                 case 7:
-                    _seatsSelection = NumberOfSeats.Seat4;
+                    _seatsSelection = 8;
                     break;
                 case 8:
-                    _seatsSelection = NumberOfSeats.Seat3;
+                    _seatsSelection = 9;
                     break;
                 case 9:
-                    _seatsSelection = NumberOfSeats.Seat2;
+                    _seatsSelection = 10;
                     break;
                 default:
-                    _seatsSelection = NumberOfSeats.Any;
+                    _seatsSelection = 0;
                     break;
             }
             RefreshTables();
@@ -852,7 +852,7 @@ namespace CyneNor
         /// </summary>
         private void radTypeRing_Checked(object sender, RoutedEventArgs e)
         {
-            _type = TableType.RingTable;
+            _type = TableType.Ring;
             gridTables.SelectedItem = null;
             gridTables.Visibility = Visibility.Visible;
             gridTournaments.Visibility = Visibility.Collapsed;
@@ -890,7 +890,7 @@ namespace CyneNor
         /// </summary>
         private void radTypeSitnGo_Checked(object sender, RoutedEventArgs e)
         {
-            _type = TableType.SitNGoTournament;
+            _type = TableType.SitnGo;
             gridTables.SelectedItem = null;
             gridTables.Visibility = Visibility.Collapsed;
             gridTournaments.Visibility = Visibility.Visible;
@@ -1005,9 +1005,8 @@ namespace CyneNor
 
         /// <summary>
         /// Does nothing while disconnected or before Window_Loaded sets _init. For example, with
-        /// Hide full checked, Hold'em chosen, ring mode and default combos, the request is
-        /// EXPHideFull | AllStake | EXPLoContainsAll | SpeedNormal | SpeedFast | TypeRing |
-        /// EXPGameTypeHoldem, with the seat count passed as a separate argument. The loading
+        /// Hide full checked, Hold'em chosen, ring mode and default combos, the request asks for
+        /// ring tables, hides full ones and lists Texas Hold'em as the only variant. The loading
         /// overlay stays up until a list-refresh custom message hides it.
         /// </summary>
         void RefreshTables()
@@ -1015,51 +1014,22 @@ namespace CyneNor
             if (!OBROZO.Current.IsConnected || !_init)
                 return;
 
-            RefreshTableOption refreshOption = 0;
-            if (_hideFullTable)
-                refreshOption |= RefreshTableOption.EXPHideFull;
-            if (_hideEmptyTable)
-                refreshOption |= RefreshTableOption.EXPHideEmpty;
-
-            refreshOption |= _stakeSelection;
-            refreshOption |= _limitSelection;
-            refreshOption |= _speedSelection;
-
-            if (_type == TableType.RingTable)
-                refreshOption |= RefreshTableOption.TypeRing;
-            else if (_type == TableType.SitNGoTournament)
-                refreshOption |= RefreshTableOption.TypeSitngo;
-            else if (_type == TableType.Tournament)
-                refreshOption |= RefreshTableOption.TypeMTT;
-
-            if (_showPrivate)
-                refreshOption |= RefreshTableOption.EXPShowPrivate;
-
-            // A variant with no case here adds no variant flag at all.
-            switch (_variant)
+            var filters = new ClientMsg.TableFilters
             {
-                case VariantType.All:
-                    refreshOption |= RefreshTableOption.AllVariant;
-                    break;
-                case VariantType.holdEm:
-                    refreshOption |= RefreshTableOption.EXPGameTypeHoldem;
-                    break;
-                case VariantType.Omaha:
-                    refreshOption |= RefreshTableOption.EXPGameTypeOmaha;
-                    break;
-                case VariantType.Omaha5:
-                    refreshOption |= RefreshTableOption.EXPGameTypeOmaha5;
-                    break;
-                case VariantType.MixHoidEmOmaha:
-                    refreshOption |= RefreshTableOption.EXPGameTypeBestGame;
-                    break;
-                case VariantType.SevenCardStud:
-                    refreshOption |= RefreshTableOption.EXPGameTypeSevenCardStud;
-                    break;
-            }
+                TableType = _type,
+                HideFull = _hideFullTable,
+                HideEmpty = _hideEmptyTable,
+                ShowPrivate = _showPrivate,
+                // a filter left at "All" sends no list, and the server then keeps every table
+                Variants = _variant == null ? null : new List<VariantType2> { _variant.Value },
+                Stakes = _stakeSelection == StakeType.Undefined ? null : new List<StakeType> { _stakeSelection },
+                Limits = _limitSelection == LimitType.Undefined ? null : new List<LimitType> { _limitSelection },
+                Speeds = _speedSelection == SpeedType.Undefined ? null : new List<SpeedType> { _speedSelection },
+                NbSeats = _seatsSelection == 0 ? null : new List<int> { _seatsSelection },
+            };
 
             lblLoading.Visibility = Visibility.Visible;
-            OBROZO.Current.RefreshTables(_money, refreshOption, _seatsSelection);
+            OBROZO.Current.RefreshTables(_money, filters);
         }
 
         #region Table Tiling
@@ -1135,7 +1105,7 @@ namespace CyneNor
         /// </summary>
         private void CreateTableUi(Table t)
         {
-            WinTableUI tableWindow = new WinTableUI();
+            WinTable tableWindow = new WinTable();
             tableWindow.Table = t;
             tableWindow.Tag = t.Id;
             tableWindow.Closed += tableWindow_Closed;
@@ -1167,11 +1137,11 @@ namespace CyneNor
             int height = System.Windows.Forms.SystemInformation.PrimaryMonitorMaximizedWindowSize.Height / tableDown;
             
             int count = 0;
-            // Goes through every open WinTableUI in the application, including windows not counted
+            // Goes through every open WinTable in the application, including windows not counted
             // in NbTableOpen, so more windows than planned cells can be placed.
             foreach (Window window in App.Current.Windows)
             {
-                if (window is WinTableUI)
+                if (window is WinTable)
                 {
                     window.WindowState = System.Windows.WindowState.Normal;
                     window.Activate();
@@ -1243,7 +1213,7 @@ namespace CyneNor
                         return;
                     password = wp.txtPassword.Password;
                 }
-                var twin = new WinTournamentLobby(this);
+                var twin = new WinTournamentLobby();
                 // Tag holds the id as a string, which FindWindowTournament compares against.
                 twin.Tag = tournamentSelected.Id.ToString();
                 twin.Init(OBROZO.Current.GetTournament(tournamentSelected), password, reconnect);
@@ -1257,11 +1227,11 @@ namespace CyneNor
         /// An id of 0 never matches. Tags are compared as strings because table windows store a
         /// boxed int.
         /// </summary>
-        private static WinTableUI FindWindowTable(int idTable)
+        private static WinTable FindWindowTable(int idTable)
         {
             foreach (Window window in Application.Current.Windows)
             {
-                var wtable = window as WinTableUI;
+                var wtable = window as WinTable;
                 if (idTable != 0 && wtable != null && window.Tag != null && window.Tag.ToString() == idTable.ToString())
                 {
                     return wtable;
@@ -1291,7 +1261,7 @@ namespace CyneNor
 
         /// <summary>
         /// The player list is cleared first, so it shows live data only after
-        /// LiveLobbyRingTableSelected arrives. The MoneyConvertor resource is a single shared
+        /// LiveLobbyRingSelected arrives. The MoneyConverterPlayer resource is a single shared
         /// instance, so setting its Currency changes how the credit column formats for this table.
         /// The waiting list starts from the summary and is replaced by the live reply. Password
         /// tables get no live request, so their player list stays empty.
@@ -1305,13 +1275,13 @@ namespace CyneNor
                 panelMTTDetail.Visibility = Visibility.Collapsed;
                 RemoveTournamentDetailsHooks();
 
-                (FindResource("MoneyConverterPlayer") as MoneyConvertor).Currency = _tableSelected.Currency;
+                (FindResource("MoneyConverterPlayer") as Converters.MoneyConverter).Currency = _tableSelected.Currency;
                 lblSelectedTableName.Text = _tableSelected.Name;
                 waitingListControl.ItemsSource = _tableSelected.WaitingListName;
 
                 if (!_tableSelected.HasPassword)
                 {
-                    OBROZO.Current.Send(new ClientMsg() { Type = ClientMsgType.LobbyLiveRingTable, IdTable = _tableSelected.Id });
+                    OBROZO.Current.Send(new ClientMsg() { Type = ClientMsgType.SubscribeLiveLobbySelected, IdTable = _tableSelected.Id });
                 }
             }
         }
@@ -1341,7 +1311,7 @@ namespace CyneNor
             _tournamentSelected = gridTournaments.SelectedItem as TournamentSummary;
             if (_tournamentSelected != null)
             {
-                (FindResource("MoneyConverterPlayer") as MoneyConvertor).Currency = Currency.PlayChips;
+                (FindResource("MoneyConverterPlayer") as Converters.MoneyConverter).Currency = Currency.Tournament;
                 lblSelectedTableName.Text = _tournamentSelected.Name;
 
                 Tournament tourn = OBROZO.Current.GetTournament(_tournamentSelected);
@@ -1405,7 +1375,7 @@ namespace CyneNor
 
             switch (summary.Status2)
             {
-                case TournamentStatus2.Open:
+                case TournamentStatus2.RegistrationOpen:
                     if (summary.ImRegistered)
                     {
                         registerStatus = Dic.Get("LobbyRegistrationOpen");
@@ -1413,7 +1383,7 @@ namespace CyneNor
                     else
                     {
                         DateTime time = DateTime.MinValue;
-                        if (summary.Type != TableType.SitNGoTournament && summary.DateStarting != DateTime.MinValue)
+                        if (summary.Type != TableType.SitnGo && summary.DateStarting != DateTime.MinValue)
                             time = summary.DateStarting;
 
                         if (!canRegister)
@@ -1428,10 +1398,10 @@ namespace CyneNor
                         }
                     }
                     break;
-                case TournamentStatus2.Late:
+                case TournamentStatus2.RunningWithLateRegistration:
                     registerStatus = Dic.Get("LobbyRegistrationLate");
                     break;
-                case TournamentStatus2.Running:
+                case TournamentStatus2.RunningRegistrationClosed:
                     registerStatus = Dic.Get("LobbyRegistrationRunning");
                     break;
                 case TournamentStatus2.Completed:
@@ -1526,18 +1496,59 @@ namespace CyneNor
         /// </summary>
         private void menuLogout_Click(object sender, RoutedEventArgs e)
         {
+            Logout();
+        }
+
+        public void Logout()
+        {
             SettingsLocal.Current.Username = string.Empty;
             SettingsLocal.Current.Password = string.Empty;
             SettingsLocal.Current.Save();
             App.Mutex.ReleaseMutex();
-            Process.Start(Application.ResourceAssembly.Location);
+            Process.Start(Environment.ProcessPath);
             Application.Current.Shutdown();
             Environment.Exit(0);
         }
 
+        public void ShowCashier(Currency currency, bool deposit)
+        {
+            WinCashier.ShowCashier(currency, deposit);
+        }
+
+        /// <summary>
+        /// The casino games open in a window of their own over the lobby; a second call brings it forward.
+        /// </summary>
+        public void ShowCasinoLobby()
+        {
+            var open = Application.Current.Windows.OfType<Window>().FirstOrDefault(w => w.Content is uc.ucCasino);
+            if (open != null)
+            {
+                Util.ActivateWindow(open);
+                return;
+            }
+            var casino = new uc.ucCasino();
+            casino.Init();
+            new Window { Owner = this, Title = Dic.Get("CasinoGames"), Content = casino, Width = 1100, Height = 700 }.Show();
+        }
+
+        /// <summary>
+        /// A click on the banner opens the tournament it names, or else its address.
+        /// </summary>
+        public void SetBannerAction(Banner banner, Border border)
+        {
+            border.Cursor = Cursors.Hand;
+            border.MouseLeftButtonUp += (s, e) =>
+            {
+                if (banner.IdTournament != 0)
+                    OBROZO.Current.Send(ClientMsg.GetTournamentSummary(banner.IdTournament));
+                else if (!string.IsNullOrWhiteSpace(banner.Url))
+                    Util.OpenUrl(banner.Url);
+            };
+        }
+
         private void menuUpdateAccount_Click(object sender, RoutedEventArgs e)
         {
-            new WinRegistrationAccountUI().Show();
+            new WinRegistrationAccount(this).Show();
         }
 
         private void menuAccountChangePassword_Click(object sender, RoutedEventArgs e)
@@ -1552,7 +1563,7 @@ namespace CyneNor
         {
             // Opens the support page with the default handler, passing the player's name and email
             // as query values.
-            Process.Start(SettingsLocal.Current.SupportUrl + string.Format("?Name={0}&Email={1}", Uri.EscapeUriString(OBROZO.Current.Profile.NameOrUsername), OBROZO.Current.Profile.Email));
+            Util.OpenUrl(SettingsLocal.Current.SupportUrl + string.Format("?Name={0}&Email={1}", Uri.EscapeUriString(OBROZO.Current.Profile.NameOrUsername), OBROZO.Current.Profile.Email));
         }
 
         /// <summary>
@@ -1579,8 +1590,8 @@ namespace CyneNor
         private void menuLanguage_Click(object sender, RoutedEventArgs e)
         {
             var lang = (sender as MenuItem).Tag as string;
-            OBROZO.Current.LocalSettings.Lang = lang;
-            OBROZO.Current.LocalSettings.Save();
+            OBROZO.Current.SettingsUser.Lang = lang;
+            OBROZO.Current.SettingsUser.Save();
             Dic.LangOverided = lang;
             var speedSelection = cbSpeed.SelectedIndex;
             Translate();
@@ -1612,19 +1623,19 @@ namespace CyneNor
         private void addText1_MouseUp(object sender, MouseButtonEventArgs e)
         {
             if (e.ChangedButton == MouseButton.Left)
-                Process.Start(SettingsLocal.Current.AddLink);
+                Util.OpenUrl(SettingsLocal.Current.AddLink);
         }
 
         private void menuDeposit_Click(object sender, RoutedEventArgs e)
         {
             // The top menu entry and the Deposit button under the side banner both open the
             // cashier through this handler.
-            WinCashier.ShowCashier(SettingsLocal.Current.RealMoney, true, false);
+            WinCashier.ShowCashier(SettingsLocal.Current.RealMoney, true);
         }
 
         private void menuWithdrawal_Click(object sender, RoutedEventArgs e)
         {
-            WinCashier.ShowCashier(SettingsLocal.Current.RealMoney, false, false);
+            WinCashier.ShowCashier(SettingsLocal.Current.RealMoney, false);
         }
 
         /// <summary>
@@ -1638,13 +1649,13 @@ namespace CyneNor
         {
             switch (type)
             {
-                case CustomMessageType.BonusListUpdated:
+                case CustomMessageType.Gifts:
                     BindGifts();
                     CheckGiftCanBeUnlocked();
                     break;
-                case CustomMessageType.MttTournamentListRefresh:
-                case CustomMessageType.CashGameTableListRefresh:
-                case CustomMessageType.MttTournamentListSitNGoRefresh:
+                case CustomMessageType.TournamentsSummaries:
+                case CustomMessageType.TableSummaries:
+                case CustomMessageType.SitNGoSummaries:
                     Util.SetVisibleDispatch(lblLoading, false);
                     this.Dispatcher.BeginInvoke(new Action(() =>
                     {
@@ -1658,19 +1669,19 @@ namespace CyneNor
                         }
                     }), null);
                     break;
-                case CustomMessageType.OpenTournamentWindow:
+                case CustomMessageType.TournamentSummary:
                     {
                         var tour = sender.GetTournament(obj as TournamentSummary);
                         this.Dispatcher.BeginInvoke(new Action(() => LoadTournament(tour.Summary, true)), null);
                     }
                     break;
-                case CustomMessageType.OpenTableWindowRing:
+                case CustomMessageType.TableSummary:
                     {
                         var t = sender.JoinTable(obj as TableSummary);
                         this.Dispatcher.BeginInvoke(new Action(() => LoadTable(t.SummaryRing)), null);
                     }
                     break;
-                case CustomMessageType.MostRecentHands:
+                case CustomMessageType.HandHistory:
                     {
                         var hands = obj as HandHistory;
                         if (hands.Hands.Count > 0)
@@ -1684,7 +1695,7 @@ namespace CyneNor
                         }
                     }
                     break;
-                case CustomMessageType.LiveLobbyRingTableSelected:
+                case CustomMessageType.LiveLobbyRingSelected:
                     // The live reply replaces both the waiting list and the player list of the
                     // selected ring table.
                     var ll = obj as LiveLobbyRingSelected;
@@ -1705,28 +1716,26 @@ namespace CyneNor
         /// </summary>
         void CheckGiftCanBeUnlocked()
         {
-            long amount;
-            var gift = OBROZO.Current.BonusMoneyThatCanBeUnlocked(out amount);
+            var gift = OBROZO.Current.GiftThatCanBeUnlocked(_money);
             Util.SetVisibleDispatch(cmdUnlockMoney, gift != null);
         }
 
         /// <summary>
         /// The button is hidden at once, so a second click cannot send a second request. The gift
         /// and amount are worked out again at click time. The button comes back only after the next
-        /// UpdateBalance or BonusListUpdated check.
+        /// PlayerBalance or Gifts check.
         /// </summary>
         private void cmdUnlockPlayMoney_Click(object sender, RoutedEventArgs e)
         {
             cmdUnlockMoney.Visibility = Visibility.Collapsed;
-            long amount;
-            var gift = OBROZO.Current.BonusMoneyThatCanBeUnlocked(out amount);
+            var gift = OBROZO.Current.GiftThatCanBeUnlocked(_money);
             if (gift != null)
-                OBROZO.Current.Send(ClientMsg.RequestGiftUnlock(gift.Id, amount));
+                OBROZO.Current.Send(new ClientMsg { Type = ClientMsgType.GiftUnlock, Value = gift.Id });
         }
 
         /// <summary>
         /// Each table window is asked to close, and the first refusal cancels the lobby close and
-        /// stops the loop. The check uses the exact WinTableUI type, so subclasses are skipped.
+        /// stops the loop. The check uses the exact WinTable type, so subclasses are skipped.
         /// Exceptions are logged and the close goes on.
         /// </summary>
         private void Window_Closing(object sender, CancelEventArgs e)
@@ -1735,9 +1744,9 @@ namespace CyneNor
             {
                 foreach (Window win in Application.Current.Windows)
                 {
-                    if (win.GetType() == typeof(WinTableUI))
+                    if (win.GetType() == typeof(WinTable))
                     {
-                        if (!((WinTableUI)win).RequestClose())
+                        if (!((WinTable)win).RequestClose())
                         {
                             e.Cancel = true;
                             return;
@@ -1780,7 +1789,7 @@ namespace CyneNor
                     return;
 
                 // Confirmation from the server I'm about to seat out a tournament
-                if (msg.IdTable != 0 && msg.Type == ServerMsgType.MTTPlayerSeatOut && msg.Info.Players.Any(p => p != null && p.Id == sender.MyId))
+                if (msg.IdTable != 0 && msg.Type == ServerMsgType.MTTTableAssigned && msg.IdPlayer == sender.MyId)
                 {
                     this.Dispatcher.Invoke(new Action(() =>
                     {
@@ -1799,13 +1808,13 @@ namespace CyneNor
                         this.Dispatcher.BeginInvoke(new Action(() => LoadTable(null, idTable: (int)msg.Value)), null);
                     }
                     break;
-                case ServerMsgType.MTTCountDownSeatOut:
+                case ServerMsgType.MTTStarting:
                     if (tour != null && tour.Summary.ImRegistered)
                     {
                         this.Dispatcher.BeginInvoke(new Action(() => LoadTournament(tour.Summary)), null);
                     }
                     break;
-                case ServerMsgType.UpdateBalance:
+                case ServerMsgType.PlayerBalance:
                 {
                     // Both calls post their own UI work, so this branch needs no dispatch of its
                     // own.
@@ -1813,7 +1822,7 @@ namespace CyneNor
                     CheckGiftCanBeUnlocked();
                     break;
                 }
-                case ServerMsgType.UpdateAvatarLobby:
+                case ServerMsgType.ImageUploadResponse:
                 {
                     if (msg.Value == 1)
                         this.Dispatcher.BeginInvoke(new Action(() => SetAvatar()), null);
@@ -1822,7 +1831,7 @@ namespace CyneNor
                 case ServerMsgType.Pong:
                     PingPong(msg);
                     break;
-                case ServerMsgType.UpdateLobbyPlayerOnline:
+                case ServerMsgType.StatsPlayerOnline:
                 {
                     if (msg.Values == null || msg.Values.Count != 3)// ensure structure of message
                         break;
@@ -1845,7 +1854,7 @@ namespace CyneNor
                     }), null);
                 }
                     break;
-                case ServerMsgType.ListRefresh:
+                case ServerMsgType.Error:
                     // The Handled flag lets only one handler react to a given error message.
                     if (msg.IsHandled())
                         break;
@@ -1854,39 +1863,39 @@ namespace CyneNor
                     {
                         // The tournament-specific branches read tour.Summary.Name, so they rely on
                         // the message carrying a known tournament id.
-                        case CyneNor.Server.Error.TourneyHasStarted:
+                        case CyneNor.Server.Error.TournamentRegistrationPrivate:
                             msg.Handled();
                             WPFMessageBox.Show(this, Dic.Get("LobbyPrivate"),
                                                       Dic.Get("GlobalTournament") + " " + tour.Summary.Name,
                                                       MessageBoxButton.OK, MessageBoxImage.Warning);
                             break;
-                        case CyneNor.Server.Error.Error_ListRefresh:
+                        case CyneNor.Server.Error.TableDoesntExist:
                             // Error_ListRefresh re-sends the current filter request on the UI
                             // thread.
                             this.Dispatcher.BeginInvoke(new Action(() => RefreshTables()), null);
                             msg.Handled();
                             break;
-                        case CyneNor.Server.Error.NotEnoughMoney:
+                        case CyneNor.Server.Error.TournamentRegistrationNotEnoughFund:
                             WPFMessageBox.Show(this, "Not enough funds.", Dic.Get("GlobalTournament") + " " + tour.Summary.Name, MessageBoxButton.OK, MessageBoxImage.Warning);
                             msg.Handled();
                             break;
-                        case CyneNor.Server.Error.OnlyAvailableToPlayerParticipatingToCashGameCoupon:
+                        case CyneNor.Server.Error.TournamentRegistrationRequestDeposit:
                             WPFMessageBox.Show(this, Dic.Get("LobbyPlayersWithDepositOnly"), Dic.Get("GlobalTournament") + " " + tour.Summary.Name, MessageBoxButton.OK, MessageBoxImage.Warning);
                             msg.Handled();
                             break;
-                        case Error.OnlyAvailableToPlayerParticipatingToRakeback:
+                        case Error.TournamentRegistrationRequireRakeback:
                             WPFMessageBox.Show(this, Dic.Get("LobbyPlayersWithRakebackOnly"), Dic.Get("GlobalTournament") + " " + tour.Summary.Name, MessageBoxButton.OK, MessageBoxImage.Warning);
                             msg.Handled();
                             break;
-                        case CyneNor.Server.Error.MaximumNumberOfPlayersReached:
+                        case CyneNor.Server.Error.TournamentRegistrationFull:
                             WPFMessageBox.Show(this, "Tournament has reach the maximum number of players.", Dic.Get("GlobalTournament") + " " + tour.Summary.Name, MessageBoxButton.OK, MessageBoxImage.Warning);
                             msg.Handled();
                             break;
-                        case CyneNor.Server.Error.TournamentEnded:
+                        case CyneNor.Server.Error.TournamentRegistrationClose:
                             WPFMessageBox.Show(this, "Tournament registrations are closed", "Tournament " + tour.Summary.Name, MessageBoxButton.OK, MessageBoxImage.Warning);
                             msg.Handled();
                             break;
-                        case CyneNor.Server.Error.ServerInitError:
+                        case CyneNor.Server.Error.SameComputer:
                             WPFMessageBox.Show(this, Dic.Get("ErrorSameComputer"), Dic.Get("GlobalError"), MessageBoxButton.OK, MessageBoxImage.Hand);
                             msg.Handled();
                             break;
@@ -1994,7 +2003,7 @@ namespace CyneNor
         {
             txtHandReplay.Focus();
             Keyboard.Focus(txtHandReplay);
-            OBROZO.Current.Send(new ClientMsg(){ Type = ClientMsgType.MostRecentHandsRequest});
+            OBROZO.Current.Send(new ClientMsg(){ Type = ClientMsgType.HandHistory});
         }
 
         /// <summary>
@@ -2017,7 +2026,7 @@ namespace CyneNor
         /// </summary>
         private void buttonReplay_Click(object sender, RoutedEventArgs e)
         {
-            HandReplayer.View(txtHandReplay.Text.StrToInt64());
+            HandReplayer.ViewReplay(txtHandReplay.Text.StrToInt64());
             CloseReplayerMenuAndAcitvateReplayerWindow();
         }
 
@@ -2054,7 +2063,7 @@ namespace CyneNor
         /// </summary>
         private void Banner_LoadCompleted(object sender, NavigationEventArgs e)
         {
-            var doc = ((WebBrowser)sender).Document as mshtml.IHTMLDocument2;
+            dynamic doc = ((WebBrowser)sender).Document;
             doc.body.style.margin = "0";
             doc.body.style.padding = "0";
             doc.body.style.overflow = "hidden";

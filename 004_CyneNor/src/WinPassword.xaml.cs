@@ -27,7 +27,7 @@ namespace CyneNor
 
         private void Current_OnServerMsg(OBROZO sender, ServerMsg msg)
         {
-            if (msg.Type == ServerMsgType.JoinPasswordStatus)
+            if (msg.Type == ServerMsgType.PrivateTablePasswordResponse)
             {
                 this.Dispatcher.BeginInvoke(new Action(() =>
                 {
@@ -49,7 +49,7 @@ namespace CyneNor
 
         private void cmdOk_Click(object sender, RoutedEventArgs e)
         {
-            OBROZO.Current.Send(new ClientMsg { Type = ClientMsgType.JoinPlayPasswordSend, IdTable = IdTable, IdTournament = IdTournement, Str1 = txtPassword.Password.Trim() });
+            OBROZO.Current.Send(new ClientMsg { Type = ClientMsgType.PrivateTablePassword, IdTable = IdTable, IdTournament = IdTournement, Str1 = txtPassword.Password.Trim() });
             cmdOk.IsEnabled = false;
         }
 

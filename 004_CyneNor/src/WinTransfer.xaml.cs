@@ -73,7 +73,7 @@ namespace CyneNor
             cmdTransfer.IsEnabled = false;
             OBROZO.Current.Send(new ClientMsg
             {
-                Type = ClientMsgType.CashierTranferToAnotherPlayerRequest,
+                Type = ClientMsgType.TransferMoney,
                 Value = n,
                 Value2 = (long)_currency,
                 Str1 = playerName,
@@ -87,22 +87,22 @@ namespace CyneNor
             {
                 switch ((Error)(int)msg.Value)
                 {
-                    case Error.P2PDisabled:
+                    case Error.TransferP2PDisabled:
                         msg.Handled();
                         WPFMessageBox.Show(this, Dic.Get("TransferP2PDisabled", null),
                             Dic.Get("CashierTransferToAnotherPlayer", null), MessageBoxButton.OK, MessageBoxImage.Stop);
                         break;
-                    case Error.P2PLimit:
+                    case Error.TransferP2PLimitExceeding:
                         WPFMessageBox.Show(this, string.Format(Dic.Get("TransferP2PLimit", null),
                             CyneNor.Server.Formatting.FormatNumberWithUnit(msg.Value2, _currency, FormatingMode.None),
-                            CyneNor.Server.Formatting.FormatNumberWithUnit(msg.Value3, _currency, FormatingMode.ShortLim)),
+                            CyneNor.Server.Formatting.FormatNumberWithUnit(msg.Value3, _currency, FormatingMode.SkipDecimalIfZero)),
                             Dic.Get("CashierTransferToAnotherPlayer", null), MessageBoxButton.OK, MessageBoxImage.Stop);
                         msg.Handled();
                         break;
                 }
             }
 
-            if (msg.Type == ServerMsgType.CashierTransferResult)
+            if (msg.Type == ServerMsgType.TransferMoneyResponse)
             {
                 Dispatcher.BeginInvoke(new Action(() =>
                     {
