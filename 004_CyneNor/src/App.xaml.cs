@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Windows;
+using CommonServiceLocator;
+using Prism.Events;
 using System.Windows.Threading;
 using CyneNor.Server;
 using System.Threading;
@@ -10,18 +13,33 @@ namespace CyneNor
     {
         public static readonly Mutex Mutex = new Mutex(false, @"Global\SINGLE_INSTANCE_MUTEX_POKER_GAMEWellaLix");
 
+        // the one event aggregator of the program, handed out by the service locator
+        private static readonly IServiceLocator Locator = new EventAggregatorLocator();
+
         public App()
         {
             DispatcherUnhandledException += App_DispatcherUnhandledException;
             ExceptionLog.OnException += ExceptionLog_OnException;
 
-            foreach (string a in Environment.GetCommandLineArgs())
+            string[] args = Environment.GetCommandLineArgs();
+            for (int i = 0; i < args.Length; i++)
             {
+                string a = args[i];
                 if (a != null && a.Replace("-", "") == "bot")
                 {
                     HandLogger.EnableHandLogging = true;
                 }
+                // -server host[:port] points the client at another game server, e.g. -server localhost:14445
+                if (a == "-server" && i + 1 < args.Length)
+                {
+                    string[] server = args[++i].Split(':');
+                    SettingsProgram.ServerIP = server[0];
+                    if (server.Length > 1)
+                        SettingsProgram.Port = int.Parse(server[1]);
+                }
             }
+
+            ServiceLocator.SetLocatorProvider(() => Locator);
 
             Formatting.SmartMode |= FormatingMode.ChipInK;
 
@@ -46,6 +64,23 @@ namespace CyneNor
             {
                 WPFMessageBox.Show(ex.Message, msg, MessageBoxButton.OK, MessageBoxImage.Stop);
                 Shutdown(-6);
+            }
+        }
+
+        private sealed class EventAggregatorLocator : ServiceLocatorImplBase
+        {
+            private readonly IEventAggregator _eventAggregator = new EventAggregator();
+
+            protected override object DoGetInstance(Type serviceType, string key)
+            {
+                if (serviceType.IsInstanceOfType(_eventAggregator))
+                    return _eventAggregator;
+                throw new ActivationException("No " + serviceType + " is registered");
+            }
+
+            protected override IEnumerable<object> DoGetAllInstances(Type serviceType)
+            {
+                return serviceType.IsInstanceOfType(_eventAggregator) ? new object[] { _eventAggregator } : new object[0];
             }
         }
 
