@@ -26,9 +26,9 @@ namespace CyneNor
             {
                 ArchiveOrTruncateLog();
 
-                Debug.Listeners.Clear();
-                Debug.Listeners.Add(new TimestampedTextWriterTraceListener(LogPath));
-                Debug.Listeners.Add(new DefaultTraceListener());
+                Trace.Listeners.Clear();
+                Trace.Listeners.Add(new TimestampedTextWriterTraceListener(LogPath));
+                Trace.Listeners.Add(new DefaultTraceListener());
                 Debug.AutoFlush = true;
             }
             catch (Exception ex)

@@ -16,11 +16,11 @@ namespace CyneNor
             {
                 case TournamentStatus2.Announced:
                     return "Announced";
-                case TournamentStatus2.Registering:
+                case TournamentStatus2.RegistrationOpen:
                     return Util.TimeRemainingSinceDate(sd);
-                case TournamentStatus2.LateRegistering:
+                case TournamentStatus2.RunningWithLateRegistration:
                     return "Late reg.";
-                case TournamentStatus2.Running:
+                case TournamentStatus2.RunningRegistrationClosed:
                     return "Running";
                 case TournamentStatus2.Completed:
                     return "Completed";
