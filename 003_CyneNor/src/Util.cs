@@ -490,6 +490,11 @@ namespace CyneNor
 
         #region Lobby
 
+        public static void SetVisible(this DataGridColumn column, bool visible = true)
+        {
+            column.Visibility = visible ? Visibility.Visible : Visibility.Collapsed;
+        }
+
         #endregion
 
 

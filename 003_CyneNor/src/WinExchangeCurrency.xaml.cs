@@ -79,7 +79,7 @@ namespace CyneNor
                 if (msg.Type == ServerMsgType.TDSTransferResponse)
                 {
                     System.Console.Write ("Real Transfer result: ");
-                    if(msg.ErrorCode != Error.Success)
+                    if(msg.ErrorCode != Error.NoError)
                     {
                         DisplayErrorPopup(msg.ErrorCode);
                     }
@@ -93,7 +93,7 @@ namespace CyneNor
                 else if (msg.Type == ServerMsgType.TDSTransferPreviewResponse)
                 {
                     System.Console.Write ("Previous Transfer result: ");
-                    if(msg.ErrorCode != Error.Success)
+                    if(msg.ErrorCode != Error.NoError)
                     {
 
                         DisplayErrorPopup(msg.ErrorCode);

@@ -28,7 +28,7 @@ namespace CyneNor.uc
         {
         }
 
-        private void Current_OnServerMsg(uc.OBROZO sender, ServerMsg msg)
+        private void Current_OnServerMsg(OBROZO sender, ServerMsg msg)
         {
             Dispatcher.BeginInvoke(
                                 (Action)(() =>

@@ -100,7 +100,7 @@ namespace CyneNor.uc
             {
                 this.Dispatcher.BeginInvoke(new Action(() =>
                 {
-                    if (msg.Type == ServerMsgType.TableInfo)
+                    if (msg.Type == ServerMsgType.InfoTable)
                     {
                         ProcessTableInfo(msg.Info);
                     }
