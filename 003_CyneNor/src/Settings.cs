@@ -175,6 +175,9 @@ namespace CyneNor
         [DataMember(Order=74)]
         public bool AutoAddOnTournament { get; set; }
 
+        [DataMember]
+        public bool AutoBlind { get; set; }
+
         [DataMember(Order=75)]
         public bool AutoRebuy2XTournament { get; set; }
 

@@ -48,7 +48,7 @@ namespace CyneNor.uc
                 FillBackgroundsAndTables();
                 // Subscribed once here and removed in UcOptions_Unloaded; each save re-applies
                 // SetTheme so the theme-dependent pickers follow a theme change.
-                SettingsUser.Current.SettingsSaving += Current_SettingsSaving;
+                SettingsUser.Current.SettingsUserSaving += Current_SettingsSaving;
                 this.Unloaded += UcOptions_Unloaded;
                 // Program-level flags decide which pickers are shown at all; the hotkey checkbox
                 // is shown only when SettingsProgram.DisableBiddingHotkeys is false.
@@ -148,14 +148,14 @@ namespace CyneNor.uc
                 // gameplay
                 chkHideFoldedCards.IsChecked = SettingsUser.Current.HideFoldedCards ?? SettingsProgram.HideFoldedCardsDefault;
                 chkDisableBiddingHotkeys.IsChecked = SettingsUser.Current.DisableBiddingHotkeys ?? SettingsProgram.DisableBiddingHotkeys;
-                chkShowWinningAnimation.IsChecked = SettingsUser.Current.ShowWinningAnimatioin ?? SettingsProgram.ShowWinningAnimation;
+                chkShowWinningAnimation.IsChecked = SettingsUser.Current.ShowWinningAnimation ?? SettingsProgram.ShowWinningAnimation;
                 // Auto muck, jump-to-table and run-it-twice come from the server profile, not from
                 // local settings; without Preferences these boxes keep their unchecked default.
                 if (OBROZO.Current.Profile?.Preferences != null)
                 {
                     chkTakeFocus.IsChecked = OBROZO.Current.Profile.Preferences.JumpToTable;
                     chkAutoMuck.IsChecked = OBROZO.Current.Profile.Preferences.AutoMuck;
-                    chkRunItTwice.IsChecked = OBROZO.Current.Profile.Preferences.RunItTwice;
+                    chkRunItTwice.IsChecked = OBROZO.Current.Profile.Preferences.RunItTwice != 0;
                 }
 
                 // popups
@@ -183,11 +183,11 @@ namespace CyneNor.uc
                 {
                     // As with the trigger, these program defaults are written into
                     // SettingsUser.Current so the index arithmetic below never casts a null.
-                    SettingsUser.Current.CardsTheme = (CardsTheme)SettingsProgram.DefaultCardTheme;
+                    SettingsUser.Current.CardsTheme = SettingsProgram.DefaultCardTheme;
                 }
                 if (SettingsUser.Current.CardsBack == null)
                 {
-                    SettingsUser.Current.CardsBack = (CardBack)SettingsProgram.DefaultCardBack;
+                    SettingsUser.Current.CardsBack = SettingsProgram.DefaultCardBack;
                 }
                 if (SettingsUser.Current.IsRacetrackTable == null)
                 {
@@ -211,7 +211,7 @@ namespace CyneNor.uc
             // Detaches the save hook. The constructor is the only place it is attached, so a
             // control that is loaded again after unloading gets no further SetTheme calls from
             // saves.
-            SettingsUser.Current.SettingsSaving -= Current_SettingsSaving;
+            SettingsUser.Current.SettingsUserSaving -= Current_SettingsSaving;
         }
 
         private void Current_SettingsSaving(object sender, CancelEventArgs e)
@@ -642,7 +642,7 @@ namespace CyneNor.uc
             if (_isBinding) return;
             // Index plus one gives the enum value; CardExt.ClearCache runs after the new theme is
             // stored.
-            SettingsUser.Current.CardsTheme = (CardsTheme)cbCardsTheme.SelectedIndex + 1;
+            SettingsUser.Current.CardsTheme = cbCardsTheme.SelectedIndex + 1;
             CardExt.ClearCache();
             SaveSettings();
         }
@@ -650,7 +650,7 @@ namespace CyneNor.uc
         private void cbCardBacks_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             if (_isBinding) return;
-            SettingsUser.Current.CardsBack = (CardBack)cbCardsBack.SelectedIndex + 1;
+            SettingsUser.Current.CardsBack = cbCardsBack.SelectedIndex + 1;
             // The image path is "/Theme;component/Images/Cards/" plus the CardBack member name
             // plus ".png", so each member needs a PNG of exactly that name; CardExt.ImageBack is
             // replaced at once.
@@ -674,7 +674,7 @@ namespace CyneNor.uc
         private void chkShowWinningAnimation_Checked(object sender, RoutedEventArgs e)
         {
             if (_isBinding) return;
-            SettingsUser.Current.ShowWinningAnimatioin = chkShowWinningAnimation.IsChecked.Value;
+            SettingsUser.Current.ShowWinningAnimation = chkShowWinningAnimation.IsChecked.Value;
             SaveSettings();
         }
 
