@@ -36,7 +36,7 @@ namespace CyneNor
         void Current_OnServerMsg(OBROZO sender, ServerMsg msg)
         {
             // Each window keeps only replies whose Value equals its own HandNumber.
-            if (msg.Type == ServerMsgType.ReplayHand && msg.Value == HandNumber)
+            if (msg.Type == ServerMsgType.HandReplay && msg.Value == HandNumber)
             {
                 // BeginInvoke moves the script call onto the form's thread, which the WebBrowser
                 // control requires.
@@ -52,7 +52,7 @@ namespace CyneNor
             // Removing the handler first sends the request only once, even if DocumentCompleted
             // fires again.
             webBrowser1.DocumentCompleted -= webBrowser1_DocumentCompleted;
-            ((CommunicationProtocol)OBROZO.Current).Send(new ClientMsg() {Type = ClientMsgType.ReplayHand, Value = HandNumber});
+            ((WebsocketConnection)OBROZO.Current).Send(new ClientMsg() {Type = ClientMsgType.HandReplay, Value = HandNumber});
         }
 
         private void FrmReplayer_Load(object sender, EventArgs e)
