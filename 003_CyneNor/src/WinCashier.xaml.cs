@@ -56,7 +56,7 @@ namespace CyneNor
             if (Uri.TryCreate(url, UriKind.Absolute, out var uri) &&
                 (uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps))
             {
-                Process.Start(uri.AbsoluteUri);
+                Util.OpenUrl(uri.AbsoluteUri);
                 return;
             }
 
@@ -71,6 +71,7 @@ namespace CyneNor
             _currency = money;
             
             OBROZO.Current.OnServerMsg += Current_OnServerMsg;
+            OBROZO.Current.OnCustomMessage += Current_OnCustomMessage;
 
             if (!System.ComponentModel.DesignerProperties.GetIsInDesignMode(this))
             {
@@ -185,7 +186,7 @@ namespace CyneNor
 
             if (cbGateways.Items.Count == 1)
             {
-                Gateway = (GatewayResponse) cbGateways.Items[0];
+                cbGateways.SelectedIndex = 0;
                 lblGeteways.Visibility = Visibility.Collapsed;
                 cbGateways.Style = (Style)Application.Current.Resources["NoAppearanceComboBox"];
             }
@@ -521,6 +522,7 @@ namespace CyneNor
             {
                 case Error.DepositRequiresProfileUpdate:
                     WPFMessageBox.Show(this, Dic.Get("GlobalCashierRequiresPlayerUpdate"), Dic.Get("LobbyDeposit"), MessageBoxButton.OK, MessageBoxImage.Warning);
+                    OBROZO.Current.ShouldShowCashierAfterProfileUpdate = true;
                     var regWin = new WinRegistrationAccount(null) { Owner = this, };
                     regWin.ShowDialog();
                     break;
@@ -614,6 +616,21 @@ namespace CyneNor
             }));
         }
 
+        private void Current_OnCustomMessage(OBROZO sender, CustomMessageType type, object msg)
+        {
+            Dispatcher.BeginInvoke((Action) (() =>
+            {
+                if (type == CustomMessageType.MemberProfile &&
+                    OBROZO.Current.Profile.ProfileUpdated &&
+                    OBROZO.Current.ShouldShowCashierAfterProfileUpdate)
+                {
+                    OBROZO.Current.ShouldShowCashierAfterProfileUpdate = false;
+                    Close();
+                    ShowCashier(_currency, Deposit);
+                }
+            }));
+        }
+
         private void SetMoneyConfiguration()
         {
             _serverHasDefinedMoneyConfiguration = OBROZO.Current.CurrencyInfo.TryGetValue(_gatewayCurrency, out _currencyInfo);
@@ -657,6 +674,7 @@ namespace CyneNor
         private void Window_Unloaded(object sender, RoutedEventArgs e)
         {
             OBROZO.Current.OnServerMsg -= Current_OnServerMsg;
+            OBROZO.Current.OnCustomMessage -= Current_OnCustomMessage;
         }
 
         private void txtGeneric_TextChanged(object sender, TextChangedEventArgs e)
