@@ -190,6 +190,7 @@ namespace CyneNor
         {
             Currencies = GetSetting("Currencies", settings).Split(',')
                 .Select(c => (Currency)Enum.Parse(typeof(Currency), c, true)).ToList();
+            RealMoney = Currencies.FirstOrDefault(c => c != Currency.PlayMoney);
             ChipExchangeRateUsd = GetSetting("ChipExchangeRateUsd", settings, true).StrToDecimal();
             ChipExchangeRateEur = GetSetting("ChipExchangeRateEur", settings, true).StrToDecimal();
             PlayMoneyGiven = GetSetting("PlayMoneyGiven", settings).StrToInt64();
