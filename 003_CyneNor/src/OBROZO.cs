@@ -1300,7 +1300,7 @@ namespace CyneNor
                         && Uri.TryCreate(msg.Text, UriKind.Absolute, out var updateUri)
                         && (updateUri.Scheme == Uri.UriSchemeHttp || updateUri.Scheme == Uri.UriSchemeHttps))
                     {
-                        Process.Start(updateUri.AbsoluteUri);
+                        Util.OpenUrl(updateUri.AbsoluteUri);
                     }
                 }
             }

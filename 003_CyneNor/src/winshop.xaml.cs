@@ -269,7 +269,7 @@ namespace CyneNor
                 if (Uri.TryCreate(emotikensPackage.BuyUrl, UriKind.Absolute, out buyUri)
                     && (buyUri.Scheme == Uri.UriSchemeHttp || buyUri.Scheme == Uri.UriSchemeHttps))
                 {
-                    Process.Start(buyUri.AbsoluteUri);
+                    Util.OpenUrl(buyUri.AbsoluteUri);
                 }
                 else
                 {
@@ -448,12 +448,12 @@ namespace CyneNor
 
         private void BtnLink1_Click(object sender, RoutedEventArgs e)
         {
-            Process.Start("https://partner-shop.example/shotori/");
+            Util.OpenUrl("https://partner-shop.example/shotori/");
         }
 
         private void BtnLink2_Click(object sender, RoutedEventArgs e)
         {
-            Process.Start("https://partner-shop.example/kessai/");
+            Util.OpenUrl("https://partner-shop.example/kessai/");
         }
     }
 }

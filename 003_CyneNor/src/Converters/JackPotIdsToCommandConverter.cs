@@ -35,7 +35,7 @@ namespace CyneNor.Converters
             return new RelayCommand(_ =>
             {
                 foreach (string url in urls)
-                    Process.Start(url);
+                    Util.OpenUrl(url);
             });
         }
 

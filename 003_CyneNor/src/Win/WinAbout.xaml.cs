@@ -40,7 +40,7 @@ namespace CyneNor.Win
         private void Hyperlink_RequestNavigate(object sender, RequestNavigateEventArgs e)
         {
             // https://learn.microsoft.com/en-us/dotnet/api/system.windows.documents.hyperlink.requestnavigate
-            Process.Start(new ProcessStartInfo(e.Uri.AbsoluteUri));
+            Process.Start(new ProcessStartInfo(e.Uri.AbsoluteUri) { UseShellExecute = true });
             e.Handled = true;
         }
 

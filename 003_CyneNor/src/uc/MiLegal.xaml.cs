@@ -44,7 +44,7 @@ namespace CyneNor.uc
                 var c = new MenuItem() { Header = Dic.Get("PrivacyPolicy") };
                 c.Click += (a, b) =>
                 {
-                    Process.Start(OBROZO.Current.SkinSettings.privacyPolicyUrl);
+                    Util.OpenUrl(OBROZO.Current.SkinSettings.privacyPolicyUrl);
                 };
                 Items.Add(c);
             }
@@ -54,7 +54,7 @@ namespace CyneNor.uc
                 var c = new MenuItem() { Header = Dic.Get("AccountTOSLink") };
                 c.Click += (a, b) =>
                 {
-                    Process.Start(OBROZO.Current.SkinSettings.termsAndConditionsLink);
+                    Util.OpenUrl(OBROZO.Current.SkinSettings.termsAndConditionsLink);
                 };
                 Items.Add(c);
             }
@@ -64,7 +64,7 @@ namespace CyneNor.uc
                 var c = new MenuItem() { Header = Dic.Get("ResponsibleGaming") };
                 c.Click += (a, b) =>
                 {
-                    Process.Start(OBROZO.Current.SkinSettings.responsibleGamingUrl);
+                    Util.OpenUrl(OBROZO.Current.SkinSettings.responsibleGamingUrl);
                 };
                 Items.Add(c);
             }

@@ -68,7 +68,7 @@ namespace CyneNor.uc
 
         private void menuItem_Click(object sender, RoutedEventArgs e)
         {
-            Process.Start((string)((MenuItem)sender).Tag);
+            Util.OpenUrl((string)((MenuItem)sender).Tag);
         }
     }
 }

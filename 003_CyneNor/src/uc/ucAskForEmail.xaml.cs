@@ -42,7 +42,7 @@ namespace CyneNor.uc
                                             Uri url;
                                             if (Uri.TryCreate(msg.Text, UriKind.Absolute, out url)
                                                 && (url.Scheme == Uri.UriSchemeHttp || url.Scheme == Uri.UriSchemeHttps))
-                                                Process.Start(url.AbsoluteUri); //open url
+                                                Util.OpenUrl(url.AbsoluteUri); //open url
                                             break;
                                     }
                                 }));

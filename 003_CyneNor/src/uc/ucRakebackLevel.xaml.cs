@@ -209,7 +209,7 @@ namespace CyneNor.uc
 
         private void Hyperlink_RequestNavigate(object sender, RequestNavigateEventArgs e)
         {
-            Process.Start(e.Uri.AbsoluteUri);
+            Util.OpenUrl(e.Uri.AbsoluteUri);
             e.Handled = true;
         }
 
