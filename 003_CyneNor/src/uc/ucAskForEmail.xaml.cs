@@ -28,7 +28,7 @@ namespace CyneNor.uc
         {
         }
 
-        private void Current_OnServerMsg(uc.OBROZO sender, ServerMsg msg)
+        private void Current_OnServerMsg(OBROZO sender, ServerMsg msg)
         {
             Dispatcher.BeginInvoke(
                                 (Action)(() =>
@@ -42,7 +42,7 @@ namespace CyneNor.uc
                                             Uri url;
                                             if (Uri.TryCreate(msg.Text, UriKind.Absolute, out url)
                                                 && (url.Scheme == Uri.UriSchemeHttp || url.Scheme == Uri.UriSchemeHttps))
-                                                Process.Start(url.AbsoluteUri); //open url
+                                                Util.OpenUrl(url.AbsoluteUri); //open url
                                             break;
                                     }
                                 }));
