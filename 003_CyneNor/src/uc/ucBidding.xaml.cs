@@ -228,7 +228,7 @@ namespace CyneNor.uc
                     if (msg.Type == ServerMsgType.PlayerTurnChange)
                     {
                         // Hanlde Bring-in
-                        _isBringIn = IsSevenStudVariant(_context.Variant) && msg.Values != null && msg.Values[6] == 1;
+                        _isBringIn = VariantTypeUtil.IsSevenStudVariant(_context.Variant) && msg.Values != null && msg.Values[6] == 1;
                         if (_isBringIn && SettingsUser.Current.AlwaysBringIn == true)
                         {
                             Logger.DebugLog($"[BringIn called] player={Context.Me.Name}, msg.Values[6]={msg.Values?[6]}, Hand={Context.Info?.HandNumber}");
@@ -239,7 +239,7 @@ namespace CyneNor.uc
                         cmdCallLabel.Text = _isBringIn ? Dic.Get("BiddingBringIn") : Dic.Get("BiddingCall");
 
                         // Handle bet/raise2
-                        if (IsSevenStudVariant(_context.Variant) && msg.Values != null)
+                        if (VariantTypeUtil.IsSevenStudVariant(_context.Variant) && msg.Values != null)
                         {
                             _raiseTo2 = msg.Values[7];
                             Util.SetVisibleDispatch(cmdRaise2, _raiseTo2 > 0);
@@ -1014,7 +1014,7 @@ namespace CyneNor.uc
 
             if (Context.MyId == Context.Info.CurrentPlayerTurn)
             {
-                if (IsSevenStudVariant(_context.Variant))
+                if (VariantTypeUtil.IsSevenStudVariant(_context.Variant))
                 {
                     // Raise2
                     SetButtonAmountText(cmdRaiseValue2, cmdRaiseCurrency2, cmdRaiseFiatValue2, _raiseTo2);
@@ -1066,7 +1066,7 @@ namespace CyneNor.uc
                     else
                     {
                         cmdAllInLabel.Text = Context.Limit == LimitType.FixedLimit
-                            ? (MinimumBid == Context.Me.MoneyBid || IsSevenStudVariant(Context.Variant) ? Dic.Get("BiddingBet") : Dic.Get("BiddingRaise"))
+                            ? (MinimumBid == Context.Me.MoneyBid || VariantTypeUtil.IsSevenStudVariant(Context.Variant) ? Dic.Get("BiddingBet") : Dic.Get("BiddingRaise"))
                             : Dic.Get("GlobalPot");
                         SetButtonAmountText(cmdAllInValue, cmdAllInCurrency, cmdAllInFiatValue, MaximumBid);
                     }
@@ -1112,7 +1112,7 @@ namespace CyneNor.uc
 
 
         String GetValueAmountText(Int64 amount) =>
-            Server.Formatting.FormatNumber(amount, Context.CurrencyPlay, FormatingMode.DoNotDisplayFraction | FormatingMode.StringFormatForPlayers | (SettingsUser.Current.StacksInBBs ? FormatingMode.DisplayBigBlinds : FormatingMode.DisplayFraction), Context.BlindCurrent, SettingsUser.Current.StacksInBBs);
+            Server.Formatting.FormatNumber(amount, Context.CurrencyPlay, FormatingMode.DoNotDisplayFraction, Context.BlindCurrent, SettingsUser.Current.StacksInBBs);
 
         String GetCurrencySymbol() => SettingsUser.Current.StacksInBBs ? "BB" : CurrencyInfo.GetCurrencyInfo(Context.CurrencyPlay)?.Symbol;
 

@@ -28,7 +28,7 @@ namespace CyneNor.uc
         public void OnTableMsg(ServerMsg msg, Player me)
         {
             if (msg.Type == ServerMsgType.GameStatusChanged
-                && msg.Value == (byte)GameStatus.New)
+                && msg.Value == (byte)GameStatus.WaitingPlayers)
             {
                 this.SetVisible(false);
             }

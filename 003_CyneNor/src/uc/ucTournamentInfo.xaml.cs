@@ -97,7 +97,7 @@ namespace CyneNor.uc
         {
             Dispatcher.BeginInvoke(new Action(() =>
             {
-                if (this._mtt.Summary.NextVariant != VariantType.Unknown)
+                if (this._mtt.Summary.NextVariant != default(VariantType2))
                 {
                     this.lblNextGameVariant.Text = Dic.Get("TournamentNextGameVariant") + ": " + VariantTypeUtil.TypeToString(this._mtt.Summary.NextVariant);
                 }
@@ -126,7 +126,7 @@ namespace CyneNor.uc
                 Util.SetVisible(this.lblBlindIncrease, (displayBlindIncreases || displayBreakIsBlindNextUp || displayBreakIsNoBlinds) && !isPause);
                 Util.SetVisible(this.lblBreak, this._dateNextBreak > DateTime.Now && !isPause);
                 Util.SetVisible(this.spNextGameMix, this._dateNextVariantChange > DateTime.Now && !isPause);
-                if (this._dateNextVariantChange > DateTime.Now && tour.Summary.NextVariant != VariantType.Unknown)
+                if (this._dateNextVariantChange > DateTime.Now && tour.Summary.NextVariant != default(VariantType2))
                 {
                     this.lblNextGameVariant.Text = Dic.Get("TournamentNextGameVariant") + ": " + VariantTypeUtil.TypeToString(tour.Summary.NextVariant);
                 }
