@@ -485,6 +485,20 @@ namespace CyneNor
 
         #region Tournaments
 
+        public static void SetVisible(this DataGridColumn column, bool visible = true)
+        {
+            column.Visibility = visible ? Visibility.Visible : Visibility.Collapsed;
+        }
+
+        /// <summary>Fits the register button to what the player may do now, and closes a pending confirmation.</summary>
+        public static void BindRegistration(Button button, TournamentSummary summary, uc.ucTournamentRegisterConfirm confirm)
+        {
+            var isReEntry = summary.ImRegistered && summary.IsRunning() && summary.OptionReEntry && summary.LateRegistrationDuration > 0;
+            button.Content = Dic.Get(isReEntry ? "GlobalReEntry" : summary.ImRegistered ? "LobbyUnRegister" : "LobbyRegister");
+            SetVisible(button, isReEntry || summary.CanRegister() || summary.CanUnRegister());
+            SetVisible(confirm, false);
+        }
+
         #endregion
 
 

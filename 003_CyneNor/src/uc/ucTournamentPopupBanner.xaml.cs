@@ -68,7 +68,7 @@ namespace CyneNor.uc
             int idTournament = (int)cmdRegisterNow.Tag;
             if(idTournament != 0)
             {
-                OBROZO.Current.Send(new ClientMsg.GetTournamentSummary(idTournament));
+                OBROZO.Current.Send(ClientMsg.GetTournamentSummary(idTournament));
                 TournamentSummary summary = OBROZO.Current.TournamentsSummaries.FirstOrDefault(t => t.Id == idTournament);
                 if (summary != null)
                 {

@@ -17,17 +17,17 @@ namespace CyneNor.Server
 
             // Freerolls ignore the registration window and late registration: only a future
             // tournament accepts players.
-            if (summary.Type == TableType.FreeRoll)
+            if (summary.Freeroll)
             {
-                return summary.Status == TournamentStatus.Future;
+                return summary.Status2 == TournamentStatus2.RegistrationOpen;
             }
 
-            switch (summary.Status)
+            switch (summary.Status2)
             {
-                case TournamentStatus.Future:
+                case TournamentStatus2.RegistrationOpen:
                     return summary.CanRegisterAt() <= DateTime.UtcNow;
 
-                case TournamentStatus.Running:
+                case TournamentStatus2.RunningWithLateRegistration:
                     // Running tournaments accept players until the late-registration deadline;
                     // when LateRegistrationPeriod is 0 that deadline is DateTime.MinValue, so this
                     // is always false.
@@ -38,7 +38,7 @@ namespace CyneNor.Server
 
         public static bool CanUnRegister(this TournamentSummary summary)
         {
-            return summary.ImRegistered && summary.Status == TournamentStatus.Future;
+            return summary.ImRegistered && summary.Status2 == TournamentStatus2.RegistrationOpen;
         }
 
         /// <summary>
@@ -55,15 +55,15 @@ namespace CyneNor.Server
         /// </summary>
         public static DateTime CanRegisterUtil(this TournamentSummary summary)
         {
-            switch (summary.Status)
+            switch (summary.Status2)
             {
-                case TournamentStatus.Future:
-                    return CyneNor.SettingsLocal.Current.TimeToLocal(summary.DateStarting);
+                case TournamentStatus2.RegistrationOpen:
+                    return summary.DateStarting.ToLocalTime();
 
-                case TournamentStatus.Running:
+                case TournamentStatus2.RunningWithLateRegistration:
                     if (summary.LateRegistrationPeriod != 0)
                     {
-                        return CyneNor.SettingsLocal.Current.TimeToLocal(summary.GetDateTimeOfPeriod(summary.LateRegistrationPeriod));
+                        return summary.DateRegisterUntil;
                     }
 
                     break;
