@@ -555,7 +555,7 @@ namespace CyneNor
                 this.ucRegisterTourConfirm.Show(Tour.Summary, TournamentRegistrationRequestSource.WinTournamentLobby);
                 return;
             }
-            OBROZO.TournamentRegister(Tour.Id);
+            OBROZO.TournamentRegister(Tour.Id, false);
         }
 
         void UpdateTableListing()
