@@ -485,11 +485,6 @@ namespace CyneNor
 
         #region Tournaments
 
-        public static void SetVisible(this DataGridColumn column, bool visible = true)
-        {
-            column.Visibility = visible ? Visibility.Visible : Visibility.Collapsed;
-        }
-
         /// <summary>Fits the register button to what the player may do now, and closes a pending confirmation.</summary>
         public static void BindRegistration(Button button, TournamentSummary summary, uc.ucTournamentRegisterConfirm confirm)
         {
