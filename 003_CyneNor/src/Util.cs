@@ -530,6 +530,15 @@ namespace CyneNor
 
         #region Tournaments
 
+        /// <summary>Fits the register button to what the player may do now, and closes a pending confirmation.</summary>
+        public static void BindRegistration(Button button, TournamentSummary summary, uc.ucTournamentRegisterConfirm confirm)
+        {
+            var isReEntry = summary.ImRegistered && summary.IsRunning() && summary.OptionReEntry && summary.LateRegistrationDuration > 0;
+            button.Content = Dic.Get(isReEntry ? "GlobalReEntry" : summary.ImRegistered ? "LobbyUnRegister" : "LobbyRegister");
+            SetVisible(button, isReEntry || summary.CanRegister() || summary.CanUnRegister());
+            SetVisible(confirm, false);
+        }
+
         #endregion
 
 
