@@ -530,6 +530,28 @@ namespace CyneNor
 
         #region Tournaments
 
+        /// <summary>Brings the tournament's lobby to the front, or opens one.</summary>
+        public static WinTournamentLobby ShowTournamentLobby(TournamentSummary summary, bool reconnect = false, bool modal = false)
+        {
+            if (summary == null)
+                return null;
+
+            var window = Application.Current.Windows.OfType<WinTournamentLobby>().FirstOrDefault(w => w.Tour?.Id == summary.Id);
+            if (window != null)
+            {
+                ActivateWindow(window);
+                return window;
+            }
+
+            window = new WinTournamentLobby();
+            window.Init(OBROZO.Current.GetTournament(summary), null, reconnect);
+            if (modal)
+                window.ShowDialog();
+            else
+                window.Show();
+            return window;
+        }
+
         /// <summary>Fits the register button to what the player may do now, and closes a pending confirmation.</summary>
         public static void BindRegistration(Button button, TournamentSummary summary, uc.ucTournamentRegisterConfirm confirm)
         {

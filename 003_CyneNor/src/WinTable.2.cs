@@ -20,7 +20,7 @@ namespace CyneNor
     {
         private Player Me => Table.Me;
 
-        private async void Handle_OnTableInfo(Table table, ServerMsg msg, Player me)
+        private async void Handle_OnTableInfo(Table t, ServerMsg msg, Player me)
         {
             ucDealerChat.OnTableMsg(msg);
             ucFolded.OnTableMsg(msg, Me);
@@ -52,7 +52,7 @@ namespace CyneNor
 
                         if (!Table.IsTournament && OBROZO.Current.RingTablesSummaries != null)
                         {
-                            TableSummary table = OBROZO.Current.RingTablesSummaries.ToList().FirstOrDefault(x => x.IdTable == msg.IdTable);
+                            TableSummary table = OBROZO.Current.RingTablesSummaries.ToList().FirstOrDefault(x => x.Id == msg.IdTable);
                             if (table != null)
                             {
                                 table.ImSitOnTheTable = false;
@@ -72,7 +72,7 @@ namespace CyneNor
                 {
                     if (!Table.IsTournament && OBROZO.Current.RingTablesSummaries != null)
                     {
-                        TableSummary seatedTable = OBROZO.Current.RingTablesSummaries.ToList().FirstOrDefault(x => x.IdTable == msg.IdTable);
+                        TableSummary seatedTable = OBROZO.Current.RingTablesSummaries.ToList().FirstOrDefault(x => x.Id == msg.IdTable);
                         if (seatedTable != null)
                         {
                             seatedTable.ImSitOnTheTable = true;
@@ -183,7 +183,7 @@ namespace CyneNor
 
                             });
                         ucBidding1.HasBetThisRound = false;
-                        publicCards.SetCards();
+                        publicCards.SetCards(null);
                         _bidsUi.ForEach(c => c.SetAmount(0, 0));
                         SetJackPotText(msg.Values[5]);
                         SetHandNumberText((int)msg.Value);
@@ -417,7 +417,7 @@ namespace CyneNor
 
                         break;
                     case ServerMsgType.GameEnd:
-                        publicCards.SetCards();
+                        publicCards.SetCards(null);
                         txtGameStatus.Text = Dic.Get("LobbyRegistrationCompleted");
                         txtGameStatus.Visibility = Visibility.Visible;
                         _blinkAnimation.Begin(txtGameStatus);
@@ -780,7 +780,7 @@ namespace CyneNor
                     case ServerMsgType.RegisterToNextSNGResponse:
                         if (msg.Value > -1)
                         {
-                            Util.ShowTournamentLobby(CyneNor.OBROZO.Current.TournamentsSummaries.FirstOrDefault(t => t.IdTournament == msg.Value), false);
+                            Util.ShowTournamentLobby(CyneNor.OBROZO.Current.TournamentsSummaries.FirstOrDefault(t => t.Id == msg.Value), false);
                         }
                         else
                         {

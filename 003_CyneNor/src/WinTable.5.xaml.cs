@@ -464,7 +464,7 @@ namespace CyneNor
 		{
 			if (p == null) { return; }
 			var playerDisplay = _playersUi[Table.GetPositionFromRank(p.Rank)];
-			playerDisplay.UpdateDrawStatusBadge(forcedMove: false);
+			playerDisplay.UpdateDrawStatusBadge(false);
 		}
 
 		private void SetR2TCards(ServerMsg msg)

@@ -215,7 +215,7 @@ namespace CyneNor
             {
                 labelPot.Text = Dic.Get("TableTotalPot");
                 lblTotalPotCurrency.Text = SettingsUser.Current.StacksInBBs ? "BB" : CurrencyInfo.GetCurrencyInfo(Table.CurrencyPlay)?.Symbol;
-                lblTotalPot.Content = total.FormatNumber(Table.CurrencyPlay, FormatingMode.DisplayZero, Table.BlindCurrent, SettingsUser.Current.StacksInBBs);
+                lblTotalPot.Content = Formatting.FormatNumber(total, Table.CurrencyPlay, FormatingMode.DisplayZero, Table.BlindCurrent, SettingsUser.Current.StacksInBBs);
             }
         }
 
