@@ -543,7 +543,7 @@ namespace CyneNor
                 return window;
             }
 
-            window = new WinTournamentLobby();
+            window = new WinTournamentLobby { Tag = summary.Id.ToString() }; // the lobby's FindWindowTournament reads the Tag
             window.Init(OBROZO.Current.GetTournament(summary), null, reconnect);
             if (modal)
                 window.ShowDialog();
