@@ -85,6 +85,11 @@ namespace CyneNor
 
         public string RegistrationUrl { get; set; }
 
+        public string SupportUrl { get; set; }
+
+        /// <summary>Local clock minus the server's UTC clock, measured by the lobby's ping.</summary>
+        public TimeSpan? ClockOffset { get; set; }
+
         public int PlayerTrustLevel { get; set; }
 
         public List<Currency> Currencies { get; private set; }
@@ -208,6 +213,7 @@ namespace CyneNor
 
 
             RegistrationUrl = GetSetting("RegistrationUrl", settings);
+            SupportUrl = GetSetting("SupportUrl", settings, true);
             UrlResources = GetSetting("EmailTemplates", settings);
 
             PopupTitle = GetSetting("PopupTitle", settings);
@@ -311,6 +317,14 @@ namespace CyneNor
             Formatting.ChipCurrencyConversionSetting = settings;
 
             return settings;
+        }
+
+        /// <summary>A server (UTC) time on the local clock; before the first ping, by the time zone alone.</summary>
+        public DateTime TimeToLocal(DateTime serverTime)
+        {
+            if (serverTime == DateTime.MinValue)
+                return serverTime;
+            return DateTime.SpecifyKind(serverTime + (ClockOffset ?? DateTime.Now - DateTime.UtcNow), DateTimeKind.Local);
         }
 
         public void Save()

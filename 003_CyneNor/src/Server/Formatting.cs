@@ -227,7 +227,7 @@ namespace CyneNor.Server
         #region Currency functions
 
         // i18n for names
-        public static string FormatCurrency(Currency currency)
+        public static string FormatCurrency(this Currency currency)
         {
             if (CurrencyInfo.GetCurrencyInfo(currency) != null)
             {

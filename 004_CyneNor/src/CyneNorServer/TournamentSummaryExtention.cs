@@ -58,7 +58,7 @@ namespace CyneNor.Server
             switch (summary.Status2)
             {
                 case TournamentStatus2.RegistrationOpen:
-                    return summary.DateStarting.ToLocalTime();
+                    return CyneNor.SettingsLocal.Current.TimeToLocal(summary.DateStarting);
 
                 case TournamentStatus2.RunningWithLateRegistration:
                     if (summary.LateRegistrationPeriod != 0)
