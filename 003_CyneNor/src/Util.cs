@@ -500,7 +500,7 @@ namespace CyneNor
 
             var table = OBROZO.Current.GetTable(idTable)
                 ?? (tableSummary == null ? OBROZO.Current.JoinTableInTournament(idTable, tournament) : OBROZO.Current.JoinTable(tableSummary));
-            window = new WinTable { Table = table };
+            window = new WinTable { Table = table, Tag = idTable };
             if (Application.Current.MainWindow is CyneNor.Common.IWinLobby lobby)
             {
                 lobby.NbTableOpen++;
