@@ -506,7 +506,6 @@ namespace CyneNor
                 lobby.NbTableOpen++;
                 window.Closed += (s, e) => lobby.NbTableOpen--;
             }
-            window.Show();
             ActivateWindow(window);
             if (!reconnect)
                 OBROZO.Current.Send(ClientMsg.JoinTable(idTable));
