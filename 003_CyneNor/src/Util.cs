@@ -500,13 +500,12 @@ namespace CyneNor
 
             var table = OBROZO.Current.GetTable(idTable)
                 ?? (tableSummary == null ? OBROZO.Current.JoinTableInTournament(idTable, tournament) : OBROZO.Current.JoinTable(tableSummary));
-            window = new WinTable { Table = table };
+            window = new WinTable { Table = table, Tag = idTable };
             if (Application.Current.MainWindow is CyneNor.Common.IWinLobby lobby)
             {
                 lobby.NbTableOpen++;
                 window.Closed += (s, e) => lobby.NbTableOpen--;
             }
-            window.Show();
             ActivateWindow(window);
             if (!reconnect)
                 OBROZO.Current.Send(ClientMsg.JoinTable(idTable));
