@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using CyneNor.Server;
+using CyneNor.Services;
 
 namespace CyneNor
 {
@@ -36,6 +37,7 @@ namespace CyneNor
 
             await _flow.PrepareObrozoForLoginAsync();
             var obrozo = _flow.CurrentObrozo;
+            MissionsService.Current.Initialize(obrozo);
             obrozo.OnConnected -= Obrozo_OnConnected;
             obrozo.OnConnected += Obrozo_OnConnected;
             obrozo.OnServerMsg -= Obrozo_OnServerMsg;
