@@ -493,6 +493,11 @@ namespace CyneNor
                             ucMixTableHandIndexInfo.ShowHandIndexInfo(update);
                         }
                         break;
+                    case CustomMessageType.BountySpellExecuted:
+                        var spell = ((JToken)msg).ToObject<BountySpellExecutedModel>();
+                        if (Table.IsTournament && spell.IdTournament == Table.Tour.Id)
+                            ucBountySpellExecutedPopup.ExecuteSpell(spell, Table);
+                        break;
                     case CustomMessageType.HandHistory:
                         if (Table.IsReplay)
                         {
