@@ -480,15 +480,95 @@ namespace CyneNor
 
         #region Table
 
+        /// <summary>
+        /// Brings the table's window to the front, or opens one and joins the table; on a reconnection the
+        /// table is joined already and only its window opens.
+        /// </summary>
+        public static WinTable ShowTableWindow(TableSummary tableSummary, Tournament tournament, int idTable, bool reconnect)
+        {
+            if (tableSummary != null)
+                idTable = tableSummary.Id;
+            if (idTable == 0)
+                return null;
+
+            var window = FindWindowTable(idTable);
+            if (window != null)
+            {
+                ActivateWindow(window);
+                return window;
+            }
+
+            var table = OBROZO.Current.GetTable(idTable)
+                ?? (tableSummary == null ? OBROZO.Current.JoinTableInTournament(idTable, tournament) : OBROZO.Current.JoinTable(tableSummary));
+            window = new WinTable { Table = table, Tag = idTable };
+            if (Application.Current.MainWindow is CyneNor.Common.IWinLobby lobby)
+            {
+                lobby.NbTableOpen++;
+                window.Closed += (s, e) => lobby.NbTableOpen--;
+            }
+            ActivateWindow(window);
+            if (!reconnect)
+                OBROZO.Current.Send(ClientMsg.JoinTable(idTable));
+            return window;
+        }
+
+        /// <summary>The open window of the table, replays aside.</summary>
+        public static WinTable FindWindowTable(int idTable)
+        {
+            return Application.Current.Windows.OfType<WinTable>().FirstOrDefault(w => w.Table != null && !w.Table.IsReplay && w.Table.Id == idTable);
+        }
+
+        /// <summary>The name of a player seated at one of the open tables, else the id.</summary>
+        public static string GetNameFromPlayerId(long idPlayer)
+        {
+            return OBROZO.Current.Tables.Select(t => t.FindPlayer((int)idPlayer)).FirstOrDefault(p => p != null)?.Name ?? idPlayer.ToString();
+        }
+
         #endregion
 
 
         #region Tournaments
 
+        /// <summary>Brings the tournament's lobby to the front, or opens one.</summary>
+        public static WinTournamentLobby ShowTournamentLobby(TournamentSummary summary, bool reconnect = false, bool modal = false)
+        {
+            if (summary == null)
+                return null;
+
+            var window = Application.Current.Windows.OfType<WinTournamentLobby>().FirstOrDefault(w => w.Tour?.Id == summary.Id);
+            if (window != null)
+            {
+                ActivateWindow(window);
+                return window;
+            }
+
+            window = new WinTournamentLobby { Tag = summary.Id.ToString() }; // the lobby's FindWindowTournament reads the Tag
+            window.Init(OBROZO.Current.GetTournament(summary), null, reconnect);
+            if (modal)
+                window.ShowDialog();
+            else
+                window.Show();
+            return window;
+        }
+
+        /// <summary>Fits the register button to what the player may do now, and closes a pending confirmation.</summary>
+        public static void BindRegistration(Button button, TournamentSummary summary, uc.ucTournamentRegisterConfirm confirm)
+        {
+            var isReEntry = summary.ImRegistered && summary.IsRunning() && summary.OptionReEntry && summary.LateRegistrationDuration > 0;
+            button.Content = Dic.Get(isReEntry ? "GlobalReEntry" : summary.ImRegistered ? "LobbyUnRegister" : "LobbyRegister");
+            SetVisible(button, isReEntry || summary.CanRegister() || summary.CanUnRegister());
+            SetVisible(confirm, false);
+        }
+
         #endregion
 
 
         #region Lobby
+
+        public static void SetVisible(this DataGridColumn column, bool visible = true)
+        {
+            column.Visibility = visible ? Visibility.Visible : Visibility.Collapsed;
+        }
 
         #endregion
 

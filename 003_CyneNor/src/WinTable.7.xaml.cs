@@ -16,6 +16,7 @@ using System.Windows.Markup;
 using System.Windows.Media;
 using System.Windows.Threading;
 using System.Xml.Linq;
+using CustomChromeLibrary;
 using Microsoft.Web.WebView2.Core;
 using Microsoft.Web.WebView2.Wpf;
 using Newtonsoft.Json;
@@ -332,7 +333,7 @@ namespace CyneNor
                 if (msg.IdTable == Table.Id || msg.Type == ServerMsgType.MuckCard)
                 {
                     _table.ProcessMessage(msg, OBROZO.Current);
-                    shouldWeUpdateCardsNow = ((msg.Type >= ServerMsgType.Flop && msg.Type <= ServerMsgType.River) || msg.Type == ServerMsgType.BidRock
+                    shouldWeUpdateCardsNow = (msg.Type == ServerMsgType.BidRock
                         || msg.Type == ServerMsgType.BidStraddle || msg.Type == ServerMsgType.GameStatusChanged
                         || msg.Type == ServerMsgType.Fold || msg.Type == ServerMsgType.PotSplitted
                         || msg.Type == ServerMsgType.PotResult
