@@ -24,6 +24,7 @@ namespace CyneNor.GameServer
         private readonly Dictionary<int, Tourney> _tourneys = new Dictionary<int, Tourney>();
         private readonly Dictionary<long, HandRecord> _hands = new Dictionary<long, HandRecord>();
         private readonly Dictionary<long, string> _receipts = new Dictionary<long, string>();
+        private readonly HashSet<Session> _lobbyWatchers = new HashSet<Session>();
         private readonly Timer _clock;
         private int _nextAccountId = 1000;
         private int _nextTableId;
@@ -96,7 +97,8 @@ namespace CyneNor.GameServer
             _hands[hand.Number] = hand;
         }
 
-        public void Handle(Session session, ClientMsg msg)
+        /// <summary>Answers one message; most come as a ClientMsg, a few (the profile update) as the model they carry.</summary>
+        public void Handle(Session session, ClientMsg msg, JObject json)
         {
             Run(() =>
             {
@@ -126,7 +128,7 @@ namespace CyneNor.GameServer
                         break;
 
                     case ClientMsgType.UpdateMemberProfile:
-                        UpdateProfile(account, msg);
+                        UpdateProfile(account, json.ToObject<MemberProfile>());
                         break;
 
                     case ClientMsgType.AccountChangePassword:
@@ -141,6 +143,11 @@ namespace CyneNor.GameServer
 
                     case ClientMsgType.GetTables:
                         SendTables(session, account, msg);
+                        break;
+
+                    case ClientMsgType.SubscribeLiveLobby:
+                        _lobbyWatchers.Add(session);
+                        SendStats();
                         break;
 
                     case ClientMsgType.GetTableSummary:
@@ -249,6 +256,7 @@ namespace CyneNor.GameServer
                     table.Watchers.Remove(session);
                 foreach (var tourney in _tourneys.Values)
                     tourney.Watchers.Remove(session);
+                _lobbyWatchers.Remove(session);
 
                 var account = session.Account;
                 if (account == null)
@@ -259,6 +267,7 @@ namespace CyneNor.GameServer
                     foreach (var table in _tables.Values.Where(t => t.Tourney == null))
                         table.Leave(account);
                 }
+                SendStats();
             });
         }
 
@@ -317,11 +326,12 @@ namespace CyneNor.GameServer
             session.Send(account.BalanceKeys.Select(k => account.Balance(k.Item1, k.Item2)).ToArray());
             // the first profile a connection gets is what the client takes as logged in
             session.Send(CustomMessageType.MemberProfile, account.Profile);
+            SendStats();
         }
 
-        private void UpdateProfile(Account account, ClientMsg msg)
+        /// <summary>The account window sends the edited profile itself, its Type set to UpdateMemberProfile.</summary>
+        private void UpdateProfile(Account account, MemberProfile update)
         {
-            var update = JObject.Parse(msg.Str1).ToObject<MemberProfile>();
             var profile = account.Profile;
             profile.FirstName = update.FirstName;
             profile.LastName = update.LastName;
@@ -358,18 +368,20 @@ namespace CyneNor.GameServer
 
         private void SendTables(Session session, Account account, ClientMsg msg)
         {
+            // a request without filters (the lobby's first) lists every currency
+            var currency = msg.Filters == null ? Currency.All : msg.Currency;
             var filters = msg.Filters ?? new ClientMsg.TableFilters();
             var type = filters.TableType == TableType.Undefined ? TableType.Ring : filters.TableType;
             if (type.HasFlag(TableType.Ring))
                 session.Send(CustomMessageType.TableSummaries, _tables.Values
-                    .Where(t => t.Tourney == null && Matches(t.Summary, msg.Currency, filters))
+                    .Where(t => t.Tourney == null && Matches(t.Summary, currency, filters))
                     .Select(t => t.Summary).ToList());
 
             foreach (var (kind, reply) in new[] { (TableType.Tournament, CustomMessageType.TournamentsSummaries), (TableType.SitnGo, CustomMessageType.SitNGoSummaries), (TableType.SpinnGo, CustomMessageType.SpinNGoSummaries) })
             {
                 if (type.HasFlag(kind))
                     session.Send(reply, _tourneys.Values
-                        .Where(t => t.Summary.Type == kind && Matches(t.Summary, msg.Currency, filters))
+                        .Where(t => t.Summary.Type == kind && Matches(t.Summary, currency, filters))
                         .Select(t => t.SummaryFor(account)).ToList());
             }
         }
@@ -412,6 +424,27 @@ namespace CyneNor.GameServer
                     TournamentStautsFilters.Running => status == TournamentStatus2.RunningWithLateRegistration || status == TournamentStatus2.RunningRegistrationClosed,
                     _ => true
                 }));
+        }
+
+        /// <summary>Live lobby: a ring table's player count changed.</summary>
+        public void LiveRing(RingTable table)
+        {
+            if (table.Tourney != null)
+                return;
+            foreach (var session in _lobbyWatchers)
+                session.Send(CustomMessageType.LiveLobbyRing, new LiveLobbyRing { IdTable = table.Id, NbPlayers = table.Summary.PlayerCount });
+            SendStats();
+        }
+
+        /// <summary>Players online: all, then seated at ring tables, seated in tournaments and only watching.</summary>
+        private void SendStats()
+        {
+            var online = _accounts.Values.Where(a => a.Sessions.Count > 0).ToList();
+            int ring = online.Count(a => _tables.Values.Any(t => t.Tourney == null && t.SeatOf(a) != null));
+            int tournament = online.Count(a => _tables.Values.Any(t => t.Tourney != null && t.SeatOf(a) != null));
+            var stats = new ServerMsg(ServerMsgType.StatsPlayerOnline, 0, online.Count) { Values = new List<long> { ring, tournament, online.Count - ring - tournament } };
+            foreach (var session in _lobbyWatchers)
+                session.Send(stats);
         }
 
         /// <summary>Stakes by the big blind in whole currency units: up to 0.10 micro, 1 low, 10 medium, above high.</summary>
@@ -535,6 +568,21 @@ namespace CyneNor.GameServer
                 session.Send(CustomMessageType.TournamentInformation, info);
                 session.Send(CustomMessageType.TournamentSummaryUpdated, new JObject { ["Summary"] = tourney.SummaryFor(session.Account) });
             }
+
+            var summary = tourney.Summary;
+            var live = new LiveLobbyTournament
+            {
+                IdTournament = summary.Id,
+                Status2 = summary.Status2,
+                NbPlayersRegistered = summary.NbPlayerRegistered,
+                NbPlayersActive = summary.NbPlayersActive,
+                StartIn = Math.Max(0, (int)(summary.DateStarting - DateTime.UtcNow).TotalSeconds),
+                Blind = tourney.Blind,
+                LevelNumber = tourney.Level,
+                Summary = summary
+            };
+            foreach (var session in _lobbyWatchers)
+                session.Send(CustomMessageType.LiveLobbyTournament, live);
         }
 
         private void StartTournaments()
@@ -575,6 +623,7 @@ namespace CyneNor.GameServer
                     table.SeatPlayer(players[rank], rank, summary.TournamentStartupChips);
                 foreach (var account in players)
                     account.Send(
+                        new ServerMsg(ServerMsgType.MTTStarting) { IdTournament = summary.Id },
                         new ServerMsg(ServerMsgType.GameStart, 0, players.Count, DateTimeOffset.UtcNow.ToUnixTimeSeconds()) { IdTournament = summary.Id },
                         new ServerMsg(ServerMsgType.MTTTableAssigned, account.Id, table.Id) { IdTournament = summary.Id });
                 Inform(tourney);

@@ -182,6 +182,7 @@ namespace CyneNor.GameServer
         {
             Seats[rank] = new Seat(account, rank, chips);
             Summary.PlayerCount = Seated.Count();
+            _lobby.LiveRing(this);
         }
 
         public void Leave(Account account)
@@ -200,6 +201,7 @@ namespace CyneNor.GameServer
 
             Seats[seat.Rank] = null;
             Summary.PlayerCount = Seated.Count();
+            _lobby.LiveRing(this);
             account[Chips, AccountType.CashAvailable] += seat.Money;
             Broadcast(new ServerMsg(ServerMsgType.PlayerLeave, account.Id));
             _lobby.SendTableBalances(account, Chips);

@@ -48,17 +48,19 @@ namespace CyneNor.GameServer
                     if (result.MessageType == WebSocketMessageType.Close)
                         break;
 
+                    JObject json;
                     ClientMsg msg;
                     try
                     {
-                        msg = JObject.Parse(Encoding.UTF8.GetString(frame.ToArray())).ToObject<ClientMsg>();
+                        json = JObject.Parse(Encoding.UTF8.GetString(frame.ToArray()));
+                        msg = json.ToObject<ClientMsg>();
                     }
                     catch (JsonException ex)
                     {
                         _lobby.Log("unreadable frame: " + ex.Message);
                         continue;
                     }
-                    _lobby.Handle(this, msg);
+                    _lobby.Handle(this, msg, json);
                 }
             }
             catch (Exception ex) when (ex is WebSocketException || ex is OperationCanceledException)

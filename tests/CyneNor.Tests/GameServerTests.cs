@@ -192,7 +192,7 @@ namespace CyneNor.Tests
     }
 
     [Collection("GameServer")]
-    public class LoginTests
+    public class GameServerLoginTests
     {
         [Fact]
         public async Task LoginThroughTheLoginFlowListsRingTablesAndOpensOne()
@@ -228,7 +228,7 @@ namespace CyneNor.Tests
     }
 
     [Collection("GameServer")]
-    public class CashierTests
+    public class GameServerCashierTests
     {
         private static ClientMsg Deposit(GatewayResponse gateway, string amount) => new ClientMsg
         {
@@ -261,9 +261,11 @@ namespace CyneNor.Tests
             dee.Send(withdrawal);
             Assert.Equal(Error.DepositRequiresProfileUpdate, dee.Next(ServerMsgType.RequestWithdrawalResponse).ErrorCode);
 
+            // the account window sends the edited profile itself
             var profile = dee.Profile;
             (profile.FirstName, profile.LastName, profile.City, profile.State, profile.Country) = ("Dee", "Dunn", "Oslo", "Oslo", "NOR");
-            dee.Send(new ClientMsg { Type = ClientMsgType.UpdateMemberProfile, Str1 = JsonConvert.SerializeObject(profile) });
+            profile.Type = ClientMsgType.UpdateMemberProfile;
+            await dee.Connection.SendAsync(profile, ClientMsgType.UpdateMemberProfile);
             Assert.True(dee.Next<MemberProfile>(CustomMessageType.MemberProfile).IsCompleteForWithdrawal);
 
             dee.Send(withdrawal);
@@ -398,7 +400,7 @@ namespace CyneNor.Tests
     }
 
     [Collection("GameServer")]
-    public class TournamentRegistrationTests
+    public class GameServerTournamentTests
     {
         private static TournamentSummary Tournament(Client client, string name)
         {
@@ -496,7 +498,7 @@ namespace CyneNor.Tests
     }
 
     [Collection("GameServer")]
-    public class LobbyTests
+    public class GameServerLobbyTests
     {
         [Fact]
         public async Task TheFilteredTableListHoldsOnlyMatchingTables()
