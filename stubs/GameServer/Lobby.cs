@@ -57,9 +57,9 @@ namespace CyneNor.GameServer
 
         public LobbyData Data { get; }
 
-        public static ServerMsg Err(Error error, string text = null)
+        public static ServerMsg Err(Error error)
         {
-            return new ServerMsg(ServerMsgType.Error, 0, (long)error) { ErrorCode = error, Text = text };
+            return new ServerMsg(ServerMsgType.Error, 0, (long)error) { ErrorCode = error };
         }
 
         public void Log(string text)
