@@ -57,6 +57,9 @@ namespace CyneNor.GameServer
 
         public LobbyData Data { get; }
 
+        /// <summary>The stand-in payment provider: it takes no payment, so it answers unpaid; only the tests set it.</summary>
+        public bool PaymentsArePaid { get; set; }
+
         public static ServerMsg Err(Error error)
         {
             return new ServerMsg(ServerMsgType.Error, 0, (long)error) { ErrorCode = error };
@@ -654,7 +657,7 @@ namespace CyneNor.GameServer
             return id;
         }
 
-        /// <summary>The payment provider's part: a deposit through a listed gateway is credited at once.</summary>
+        /// <summary>A deposit through a listed gateway is credited once the payment provider answers paid; till then it is pending.</summary>
         private void Deposit(Session session, Account account, ClientMsg msg)
         {
             var currency = (Currency)msg.Value3;
@@ -667,6 +670,14 @@ namespace CyneNor.GameServer
             if (error != Error.NoError)
             {
                 session.Send(new ServerMsg(ServerMsgType.DepositInitiateResponse, 0, (long)error) { ErrorCode = error });
+                return;
+            }
+
+            if (!PaymentsArePaid)
+            {
+                long pending = Record(account, TransactionLineType.Deposit, msg.Value2, currency, TransactionsHistoryStatus.Pending, gateway.Name);
+                _receipts[pending] += " It awaits its payment, and this stand-in payment provider takes none.";
+                session.Send(new ServerMsg(ServerMsgType.DepositInitiateResponse) { Text = $"http://{session.Host}/cashier/{pending}" });
                 return;
             }
 
@@ -686,7 +697,7 @@ namespace CyneNor.GameServer
             var info = Limits(currency);
             var error = gateway == null || info == null ? Error.InvalidParameters
                 : !account.Profile.IsCompleteForWithdrawal ? Error.DepositRequiresProfileUpdate
-                : account.Transactions.Any(t => t.Currency == currency && t.Status == TransactionsHistoryStatus.Pending) ? Error.WithdrawalInProgress
+                : account.Transactions.Any(t => t.Type == TransactionLineType.Withdraw && t.Currency == currency && t.Status == TransactionsHistoryStatus.Pending) ? Error.WithdrawalInProgress
                 : amount < Units(info, info.WithdrawMin) ? Error.WithdrawRequestAmountTooSmall
                 : amount > account[currency, AccountType.CashAvailable] || info.WithdrawMax > 0 && amount > Units(info, info.WithdrawMax) ? Error.WithdrawRequestAmountTooBig
                 : Error.NoError;
@@ -712,7 +723,7 @@ namespace CyneNor.GameServer
 
         private void CancelWithdrawal(Account account, Currency currency)
         {
-            foreach (var pending in account.Transactions.Where(t => t.Currency == currency && t.Status == TransactionsHistoryStatus.Pending))
+            foreach (var pending in account.Transactions.Where(t => t.Type == TransactionLineType.Withdraw && t.Currency == currency && t.Status == TransactionsHistoryStatus.Pending))
             {
                 pending.Status = TransactionsHistoryStatus.Canceled;
                 account[currency, AccountType.CashOnHold] -= pending.Amount;

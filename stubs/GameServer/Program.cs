@@ -38,8 +38,9 @@ namespace CyneNor.GameServer
             var builder = WebApplication.CreateBuilder();
             builder.Logging.SetMinimumLevel(LogLevel.Warning);
             builder.Services.Configure<HostOptions>(options => options.ShutdownTimeout = TimeSpan.FromSeconds(1));
-            var app = builder.Build();
             var lobby = new Lobby(dataFile ?? Path.Combine(AppContext.BaseDirectory, "lobby.json"));
+            builder.Services.AddSingleton(lobby);
+            var app = builder.Build();
 
             app.UseWebSockets();
             app.Use(async (context, next) =>

@@ -12,6 +12,7 @@ using CyneNor.Models;
 using CyneNor.Server;
 using CyneNor.Server.Models;
 using Microsoft.AspNetCore.Builder;
+using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json;
 using Formatting = CyneNor.Server.Formatting;
 using Newtonsoft.Json.Linq;
@@ -28,9 +29,12 @@ namespace CyneNor.Tests
         {
             int port = FreePort();
             _app = Program.Start(port);
+            Lobby = _app.Services.GetRequiredService<Lobby>();
             SettingsProgram.ServerIP = "localhost";
             SettingsProgram.Port = port;
         }
+
+        public static Lobby Lobby { get; private set; }
 
         public static int FreePort()
         {
@@ -191,6 +195,35 @@ namespace CyneNor.Tests
         public static string New(string prefix) => prefix + Guid.NewGuid().ToString("N").Substring(0, 8);
     }
 
+    internal static class Payments
+    {
+        /// <summary>A deposit as the cashier sends it, through the client's one gateway.</summary>
+        public static ClientMsg Deposit(Client client, string amount) => new ClientMsg
+        {
+            Type = ClientMsgType.DepositInitiate,
+            Str2 = client.Last<GatewaysInfo>(CustomMessageType.GatewaysInfo).DepositResponse.DepositGateways.Single().Name,
+            Value2 = Formatting.ParseNumber(amount, Currency.USD),
+            Value3 = (int)Currency.USD,
+            Str1 = string.Empty
+        };
+
+        /// <summary>Real money the one allowed way: the test sets the stand-in payment provider to paid for one deposit.</summary>
+        public static void Fund(Client client, string amount, Lobby lobby = null)
+        {
+            lobby ??= GameServerFixture.Lobby;
+            lobby.PaymentsArePaid = true;
+            try
+            {
+                client.Send(Deposit(client, amount));
+                Assert.Equal(Error.NoError, client.Next(ServerMsgType.DepositInitiateResponse).ErrorCode);
+            }
+            finally
+            {
+                lobby.PaymentsArePaid = false;
+            }
+        }
+    }
+
     [Collection("GameServer")]
     public class GameServerLoginTests
     {
@@ -200,7 +233,7 @@ namespace CyneNor.Tests
             string name = Names.New("ann");
             var ann = await Client.LoginThroughFlowAsync(name, "secret");
             Assert.Equal(name, ann.Profile?.Username);
-            Assert.Equal(10000000L, ann.Balance(Currency.USD));
+            Assert.Equal((0L, 100000000L), (ann.Balance(Currency.USD), ann.Balance(Currency.PlayMoney)));
 
             ((OBROZO)ann.Connection).RefreshTables(Currency.USD, new ClientMsg.TableFilters { TableType = TableType.Ring });
             var tables = ann.Next<List<TableSummary>>(CustomMessageType.TableSummaries);
@@ -230,25 +263,21 @@ namespace CyneNor.Tests
     [Collection("GameServer")]
     public class GameServerCashierTests
     {
-        private static ClientMsg Deposit(GatewayResponse gateway, string amount) => new ClientMsg
-        {
-            Type = ClientMsgType.DepositInitiate,
-            Str2 = gateway.Name,
-            Value2 = Formatting.ParseNumber(amount, Currency.USD),
-            Value3 = (int)Currency.USD,
-            Str1 = string.Empty
-        };
-
         [Fact]
         public async Task DepositWithdrawalAndCancelMoveTheBalance()
         {
             var dee = await Client.LoginAsync(Names.New("dee"));
             var gateways = dee.Last<GatewaysInfo>(CustomMessageType.GatewaysInfo);
-            long start = dee.Balance(Currency.USD);
 
-            dee.Send(Deposit(gateways.DepositResponse.DepositGateways.Single(), "25"));
+            // the provider answers unpaid: the deposit waits for its payment and credits nothing
+            dee.Send(Payments.Deposit(dee, "25"));
             Assert.Equal(Error.NoError, dee.Next(ServerMsgType.DepositInitiateResponse).ErrorCode);
-            Assert.Equal(start + 250000, dee.Balance(Currency.USD));
+            dee.Send(new ClientMsg { Type = ClientMsgType.RequestTransactionHistory, Currency = Currency.USD });
+            Assert.Equal(TransactionsHistoryStatus.Pending, dee.Next<List<TransactionsHistory>>(CustomMessageType.TransactionsHistory).Single().Status);
+            Assert.Equal(0L, dee.Balance(Currency.USD));
+
+            Payments.Fund(dee, "50");
+            Assert.Equal(500000L, dee.Balance(Currency.USD));
 
             var withdrawal = new ClientMsg
             {
@@ -270,12 +299,12 @@ namespace CyneNor.Tests
 
             dee.Send(withdrawal);
             Assert.Equal(Error.NoError, dee.Next(ServerMsgType.RequestWithdrawalResponse).ErrorCode);
-            Assert.Equal((start - 50000, 300000L), (dee.Balance(Currency.USD), dee.Balance(Currency.USD, AccountType.CashOnHold)));
+            Assert.Equal((200000L, 300000L), (dee.Balance(Currency.USD), dee.Balance(Currency.USD, AccountType.CashOnHold)));
 
             dee.Send(new ClientMsg { Type = ClientMsgType.WithdrawalCancel, Currency = Currency.USD });
             var history = dee.Next<List<TransactionsHistory>>(CustomMessageType.TransactionsHistory);
             Assert.Equal(TransactionsHistoryStatus.Canceled, history.Single(t => t.Type == TransactionLineType.Withdraw).Status);
-            Assert.Equal((start + 250000, 0L), (dee.Balance(Currency.USD), dee.Balance(Currency.USD, AccountType.CashOnHold)));
+            Assert.Equal((500000L, 0L), (dee.Balance(Currency.USD), dee.Balance(Currency.USD, AccountType.CashOnHold)));
             await dee.CloseAsync();
         }
 
@@ -285,7 +314,7 @@ namespace CyneNor.Tests
             var dan = await Client.LoginAsync(Names.New("dan"));
             var minimum = dan.Last<List<CurrencyInfo>>(CustomMessageType.CurrenciesInfo).Single(c => c.Currency == Currency.USD).DepositMin;
 
-            dan.Send(Deposit(dan.Last<GatewaysInfo>(CustomMessageType.GatewaysInfo).DepositResponse.DepositGateways.Single(), (minimum - 1).ToString()));
+            dan.Send(Payments.Deposit(dan, (minimum - 1).ToString()));
             Assert.Equal(Error.DepositRequestAmountTooSmall, dan.Next(ServerMsgType.DepositInitiateResponse).ErrorCode);
             await dan.CloseAsync();
         }
@@ -305,6 +334,9 @@ namespace CyneNor.Tests
         {
             var ann = await Client.LoginAsync(Names.New("ann"));
             var bob = await Client.LoginAsync(Names.New("bob"));
+            Payments.Fund(ann, "10");
+            Payments.Fund(bob, "10");
+            long start = ann.Balance(Currency.USD);
             var oak = RingTables(ann).Single(t => t.Name == "Oak");
             long buyIn = oak.BB * oak.TakeSeatDefault;
             var table = ann.Open(ann.Context.JoinTable(oak));
@@ -317,7 +349,7 @@ namespace CyneNor.Tests
             bob.Send(ClientMsg.BuyChips(oak.Id, buyIn));
             ann.Next(ServerMsgType.PlayerBuyChips, bob.Id);
             Assert.Equal((2, buyIn), (table.Info.Players.Count(p => p != null), table.Me.Money));
-            Assert.Equal(10000000 - buyIn, ann.Balance(Currency.USD));
+            Assert.Equal(start - buyIn, ann.Balance(Currency.USD));
 
             ann.Send(ClientMsg.Chat(oak.Id, "good luck"));
             var chat = bob.Next(ServerMsgType.Chat, ann.Id);
@@ -363,7 +395,7 @@ namespace CyneNor.Tests
             ann.Next(ServerMsgType.PlayerLeave, ann.Id);
             Assert.Null(table.Me);
             ann.Next(ServerMsgType.PlayerBalance);
-            Assert.Equal(10000000 - buyIn + stack, ann.Balance(Currency.USD));
+            Assert.Equal(start - buyIn + stack, ann.Balance(Currency.USD));
 
             // the hand is in the player's recent hands and replays from the server's record
             ann.Send(new ClientMsg { Type = ClientMsgType.HandHistory });
@@ -424,6 +456,7 @@ namespace CyneNor.Tests
         public async Task RegisterAndUnregisterMoveTheBuyIn()
         {
             var eve = await Client.LoginAsync(Names.New("eve"));
+            Payments.Fund(eve, "10");
             long start = eve.Balance(Currency.USD);
             var tournament = eve.Context.GetTournament(Tournament(eve, "Hold'em Ten"));
             eve.Send(ClientMsg.MTTView(tournament.Id, true));
@@ -457,6 +490,8 @@ namespace CyneNor.Tests
 
             var kim = await Client.LoginAsync(Names.New("kim"), port: port);
             var lou = await Client.LoginAsync(Names.New("lou"), port: port);
+            Payments.Fund(kim, "10", app.Services.GetRequiredService<Lobby>());
+            Payments.Fund(lou, "10", app.Services.GetRequiredService<Lobby>());
             var tournament = lou.Context.GetTournament(Tournament(lou, "Hold'em Ten"));
             kim.Send(ClientMsg.MTTRegister(tournament.Id, true));
             lou.Send(ClientMsg.MTTRegister(tournament.Id, true));
@@ -482,6 +517,7 @@ namespace CyneNor.Tests
         {
             // the codes TournamentRegistrationErrorHandler turns into its messages; its message box needs WPF
             var fay = await Client.LoginAsync(Names.New("fay"));
+            Payments.Fund(fay, "10");
             var open = Tournament(fay, "Hold'em Ten");
             fay.Send(ClientMsg.MTTRegister(open.Id, true));
             fay.Send(ClientMsg.MTTRegister(open.Id, true));
@@ -519,20 +555,21 @@ namespace CyneNor.Tests
         {
             var hal = await Client.LoginAsync(Names.New("hal"));
             var ida = await Client.LoginAsync(Names.New("ida"));
+            Payments.Fund(hal, "20");
             long amount = Formatting.ParseNumber("10", Currency.USD);
             ClientMsg Transfer(string to, long value) => new ClientMsg { Type = ClientMsgType.TransferMoney, Value = value, Value2 = (long)Currency.USD, Str1 = to, Str2 = "thanks" };
 
             hal.Send(Transfer(ida.Profile.Username, amount));
             Assert.Equal(Error.NoError, (Error)hal.Next(ServerMsgType.TransferMoneyResponse).Value);
-            Assert.Equal(10000000 - amount, hal.Balance(Currency.USD));
+            Assert.Equal(amount, hal.Balance(Currency.USD));
             ida.Next(ServerMsgType.PlayerBalance);
-            Assert.Equal(10000000 + amount, ida.Balance(Currency.USD));
+            Assert.Equal(amount, ida.Balance(Currency.USD));
 
             hal.Send(Transfer(Names.New("nobody"), amount));
             Assert.Equal(Error.NotFound, (Error)hal.Next(ServerMsgType.TransferMoneyResponse).Value);
-            hal.Send(Transfer(ida.Profile.Username, 10000000));
+            hal.Send(Transfer(ida.Profile.Username, 2 * amount));
             Assert.Equal(Error.InsuficientFunds, (Error)hal.Next(ServerMsgType.TransferMoneyResponse).Value);
-            Assert.Equal(10000000 - amount, hal.Balance(Currency.USD));
+            Assert.Equal(amount, hal.Balance(Currency.USD));
             await hal.CloseAsync();
             await ida.CloseAsync();
         }
