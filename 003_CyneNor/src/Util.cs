@@ -473,11 +473,6 @@ namespace CyneNor
 
         #endregion
 
-        #region Cashier
-
-        #endregion
-
-
         #region Table
 
         /// <summary>
@@ -526,7 +521,6 @@ namespace CyneNor
 
         #endregion
 
-
         #region Tournaments
 
         /// <summary>Brings the tournament's lobby to the front, or opens one.</summary>
@@ -562,7 +556,6 @@ namespace CyneNor
 
         #endregion
 
-
         #region Lobby
 
         public static void SetVisible(this DataGridColumn column, bool visible = true)
@@ -571,7 +564,6 @@ namespace CyneNor
         }
 
         #endregion
-
 
         #region Win32
 
