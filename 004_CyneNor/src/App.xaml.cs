@@ -18,6 +18,7 @@ namespace CyneNor
 
         public App()
         {
+            LogUtil.SetupLogging();
             DispatcherUnhandledException += App_DispatcherUnhandledException;
             ExceptionLog.OnException += ExceptionLog_OnException;
 
