@@ -37,7 +37,7 @@ namespace CyneNor
                     Tables.Add(new MixTableInfo
                     {
                         Variant = $"{++i}. {t.Variant.TypeToString(null)}{optBB}",
-                        Limit = GetLimitString(t.Limit),
+                        Limit = Util.GetLimitString(t.Limit),
                         Blinds = $"{Formatting.FormatNumberWithUnit(blind, currency, FormatingMode.SkipDecimalIfZero)}/{Formatting.FormatNumberWithUnit(blind2, currency, FormatingMode.SkipDecimalIfZero)}",
                         Ante = t.Ante != 0 ? Formatting.FormatNumberWithUnit(t.Ante, currency, FormatingMode.SkipDecimalIfZero) ?? "" : "-",
                         BringIn = t.BringIn != 0 ? Formatting.FormatNumberWithUnit(t.BringIn, currency, FormatingMode.SkipDecimalIfZero) ?? "" : "-"
@@ -47,22 +47,6 @@ namespace CyneNor
 
             OnPropertyChanged(nameof(RotateEvery));
             OnPropertyChanged(nameof(Tables));
-        }
-
-        string GetLimitString(LimitType limitType)
-        {
-            switch (limitType)
-            {
-                case LimitType.NoLimit:
-                    return "No Limit";
-
-                case LimitType.FixedLimit:
-                    return "Fixed Limit";
-
-                case LimitType.PotLimit:
-                    return "Pot Limit";
-            }
-            return "?";
         }
 
         public event PropertyChangedEventHandler? PropertyChanged;

@@ -135,7 +135,7 @@ namespace CyneNor
                 case LimitType.NoLimit: return "No Limit";
                 case LimitType.PotLimit: return "Pot Limit";
                 case LimitType.FixedLimit: return "Fixed Limit";
-                default: return "";
+                default: return "?";
             }
         }
 
