@@ -291,6 +291,8 @@ namespace CyneNor
 
             Table.OnTableInfo -= Handle_OnTableInfoDispatcher;
             Table.OnTableInfo += Handle_OnTableInfoDispatcher;
+            ucMySpells.OnRotateSeatsSpellActivated -= UcMySpells_OnRotateSeatsSpellActivated;
+            ucMySpells.OnRotateSeatsSpellActivated += UcMySpells_OnRotateSeatsSpellActivated;
 
             // players
             if (_playersUi.Count == 0)
@@ -485,6 +487,14 @@ namespace CyneNor
                         if (stats.TableId == Table.Id)
                             ucPlayerStats.Init(Table.CurrencyPlay, OBROZO.Current.MyId, stats.PlayStatistics);
                         break;
+                    case CustomMessageType.MixTablesDetails:
+                        var details = (MixTableVariantDetails)msg;
+                        if (details.IdTable == Table.Id)
+                        {
+                            MixTableDetailsViewModel = new MixTableDetailsViewModel(details, Table.Currency);
+                            tabMixTable.Visibility = Visibility.Visible;
+                        }
+                        break;
                     case CustomMessageType.MixTableVariantUpdate:
                         var update = (MixTableVariantUpdate)msg;
                         if (update.IdTable == Table.Id)
@@ -496,7 +506,19 @@ namespace CyneNor
                     case CustomMessageType.BountySpellExecuted:
                         var spell = ((JToken)msg).ToObject<BountySpellExecutedModel>();
                         if (Table.IsTournament && spell.IdTournament == Table.Tour.Id)
+                        {
                             ucBountySpellExecutedPopup.ExecuteSpell(spell, Table);
+                            ucMySpells.SetSpells(Table.Me?.PlayerSpells);
+                        }
+                        break;
+                    case CustomMessageType.AntiBotQuestion:
+                        if (Table.Me != null)
+                            ucCaptcha.SetQuestion((AntiBotQuestion)msg, Table.Id);
+                        break;
+                    case CustomMessageType.AskQuestion:
+                        var question = ((JToken)msg).ToObject<AskQuestion>();
+                        if (question.IdTable == Table.Id)
+                            ucAskQuestion.Display(question);
                         break;
                     case CustomMessageType.HandHistory:
                         if (Table.IsReplay)

@@ -68,6 +68,7 @@ namespace CyneNor
 				UpdateUIForPlayer(p);
 			});
 			publicCards.SetCards(info.PublicCards, info.CommunityCardsR2T1, info.CommunityCardsR2T2);
+			ucMySpells.SetSpells(me?.PlayerSpells);
 
 			Util.SetVisible(imgDealer, Table.Info.Players.Any(p => p != null && p.IsPlaying));
 
