@@ -14,6 +14,7 @@ namespace CyneNor.GameServer
         {
             Profile = profile;
             Password = password;
+            profile.Preferences = new MemberPreference { PlayerNotes = new Dictionary<int, string>(), PlayerColor = new Dictionary<int, string>() };
         }
 
         public MemberProfile Profile { get; }
@@ -31,6 +32,9 @@ namespace CyneNor.GameServer
         public List<HandPlayed> Hands { get; } = new List<HandPlayed>();
 
         public List<Gift> Gifts { get; } = new List<Gift>();
+
+        /// <summary>Tournament tickets; the stand-in grants none.</summary>
+        public List<TicketInfo> Tickets { get; } = new List<TicketInfo>();
 
         public long this[Currency currency, AccountType type]
         {

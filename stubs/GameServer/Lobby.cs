@@ -177,6 +177,7 @@ namespace CyneNor.GameServer
                     case ClientMsgType.BuyChips:
                     case ClientMsgType.ChangeStatus:
                     case ClientMsgType.Bid:
+                    case ClientMsgType.UseSpellRequest:
                         if (_tables.TryGetValue(msg.IdTable, out var table))
                             table.Handle(session, account, msg);
                         else
@@ -185,6 +186,16 @@ namespace CyneNor.GameServer
 
                     case ClientMsgType.Chat:
                         Chat(session, account, msg);
+                        break;
+
+                    case ClientMsgType.RequestMixedTablesDetails:
+                        if (_tables.TryGetValue((int)msg.Value, out var mixed) && mixed.Mix != null)
+                            session.Send(CustomMessageType.MixTablesDetails, mixed.Mix);
+                        break;
+
+                    case ClientMsgType.SetPlayerNotes:
+                    case ClientMsgType.SetPlayerColor:
+                        SetNote(account, msg);
                         break;
 
                     case ClientMsgType.GetTournamentSummary:
@@ -326,6 +337,7 @@ namespace CyneNor.GameServer
             session.Send(CustomMessageType.CurrenciesInfo, _currencies);
             session.Send(CustomMessageType.GatewaysInfo, Data.Gateways);
             session.Send(CustomMessageType.Gifts, account.Gifts);
+            session.Send(CustomMessageType.Tickets, account.Tickets);
             session.Send(account.BalanceKeys.Select(k => account.Balance(k.Item1, k.Item2)).ToArray());
             // the first profile a connection gets is what the client takes as logged in
             session.Send(CustomMessageType.MemberProfile, account.Profile);
@@ -347,6 +359,18 @@ namespace CyneNor.GameServer
             profile.Phone = update.Phone;
             profile.ProfileUpdated = true;
             account.Send(CustomMessageType.MemberProfile, profile);
+        }
+
+        /// <summary>A player's note or colour for another player; an empty one removes it.</summary>
+        private static void SetNote(Account account, ClientMsg msg)
+        {
+            var preferences = account.Profile.Preferences;
+            var notes = msg.Type == ClientMsgType.SetPlayerNotes ? preferences.PlayerNotes : preferences.PlayerColor;
+            if (string.IsNullOrEmpty(msg.Str1))
+                notes.Remove((int)msg.Value);
+            else
+                notes[(int)msg.Value] = msg.Str1;
+            account.Send(CustomMessageType.MemberPreference, preferences);
         }
 
         private void ChangePassword(Session session, Account account, ClientMsg msg)

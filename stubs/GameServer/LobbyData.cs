@@ -22,6 +22,9 @@ namespace CyneNor.GameServer
 
         public GatewaysInfo Gateways { get; set; }
 
+        /// <summary>The variants each mixed table rotates among, by table id.</summary>
+        public Dictionary<int, MixTableVariantDetails> MixTables { get; set; }
+
         public List<Gift> Gifts { get; set; }
 
         public List<TableSummary> Tables { get; set; }

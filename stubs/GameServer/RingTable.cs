@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using CyneNor.Models;
 using CyneNor.Server;
+using Newtonsoft.Json.Linq;
 
 namespace CyneNor.GameServer
 {
@@ -18,7 +19,7 @@ namespace CyneNor.GameServer
 
         public Account Account { get; }
 
-        public int Rank { get; }
+        public int Rank { get; set; }
 
         public long Money { get; set; }
 
@@ -44,6 +45,8 @@ namespace CyneNor.GameServer
 
         public List<Card> Cards { get; set; }
 
+        public PlayerSpells Spells { get; set; }
+
         public Player ToPlayer(bool showCards, bool isDealer)
         {
             return new Player
@@ -58,6 +61,7 @@ namespace CyneNor.GameServer
                 MoneyBidTotal = Total,
                 HasFold = Folded,
                 IsDealer = isDealer,
+                PlayerSpells = Spells,
                 Cards = Cards == null ? null : showCards ? Cards : HandRecord.Hidden(Cards.Count)
             };
         }
@@ -74,6 +78,7 @@ namespace CyneNor.GameServer
 
         private readonly Lobby _lobby;
         private readonly List<Card> _board = new List<Card>();
+        private readonly List<(Seat, Seat)> _rotations = new List<(Seat, Seat)>();
         private List<Card> _deck;
         private HandRecord _hand;
         private GameStatus _status = GameStatus.WaitingPlayers;
@@ -91,6 +96,13 @@ namespace CyneNor.GameServer
             Summary = summary;
             Tourney = tourney;
             Seats = new Seat[summary.MaxPlayers];
+            Mix = lobby.Data.MixTables?.GetValueOrDefault(summary.Id);
+            if (Mix != null)
+            {
+                Mix.IdTable = Id;
+                Mix.NumberOfTableInRotation = Mix.Tables.Count;
+                SetMixVariant(0);
+            }
         }
 
         public TableSummary Summary { get; }
@@ -101,7 +113,14 @@ namespace CyneNor.GameServer
 
         public HashSet<Session> Watchers { get; } = new HashSet<Session>();
 
+        /// <summary>A mixed table's variants and the one it plays now; null for other tables.</summary>
+        public MixTableVariantDetails Mix { get; }
+
         public int Id => Summary.Id;
+
+        private VariantType2 Variant => Mix?.CurrentVariant ?? Summary.Variant2;
+
+        private LimitType Limit => Mix?.Limit ?? Summary.Limit;
 
         public Currency Chips => Tourney == null ? Summary.Currency : Currency.Tournament;
 
@@ -166,6 +185,10 @@ namespace CyneNor.GameServer
                     if (seat != null && _hand != null && seat.Rank == _turn && msg.HandNumber == _hand.Number)
                         Act(seat, msg.Value2);
                     break;
+
+                case ClientMsgType.UseSpellRequest:
+                    CastSpell(session, seat, msg);
+                    break;
             }
         }
 
@@ -180,7 +203,7 @@ namespace CyneNor.GameServer
 
         public void SeatPlayer(Account account, int rank, long chips)
         {
-            Seats[rank] = new Seat(account, rank, chips);
+            Seats[rank] = new Seat(account, rank, chips) { Spells = Tourney?.Spells.GetValueOrDefault(account.Id) };
             Summary.PlayerCount = Seated.Count();
             _lobby.LiveRing(this);
         }
@@ -228,7 +251,9 @@ namespace CyneNor.GameServer
                 CurrentPlayerTurn = _turn >= 0 ? Seats[_turn].Account.Id : 0,
                 HighestBet = _highest,
                 SmallBlind = _hand != null ? _blind : Tourney?.Blind ?? Summary.Blind,
-                BlindLevel = Tourney?.Level ?? 0
+                BlindLevel = Tourney?.Level ?? 0,
+                VariantOverride2 = Mix?.CurrentVariant,
+                LimitOverride = Mix?.Limit
             };
             return Tag(new ServerMsg(ServerMsgType.Info) { Info = info });
         }
@@ -313,6 +338,8 @@ namespace CyneNor.GameServer
             _dealer = (ready.FirstOrDefault(s => s.Rank > _dealer) ?? ready[0]).Rank;
             // from the seat after the dealer round to the dealer
             var order = ready.OrderBy(s => (s.Rank - _dealer - 1 + Seats.Length) % Seats.Length).ToList();
+            if (Mix != null)
+                NextMixHand();
             _hand = new HandRecord { Number = _lobby.NextHandNumber() };
             foreach (var seat in Seated)
             {
@@ -333,12 +360,12 @@ namespace CyneNor.GameServer
             _status = GameStatus.PreFlop;
             if (Tourney != null && Tourney.Blind != _blind)
                 Broadcast(new ServerMsg(ServerMsgType.BlindLevel, 0, Tourney.Level, Tourney.Blind));
-            _blind = Tourney?.Blind ?? Summary.Blind;
+            _blind = Tourney?.Blind ?? Mix?.Blind ?? Summary.Blind;
             _highest = 0;
 
             // the header a replay starts from
             _hand.Events.Add(Tag(new ServerMsg(ServerMsgType.InfoCurrency, 0, (long)Chips)));
-            _hand.Events.Add(Tag(new ServerMsg(Tourney == null ? ServerMsgType.InfoTable : ServerMsgType.InfoTournament, 0, 0, 0, (long)Summary.Variant2) { Text = Summary.Name }));
+            _hand.Events.Add(Tag(new ServerMsg(Tourney == null ? ServerMsgType.InfoTable : ServerMsgType.InfoTournament, 0, 0, 0, (long)Variant) { Text = Summary.Name }));
             foreach (var seat in order)
                 _hand.Events.Add(Tag(new ServerMsg(ServerMsgType.InfoPlayer, seat.Account.Id) { PlayerData = seat.ToPlayer(false, seat.Rank == _dealer) }));
 
@@ -356,7 +383,7 @@ namespace CyneNor.GameServer
 
             foreach (var seat in order)
             {
-                seat.Cards = Draw(Summary.Variant2.NbCards());
+                seat.Cards = Draw(Variant.NbCards());
                 Deal(seat);
             }
 
@@ -413,7 +440,7 @@ namespace CyneNor.GameServer
         private long MaxBid(Seat seat)
         {
             long all = seat.Money + seat.Bid;
-            return Summary.Limit == LimitType.PotLimit ? Math.Min(all, PotRaise(seat)) : all;
+            return Limit == LimitType.PotLimit ? Math.Min(all, PotRaise(seat)) : all;
         }
 
         private void GiveTurn(Seat seat)
@@ -539,7 +566,7 @@ namespace CyneNor.GameServer
             foreach (var seat in live)
             {
                 Broadcast(new ServerMsg(ServerMsgType.RevealCard, seat.Account.Id) { Cards = seat.Cards });
-                var hand = new Hand(Summary.Variant2) { PlayerCards = seat.Cards.ToList(), PublicCards = _board.ToList(), Player = seat.ToPlayer(true, false) };
+                var hand = new Hand(Variant) { PlayerCards = seat.Cards.ToList(), PublicCards = _board.ToList(), Player = seat.ToPlayer(true, false) };
                 hand.Analyse();
                 hands[seat] = hand;
             }
@@ -598,7 +625,7 @@ namespace CyneNor.GameServer
                 {
                     HandNumber = hand.Number,
                     Date = hand.Date,
-                    Variant = Summary.Variant2,
+                    Variant = Variant,
                     TableName = Summary.Name,
                     TournamentName = Tourney?.Summary.Name,
                     IdTable = Id,
@@ -619,9 +646,74 @@ namespace CyneNor.GameServer
 
             foreach (var seat in players.Where(s => s.Leaving))
                 Leave(seat.Account);
+            RotateSeats();
             if (Tourney != null)
                 Eliminate(players);
             TryStartHand();
+        }
+
+        /// <summary>A mixed table plays each of its variants for RotateEvery hands, in turn.</summary>
+        private void NextMixHand()
+        {
+            if (Mix.HandNumber == Mix.RotateEvery)
+            {
+                Mix.HandNumber = 0;
+                SetMixVariant((Mix.RotateIndex + 1) % Mix.Tables.Count);
+                Broadcast(new ServerMsg(ServerMsgType.VariantChanged, 0, 0, (long)Mix.CurrentVariant));
+                Broadcast(new ServerMsg(ServerMsgType.LimitChanged, 0, (long)Mix.Limit));
+            }
+            Mix.HandNumber++;
+            var update = JObject.FromObject(Mix).ToObject<MixTableVariantUpdate>();
+            foreach (var session in Watchers)
+                session.Send(CustomMessageType.MixTableVariantUpdate, update);
+        }
+
+        private void SetMixVariant(int index)
+        {
+            var variant = Mix.Tables[index];
+            Mix.RotateIndex = index;
+            (Mix.CurrentVariant, Mix.Limit, Mix.Blind) = (variant.Variant, variant.Limit, variant.Blind);
+        }
+
+        /// <summary>The rotate-seats bounty spell: the caster and the chosen player swap seats once no hand runs.</summary>
+        private void CastSpell(Session session, Seat seat, ClientMsg msg)
+        {
+            var spell = seat?.Spells?.BountySpell;
+            var target = Seated.FirstOrDefault(s => s.Account.Id == msg.Value2 && s != seat);
+            var error = Tourney == null ? BountySpellErrorCodes.TableTypeIsNotTournament
+                : spell == null || spell.SpellVariant != (BountySpellVariant)msg.Value || spell.Status != SpellStatus.NotActivated ? BountySpellErrorCodes.PlayerHasNoSpell
+                : spell.SpellVariant != BountySpellVariant.RotateSeats ? BountySpellErrorCodes.UnsupportedSpell
+                : target == null ? BountySpellErrorCodes.RotationRejectedPlayerDoesntExist
+                : Seated.Count() < Tourney.Summary.BountySpellConfiguration.MinPlayersRequredToActivateSpell ? BountySpellErrorCodes.RejectedBuyNumberOfActivePlayers
+                : BountySpellErrorCodes.NoError;
+            session.Send(new ServerMsg(ServerMsgType.UseSpellResponse, 0, msg.Value, (long)error));
+            if (error != BountySpellErrorCodes.NoError)
+                return;
+
+            spell.Status = SpellStatus.Used;
+            _rotations.Add((seat, target));
+            if (_hand == null)
+                RotateSeats();
+            BountySpellPlayerModel Model(Seat s) => new BountySpellPlayerModel { IdPlayer = s.Account.Id, Name = s.Account.Name, Chips = s.Money, AvatarURL = s.Account.Profile.Avatar, PlayerSpells = s.Spells };
+            var affected = Model(target);
+            affected.Affected = affected.InvolvedInSpellExecution = true;
+            _lobby.Inform(Tourney);
+            var executed = new BountySpellExecutedModel { IdTournament = Tourney.Summary.Id, Spell = BountySpellVariant.RotateSeats, InitiatorPlayer = Model(seat), AffectedPlayers = new List<BountySpellPlayerModel> { affected } };
+            foreach (var watcher in Watchers)
+                watcher.Send(CustomMessageType.BountySpellExecuted, executed);
+        }
+
+        private void RotateSeats()
+        {
+            foreach (var (a, b) in _rotations.Where(r => Seats[r.Item1.Rank] == r.Item1 && Seats[r.Item2.Rank] == r.Item2))
+            {
+                (a.Rank, b.Rank) = (b.Rank, a.Rank);
+                Seats[a.Rank] = a;
+                Seats[b.Rank] = b;
+                foreach (var session in Watchers)
+                    session.Send(Info(session.Account));
+            }
+            _rotations.Clear();
         }
 
         /// <summary>Players out of chips leave the tournament; the last one left wins the prize pool.</summary>

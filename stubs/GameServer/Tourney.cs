@@ -28,6 +28,9 @@ namespace CyneNor.GameServer
 
         public HashSet<Session> Watchers { get; } = new HashSet<Session>();
 
+        /// <summary>The bounty spells of each player, by player id: in a tournament with a spell template, each holds the rotate-seats spell.</summary>
+        public Dictionary<int, PlayerSpells> Spells { get; } = new Dictionary<int, PlayerSpells>();
+
         /// <summary>Finishing position by player id.</summary>
         public Dictionary<int, int> Positions { get; } = new Dictionary<int, int>();
 
@@ -60,6 +63,12 @@ namespace CyneNor.GameServer
             account[Summary.Currency, AccountType.CashAvailable] -= Summary.EntryFeeWithHouseFee;
             Registered.Add(account);
             Summary.NbPlayerRegistered = Registered.Count;
+            if (Summary.BountySpellConfiguration?.IdBountySpellTemplate > 0)
+                Spells[account.Id] = new PlayerSpells
+                {
+                    BountySpell = new PlayerSpell { SpellVariant = BountySpellVariant.RotateSeats, ShowSpell = true },
+                    EarnedSpells = new List<PlayerSpell>()
+                };
             return Error.NoError;
         }
 
@@ -76,6 +85,7 @@ namespace CyneNor.GameServer
         {
             account[Summary.Currency, AccountType.CashAvailable] += Summary.EntryFeeWithHouseFee;
             Registered.Remove(account);
+            Spells.Remove(account.Id);
             Summary.NbPlayerRegistered = Registered.Count;
         }
 
@@ -97,6 +107,7 @@ namespace CyneNor.GameServer
                         NbChips = Table == null ? Summary.TournamentStartupChips : seat?.Money ?? 0,
                         IdTable = seat == null ? 0 : Table.Id,
                         PositionEnded = Positions.GetValueOrDefault(a.Id),
+                        PlayerSpells = Spells.GetValueOrDefault(a.Id),
                         EndingPrice = Positions.GetValueOrDefault(a.Id) == 1 ? Pool : 0
                     };
                 }).ToList()

@@ -409,6 +409,35 @@ namespace CyneNor.Tests
         }
 
         [Fact]
+        public async Task AMixedTableSendsItsVariantsAndChangesVariantAfterItsHands()
+        {
+            var kit = await Client.LoginAsync(Names.New("kit"));
+            var lee = await Client.LoginAsync(Names.New("lee"));
+            kit.Send(new ClientMsg { Type = ClientMsgType.GetTables, Currency = Currency.PlayMoney, Filters = new ClientMsg.TableFilters { TableType = TableType.Ring } });
+            var maple = kit.Next<List<TableSummary>>(CustomMessageType.TableSummaries).Single(t => t.IsMixTable);
+            var table = kit.Open(kit.Context.JoinTable(maple));
+            kit.Send(new ClientMsg { Type = ClientMsgType.RequestMixedTablesDetails, Value = maple.Id });
+            // the details WinTable hands to MixTableDetailsViewModel, whose limit names need WPF
+            var reply = kit.Next<MixTableVariantDetails>(CustomMessageType.MixTablesDetails);
+            Assert.Equal((maple.Id, 2, reply.Tables[0].Variant), (reply.IdTable, reply.Tables.Count, table.Variant));
+
+            // both fold every hand; after RotateEvery hands the table plays the next variant
+            kit.Send(ClientMsg.TakeSeat(maple.Id, 0));
+            kit.Send(ClientMsg.BuyChips(maple.Id, maple.BB * maple.TakeSeatMin));
+            lee.Send(ClientMsg.TakeSeat(maple.Id, 1));
+            lee.Send(ClientMsg.BuyChips(maple.Id, maple.BB * maple.TakeSeatMin));
+            ServerMsg msg;
+            while ((msg = kit.Next(m => m.Type == ServerMsgType.PlayerTurnChange || m.Type == ServerMsgType.VariantChanged)).Type == ServerMsgType.PlayerTurnChange)
+                (msg.IdPlayer == kit.Id ? kit : lee).Send(ClientMsg.Bid(maple.Id, table.Info.HandNumber, -1));
+            kit.Next(ServerMsgType.LimitChanged);
+            Assert.Equal((reply.Tables[1].Variant, reply.Tables[1].Limit), (table.Variant, table.Limit));
+            var update = kit.Next<MixTableVariantUpdate>(CustomMessageType.MixTableVariantUpdate);
+            Assert.Equal((1, 1, table.Variant), (update.RotateIndex, update.HandNumber, update.CurrentVariant));
+            await kit.CloseAsync();
+            await lee.CloseAsync();
+        }
+
+        [Fact]
         public async Task BuyInAboveTheTableMaximumOrBeyondTheBalanceIsRefused()
         {
             // the codes WinTable hands to TableErrorMessageHandler, whose message control needs WPF
@@ -434,9 +463,9 @@ namespace CyneNor.Tests
     [Collection("GameServer")]
     public class GameServerTournamentTests
     {
-        private static TournamentSummary Tournament(Client client, string name)
+        private static TournamentSummary Tournament(Client client, string name, Currency currency = Currency.USD)
         {
-            client.Send(new ClientMsg { Type = ClientMsgType.GetTables, Currency = Currency.USD, Filters = new ClientMsg.TableFilters { TableType = TableType.Tournament } });
+            client.Send(new ClientMsg { Type = ClientMsgType.GetTables, Currency = currency, Filters = new ClientMsg.TableFilters { TableType = TableType.Tournament } });
             return client.Next<List<TournamentSummary>>(CustomMessageType.TournamentsSummaries).Single(t => t.Name == name);
         }
 
@@ -475,6 +504,29 @@ namespace CyneNor.Tests
             Assert.False(tournament.Summary.ImRegistered);
             Assert.Equal(start, eve.Balance(Currency.USD));
             await eve.CloseAsync();
+        }
+
+        [Fact]
+        public async Task RegisteringInThePlayMoneyTournamentThroughTheClientThenUnregistering()
+        {
+            var ivy = await Client.LoginThroughFlowAsync(Names.New("ivy"), "secret");
+            Assert.Empty(ivy.Last<List<TicketInfo>>(CustomMessageType.Tickets));
+            OBROZO.ChangeCurrent((OBROZO)ivy.Connection);
+            long start = ivy.Balance(Currency.PlayMoney);
+            var summary = Tournament(ivy, "Play Money Freezeout", Currency.PlayMoney);
+            Assert.True(summary.CanRegister());
+            var tournament = ivy.Context.GetTournament(summary);
+
+            OBROZO.TournamentRegister(tournament.Id, true);
+            Process(tournament, ivy.Next<TournamentInformation>(CustomMessageType.TournamentInformation));
+            Assert.True(tournament.Summary.CanUnRegister());
+            Assert.Equal(start - tournament.Summary.EntryFeeWithHouseFee, ivy.Balance(Currency.PlayMoney));
+
+            OBROZO.TournamentRegister(tournament.Id, false);
+            Process(tournament, ivy.Next<TournamentInformation>(CustomMessageType.TournamentInformation));
+            Assert.True(tournament.Summary.CanRegister());
+            Assert.Equal(start, ivy.Balance(Currency.PlayMoney));
+            await ivy.CloseAsync();
         }
 
         [Fact]
