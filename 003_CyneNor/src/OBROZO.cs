@@ -882,7 +882,7 @@ namespace CyneNor
                         break;
 
                     case CustomMessageType.GatewaysInfo:
-                        Gateways = obj.ToObject<GatewaysInfo>();
+                        HandleGatewaysInfo(obj.ToObject<GatewaysInfo>());
                         OnCustomMessage?.Invoke(this, type, obj);
                         break;
 
@@ -1181,6 +1181,14 @@ namespace CyneNor
             {
                 Send(ClientMsg.MTTView(msg.IdTournament, true));
             }
+        }
+
+        /// <summary>The lobby shows its deposit and withdrawal entries for the gateways the server lists at login.</summary>
+        public void HandleGatewaysInfo(GatewaysInfo gateways)
+        {
+            Gateways = gateways;
+            gateways?.DepositResponse?.DepositGateways?.ForEach(g => SettingsProgram.DepositGateways.Add(g.Name));
+            gateways?.WithdrawResponse?.WithdrawGateways?.ForEach(g => SettingsProgram.WithdrawalGateways.Add(g.Name));
         }
 
         private void HandleMTTTableAssigned(ServerMsg msg)

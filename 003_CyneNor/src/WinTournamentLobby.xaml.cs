@@ -659,7 +659,7 @@ namespace CyneNor
                     {
                         this.Dispatcher.BeginInvoke(new Action(() =>
                         {
-                            OpenMyTableIfPossible();
+                            Util.ShowTableWindow(null, Tour, (int)msg.Value, false);
                         }));
                     }
                     this.Dispatcher.BeginInvoke(new Action(() => { UpdateTableListing(); }));

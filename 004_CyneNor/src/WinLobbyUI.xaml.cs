@@ -147,7 +147,7 @@ namespace CyneNor
             get
             {
                 // Has no can-execute delegate, so the recent-hand buttons are always enabled. The
-                // parameter is each hand's Id, bound as CommandParameter in the menu template.
+                // parameter is each hand's HandNumber, bound as CommandParameter in the menu template.
                 return _viewReplayCommand ?? (_viewReplayCommand = new Common.RelayCommand(param =>
                 {
                     this.ViewReplayCommandExecute(param);
@@ -157,8 +157,7 @@ namespace CyneNor
 
         private void ViewReplayCommandExecute(object param)
         {
-            // Unboxing with (long) works only if the bound Id arrives boxed as a long; any other
-            // boxed type throws InvalidCastException. After this the flow is the same as
+            // The bound HandNumber arrives boxed as a long. After this the flow is the same as
             // buttonReplay_Click.
             HandReplayer.ViewReplay((long)param);
             CloseReplayerMenuAndAcitvateReplayerWindow();
@@ -1491,8 +1490,8 @@ namespace CyneNor
         }
 
         /// <summary>
-        /// Clears the saved credentials. The App mutex is released before the same executable is
-        /// started again, so the new process can acquire it. Then this process shuts down.
+        /// Clears the saved credentials. The App mutex, where App took it, is released before the same executable
+        /// is started again with the same arguments, so the new process can acquire it. Then this process shuts down.
         /// </summary>
         private void menuLogout_Click(object sender, RoutedEventArgs e)
         {
@@ -1504,8 +1503,9 @@ namespace CyneNor
             SettingsLocal.Current.Username = string.Empty;
             SettingsLocal.Current.Password = string.Empty;
             SettingsLocal.Current.Save();
-            App.Mutex.ReleaseMutex();
-            Process.Start(Environment.ProcessPath);
+            if (!SettingsProgram.IsDemoServer)
+                App.Mutex.ReleaseMutex();
+            Process.Start(Environment.ProcessPath, Environment.GetCommandLineArgs().Skip(1));
             Application.Current.Shutdown();
             Environment.Exit(0);
         }
@@ -1528,7 +1528,7 @@ namespace CyneNor
             }
             var casino = new uc.ucCasino();
             casino.Init();
-            new Window { Owner = this, Title = Dic.Get("CasinoGames"), Content = casino, Width = 1100, Height = 700 }.Show();
+            new Window { Owner = this, Tag = "casino", Title = Dic.Get("CasinoGames"), Content = casino, Width = 1100, Height = 700 }.Show();
         }
 
         /// <summary>
@@ -1789,12 +1789,12 @@ namespace CyneNor
                     return;
 
                 // Confirmation from the server I'm about to seat out a tournament
-                if (msg.IdTable != 0 && msg.Type == ServerMsgType.MTTTableAssigned && msg.IdPlayer == sender.MyId)
+                if (msg.Value != 0 && msg.Type == ServerMsgType.MTTTableAssigned && msg.IdPlayer == sender.MyId)
                 {
                     this.Dispatcher.Invoke(new Action(() =>
                     {
-                        if (FindWindowTable(msg.IdTable) == null)
-                            LoadTable(null, idTable: msg.IdTable);
+                        if (FindWindowTable((int)msg.Value) == null)
+                            LoadTable(null, idTable: (int)msg.Value);
                     }), null);
                 }
             }

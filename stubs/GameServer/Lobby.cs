@@ -291,7 +291,8 @@ namespace CyneNor.GameServer
         private void Login(Session session, ClientMsg msg)
         {
             var name = msg.Str1?.Trim();
-            if (string.IsNullOrEmpty(name) || string.IsNullOrEmpty(msg.Str2))
+            // an empty password creates no account; for an existing one it is a wrong password
+            if (string.IsNullOrEmpty(name) || string.IsNullOrEmpty(msg.Str2) && !_accounts.ContainsKey(name))
             {
                 session.Send(Err(Error.LoginUserNotFound));
                 return;
@@ -322,7 +323,8 @@ namespace CyneNor.GameServer
             session.Account = account;
             account.Sessions.Add(session);
 
-            session.Send(CustomMessageType.Settings, Data.Settings);
+            // a setting may name a page of this server: {host} is the address the client reached it at
+            session.Send(CustomMessageType.Settings, Data.Settings.ToDictionary(s => s.Key, s => s.Value.Replace("{host}", session.Host)));
             session.Send(CustomMessageType.CurrenciesInfo, _currencies);
             session.Send(CustomMessageType.GatewaysInfo, Data.Gateways);
             session.Send(CustomMessageType.Gifts, account.Gifts);

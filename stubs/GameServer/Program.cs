@@ -57,6 +57,9 @@ namespace CyneNor.GameServer
             // the page a deposit opens: the stand-in for the payment provider's receipt
             app.MapGet("/cashier/{id:long}", (long id) => lobby.Receipt(id));
 
+            // the live support page the lobby opens with the player's name and email
+            app.MapGet("/support", (string name, string email) => $"Live support (stand-in): no agent is online. Opened for {name} <{email}>.");
+
             // REST calls of the client (RestApiClientService), authorized by the token from GetAuthToken
             app.MapGet("/v1/casino/games", (HttpRequest request) => lobby.IsToken(request.Headers["Token"])
                 ? Results.Json(new { CategoriesWithGames = new object[0] })

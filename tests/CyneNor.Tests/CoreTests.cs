@@ -48,14 +48,14 @@ namespace CyneNor.Tests
             try
             {
                 Dic.LangOverided = "en";
-                Assert.Equal("Deposit...", Dic.Get("LobbyDeposit"));
+                Assert.Equal("Deposit", Dic.Get("LobbyDeposit"));
                 Assert.Equal("Quit", Dic.Get("LobbyExit")); // the override file wins
                 Assert.Equal("*** NOT FOUND NoSuchCode ***", Dic.Get("NoSuchCode"));
                 Assert.Equal("fallback", Dic.Get("NoSuchCode", "fallback"));
 
                 Dic.LangOverided = "fr";
                 Assert.Equal("Bonjour", Dic.Get("TestOnlyFrench"));
-                Assert.Equal("Deposit...", Dic.Get("LobbyDeposit")); // blank French cell takes the English text
+                Assert.Equal("Deposit", Dic.Get("LobbyDeposit")); // blank French cell takes the English text
 
                 Dic.LangOverided = "xx";
                 Assert.Equal("LobbyDeposit", Dic.Get("LobbyDeposit")); // a language with no column shows the code

@@ -258,6 +258,18 @@ namespace CyneNor.Tests
             Assert.Equal(Error.LoginWrongPassword, (Error)bea.Next(ServerMsgType.Error).Value);
             await bea.CloseAsync();
         }
+
+        [Fact]
+        public async Task TheGatewaysListedAtLoginShowTheLobbysDepositAndWithdrawalEntries()
+        {
+            var cid = await Client.LoginAsync(Names.New("cid"));
+            // as OBROZO hands on the GatewaysInfo that comes before the lobby is built
+            cid.Context.HandleGatewaysInfo(cid.Last<GatewaysInfo>(CustomMessageType.GatewaysInfo));
+            Assert.Equal("StandInCard", cid.Context.Gateways.DepositResponse.DepositGateways.Single().Name);
+            Assert.Contains("StandInCard", SettingsProgram.DepositGateways);
+            Assert.Contains("StandInBank", SettingsProgram.WithdrawalGateways);
+            await cid.CloseAsync();
+        }
     }
 
     [Collection("GameServer")]
