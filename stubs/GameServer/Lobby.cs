@@ -299,7 +299,7 @@ namespace CyneNor.GameServer
 
             if (!_accounts.TryGetValue(name, out var account))
             {
-                account = new Account(new MemberProfile { Id = ++_nextAccountId, Username = name }, msg.Str2);
+                account = new Account(new MemberProfile { Id = ++_nextAccountId, Username = name, ProfileForm = Data.ProfileForm }, msg.Str2);
                 foreach (var balance in Data.StartingBalances)
                     account[balance.Currency, balance.Type] += balance.Amount;
                 foreach (var gift in Data.Gifts)
@@ -323,6 +323,7 @@ namespace CyneNor.GameServer
             account.Sessions.Add(session);
 
             session.Send(CustomMessageType.Settings, Data.Settings);
+            session.Send(CustomMessageType.SkinsInfo, Data.SkinsInfo);
             session.Send(CustomMessageType.CurrenciesInfo, _currencies);
             session.Send(CustomMessageType.GatewaysInfo, Data.Gateways);
             session.Send(CustomMessageType.Gifts, account.Gifts);

@@ -27,6 +27,14 @@ namespace CyneNor.GameServer
         public List<TableSummary> Tables { get; set; }
 
         public List<TourneyData> Tournaments { get; set; }
+
+        /// <summary>The fields the account window shows, with their rules: those the profile update copies.</summary>
+        public List<ProfileFormElement> ProfileForm { get; set; }
+
+        public SkinsInfo SkinsInfo { get; set; }
+
+        /// <summary>The casino's categories and games as v1/casino/games answers them (kept as JSON: the client's model holds a WPF view).</summary>
+        public JObject Casino { get; set; }
     }
 
     public sealed class StartingBalance

@@ -11,11 +11,13 @@
  */
 using System;
 using System.IO;
+using System.Linq;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
+using Newtonsoft.Json.Linq;
 
 namespace CyneNor.GameServer
 {
@@ -59,12 +61,25 @@ namespace CyneNor.GameServer
 
             // REST calls of the client (RestApiClientService), authorized by the token from GetAuthToken
             app.MapGet("/v1/casino/games", (HttpRequest request) => lobby.IsToken(request.Headers["Token"])
-                ? Results.Json(new { CategoriesWithGames = new object[0] })
+                ? Results.Content(lobby.Data.Casino.ToString(), "application/json")
                 : Results.Unauthorized());
+            app.MapGet("/v1/casino/games/launchUrl", (HttpRequest request, string gameCode) => !lobby.IsToken(request.Headers["Token"]) ? Results.Unauthorized()
+                : CasinoGame(lobby, gameCode) == null ? Results.NotFound()
+                : Results.Json(new { Url = $"http://{request.Host}/casino/{Uri.EscapeDataString(gameCode)}", GameCode = gameCode }));
+
+            // the page a casino game opens: it names the game; no game runs on the stand-in
+            app.MapGet("/casino/{gameCode}", (string gameCode) => CasinoGame(lobby, gameCode) is JToken game
+                ? $"{game["Name"]}: a stand-in casino page; no game runs on this server."
+                : "No such game.");
 
             app.Urls.Add($"http://127.0.0.1:{port}");
             app.Start();
             return app;
+        }
+
+        private static JToken CasinoGame(Lobby lobby, string gameCode)
+        {
+            return lobby.Data.Casino.SelectTokens("CategoriesWithGames[*].Games[*]").FirstOrDefault(game => (string)game["GameCode"] == gameCode);
         }
     }
 }

@@ -290,9 +290,15 @@ namespace CyneNor.Tests
             dee.Send(withdrawal);
             Assert.Equal(Error.DepositRequiresProfileUpdate, dee.Next(ServerMsgType.RequestWithdrawalResponse).ErrorCode);
 
-            // the account window sends the edited profile itself
-            var profile = dee.Profile;
-            (profile.FirstName, profile.LastName, profile.City, profile.State, profile.Country) = ("Dee", "Dunn", "Oslo", "Oslo", "NOR");
+            // the account window's fields, built from the profile form the server sends, checked and saved as the window does
+            var fields = ProfileFormField.FromProfile(dee.Profile);
+            Assert.Equal(new[] { "FirstName", "LastName", "Email", "Address", "City", "State", "Zip", "Country", "Phone" }, fields.Select(f => f.Element.Name));
+            Assert.Equal(new[] { "FirstName", "LastName", "City", "State", "Country" }, fields.Where(f => !f.IsValid).Select(f => f.Element.Name));
+            foreach (var (name, value) in new[] { ("FirstName", "Dee"), ("LastName", "Dunn"), ("City", "Oslo"), ("State", "Oslo"), ("Country", "NOR") })
+                fields.Single(f => f.Element.Name == name).Value = value;
+            Assert.All(fields, f => Assert.True(f.IsValid));
+            var profile = JObject.FromObject(dee.Profile).ToObject<MemberProfile>();
+            fields.ForEach(f => f.ApplyTo(profile));
             profile.Type = ClientMsgType.UpdateMemberProfile;
             await dee.Connection.SendAsync(profile, ClientMsgType.UpdateMemberProfile);
             Assert.True(dee.Next<MemberProfile>(CustomMessageType.MemberProfile).IsCompleteForWithdrawal);
