@@ -300,7 +300,7 @@ namespace CyneNor.GameServer
 
             if (!_accounts.TryGetValue(name, out var account))
             {
-                account = new Account(new MemberProfile { Id = ++_nextAccountId, Username = name }, msg.Str2);
+                account = new Account(new MemberProfile { Id = ++_nextAccountId, Username = name, ProfileForm = Data.ProfileForm }, msg.Str2);
                 foreach (var balance in Data.StartingBalances)
                     account[balance.Currency, balance.Type] += balance.Amount;
                 foreach (var gift in Data.Gifts)
@@ -325,6 +325,7 @@ namespace CyneNor.GameServer
 
             // a setting may name a page of this server: {host} is the address the client reached it at
             session.Send(CustomMessageType.Settings, Data.Settings.ToDictionary(s => s.Key, s => s.Value.Replace("{host}", session.Host)));
+            session.Send(CustomMessageType.SkinsInfo, Data.SkinsInfo);
             session.Send(CustomMessageType.CurrenciesInfo, _currencies);
             session.Send(CustomMessageType.GatewaysInfo, Data.Gateways);
             session.Send(CustomMessageType.Gifts, account.Gifts);
