@@ -258,6 +258,18 @@ namespace CyneNor.Tests
             Assert.Equal(Error.LoginWrongPassword, (Error)bea.Next(ServerMsgType.Error).Value);
             await bea.CloseAsync();
         }
+
+        [Fact]
+        public async Task TheGatewaysListedAtLoginShowTheLobbysDepositAndWithdrawalEntries()
+        {
+            var cid = await Client.LoginAsync(Names.New("cid"));
+            // as OBROZO hands on the GatewaysInfo that comes before the lobby is built
+            cid.Context.HandleGatewaysInfo(cid.Last<GatewaysInfo>(CustomMessageType.GatewaysInfo));
+            Assert.Equal("StandInCard", cid.Context.Gateways.DepositResponse.DepositGateways.Single().Name);
+            Assert.Contains("StandInCard", SettingsProgram.DepositGateways);
+            Assert.Contains("StandInBank", SettingsProgram.WithdrawalGateways);
+            await cid.CloseAsync();
+        }
     }
 
     [Collection("GameServer")]
@@ -290,9 +302,15 @@ namespace CyneNor.Tests
             dee.Send(withdrawal);
             Assert.Equal(Error.DepositRequiresProfileUpdate, dee.Next(ServerMsgType.RequestWithdrawalResponse).ErrorCode);
 
-            // the account window sends the edited profile itself
-            var profile = dee.Profile;
-            (profile.FirstName, profile.LastName, profile.City, profile.State, profile.Country) = ("Dee", "Dunn", "Oslo", "Oslo", "NOR");
+            // the account window's fields, built from the profile form the server sends, checked and saved as the window does
+            var fields = ProfileFormField.FromProfile(dee.Profile);
+            Assert.Equal(new[] { "FirstName", "LastName", "Email", "Address", "City", "State", "Zip", "Country", "Phone" }, fields.Select(f => f.Element.Name));
+            Assert.Equal(new[] { "FirstName", "LastName", "City", "State", "Country" }, fields.Where(f => !f.IsValid).Select(f => f.Element.Name));
+            foreach (var (name, value) in new[] { ("FirstName", "Dee"), ("LastName", "Dunn"), ("City", "Oslo"), ("State", "Oslo"), ("Country", "NOR") })
+                fields.Single(f => f.Element.Name == name).Value = value;
+            Assert.All(fields, f => Assert.True(f.IsValid));
+            var profile = JObject.FromObject(dee.Profile).ToObject<MemberProfile>();
+            fields.ForEach(f => f.ApplyTo(profile));
             profile.Type = ClientMsgType.UpdateMemberProfile;
             await dee.Connection.SendAsync(profile, ClientMsgType.UpdateMemberProfile);
             Assert.True(dee.Next<MemberProfile>(CustomMessageType.MemberProfile).IsCompleteForWithdrawal);
