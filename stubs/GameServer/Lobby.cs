@@ -535,7 +535,7 @@ namespace CyneNor.GameServer
                 data.Events = hand.EventsFor(account.Id);
 
             if (msg.Type == ClientMsgType.HandReplay)
-                session.Send(new ServerMsg(ServerMsgType.HandReplay, 0, msg.Value) { Text = JsonConvert.SerializeObject(data) });
+                session.Send(new ServerMsg(ServerMsgType.HandReplay, 0, msg.Value) { Text = JToken.FromObject(data, Session.Json).ToString(Newtonsoft.Json.Formatting.None) });
             else
                 session.Send(CustomMessageType.HandReplayData, data);
         }

@@ -5,6 +5,7 @@ using System.Text;
 using System.Threading;
 using System.Threading.Channels;
 using System.Threading.Tasks;
+using CyneNor.Models;
 using CyneNor.Server;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -24,6 +25,9 @@ namespace CyneNor.GameServer
             _socket = socket;
             Host = host;
         }
+
+        /// <summary>Serializes what the stand-in sends: the client's models, spells written by their own values.</summary>
+        public static JsonSerializer Json { get; } = JsonSerializer.Create(new JsonSerializerSettings { Converters = { new PlayerSpellConverter() } });
 
         public string Host { get; }
 
@@ -95,7 +99,7 @@ namespace CyneNor.GameServer
             var frame = new JObject
             {
                 ["Response"] = name,
-                [name] = payload == null ? JValue.CreateNull() : JToken.FromObject(payload)
+                [name] = payload == null ? JValue.CreateNull() : JToken.FromObject(payload, Json)
             };
             _outbox.Writer.TryWrite(frame.ToString(Newtonsoft.Json.Formatting.None));
         }
@@ -103,6 +107,22 @@ namespace CyneNor.GameServer
         public void Send(params ServerMsg[] msgs)
         {
             Send(CustomMessageType.ServerMsg, msgs);
+        }
+    }
+
+    /// <summary>A spell's display name and description are read from the client's own settings, so only its values are written.</summary>
+    public sealed class PlayerSpellConverter : JsonConverter<PlayerSpell>
+    {
+        public override bool CanRead => false;
+
+        public override void WriteJson(JsonWriter writer, PlayerSpell value, JsonSerializer serializer)
+        {
+            JObject.FromObject(new { value.SpellVariant, value.Status, value.ShowSpell, value.UseSpellAgainst }).WriteTo(writer);
+        }
+
+        public override PlayerSpell ReadJson(JsonReader reader, Type objectType, PlayerSpell existingValue, bool hasExistingValue, JsonSerializer serializer)
+        {
+            throw new NotSupportedException();
         }
     }
 }
