@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Http;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Threading.Tasks;
@@ -11,6 +12,7 @@ using CyneNor.GameServer;
 using CyneNor.Models;
 using CyneNor.Server;
 using CyneNor.Server.Models;
+using CyneNor.Services;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json;
@@ -58,7 +60,7 @@ namespace CyneNor.Tests
 
     /// <summary>
     /// A player connected through the client's own WebsocketConnection. The ServerMsgs it receives are
-    /// routed the way OBROZO routes them (Info fixed up, table messages to the open Table), because
+    /// routed the way OBROZO routes them (Info fixed up, table messages to the open Table, OBROZO's OnServerMsg raised), because
     /// OBROZO's own receive handler needs WPF and can't run here.
     /// </summary>
     public sealed class Client
@@ -181,6 +183,8 @@ namespace CyneNor.Tests
                         _balances[((Currency)msg.Value2, (AccountType)msg.Values[0])] = msg.Value;
                     if (_table != null && msg.IdTable == _table.Id)
                         _table.ProcessMessage(msg, Context);
+                    if (Connection is OBROZO obrozo)
+                        (typeof(OBROZO).GetField(nameof(OBROZO.OnServerMsg), BindingFlags.NonPublic | BindingFlags.Instance).GetValue(obrozo) as OBROZO.OnServerMsgHandler)?.Invoke(obrozo, msg);
                     _msgs.Enqueue(msg);
                 }
             }
@@ -547,17 +551,23 @@ namespace CyneNor.Tests
             await ivy.CloseAsync();
         }
 
-        [Fact]
-        public async Task AtStartTimeTheRegisteredPlayersSitAtATournamentTable()
+        /// <summary>A server of its own whose tournament of that name starts two seconds after it.</summary>
+        private static (WebApplication App, int Port) StartsSoon(string tournament)
         {
-            // a server of its own whose first tournament starts two seconds after it
             var data = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "lobby.json")));
-            data["Tournaments"][0]["Summary"]["StartIn"] = 2;
+            data["Tournaments"].Single(t => (string)t["Summary"]["Name"] == tournament)["Summary"]["StartIn"] = 2;
             string file = Path.GetTempFileName();
             File.WriteAllText(file, data.ToString());
             int port = GameServerFixture.FreePort();
             var app = Program.Start(port, file);
+            File.Delete(file);
+            return (app, port);
+        }
 
+        [Fact]
+        public async Task AtStartTimeTheRegisteredPlayersSitAtATournamentTable()
+        {
+            var (app, port) = StartsSoon("Hold'em Ten");
             var kim = await Client.LoginAsync(Names.New("kim"), port: port);
             var lou = await Client.LoginAsync(Names.New("lou"), port: port);
             Payments.Fund(kim, "10", app.Services.GetRequiredService<Lobby>());
@@ -579,7 +589,40 @@ namespace CyneNor.Tests
             await kim.CloseAsync();
             await lou.CloseAsync();
             await app.StopAsync();
-            File.Delete(file);
+        }
+
+        [Fact]
+        public async Task ARotateSeatsSpellSwapsTheTwoPlayersSeatsOnce()
+        {
+            var (app, port) = StartsSoon("Spell Bounty");
+            var max = await Client.LoginAsync(Names.New("max"), port: port);
+            var ned = await Client.LoginAsync(Names.New("ned"), port: port);
+            var tournament = ned.Context.GetTournament(Tournament(ned, "Spell Bounty", Currency.PlayMoney));
+            max.Send(ClientMsg.MTTRegister(tournament.Id, true));
+            ned.Send(ClientMsg.MTTRegister(tournament.Id, true));
+            var table = ned.Open(ned.Context.JoinTableInTournament((int)ned.Next(ServerMsgType.MTTTableAssigned, ned.Id).Value, tournament));
+            Assert.Equal(new[] { max.Id, ned.Id }, table.Info.Players.Where(p => p != null).Select(p => p.Id).OrderBy(id => id));
+            // what ucMySpells shows
+            Assert.Equal((BountySpellVariant.RotateSeats, SpellStatus.NotActivated), (table.Me.PlayerSpells.BountySpell.SpellVariant, table.Me.PlayerSpells.BountySpell.Status));
+            var ranks = (max: table.FindPlayer(max.Id).Rank, ned: table.Me.Rank);
+
+            // max picks ned, as WinTable.OnBountyPlayerSelected sends it
+            var cast = new ClientMsg { Type = ClientMsgType.UseSpellRequest, IdTable = table.Id, Value = 5, Value2 = ned.Id };
+            max.Send(cast);
+            Assert.Equal(BountySpellErrorCodes.NoError, (BountySpellErrorCodes)max.Next(ServerMsgType.UseSpellResponse).Value2);
+            var executed = ned.Next<BountySpellExecutedModel>(CustomMessageType.BountySpellExecuted);
+            Assert.Equal((max.Id, ned.Id), (executed.InitiatorPlayer.IdPlayer, executed.AffectedPlayers.Single().IdPlayer));
+            max.Send(cast);
+            Assert.Equal(BountySpellErrorCodes.PlayerHasNoSpell, (BountySpellErrorCodes)max.Next(ServerMsgType.UseSpellResponse).Value2);
+
+            // the seats swap once no hand runs: whoever is to act in a running hand folds
+            ServerMsg msg;
+            while ((msg = ned.Next(m => m.Type == ServerMsgType.PlayerTurnChange || m.Type == ServerMsgType.Info)).Type == ServerMsgType.PlayerTurnChange)
+                (msg.IdPlayer == max.Id ? max : ned).Send(ClientMsg.Bid(table.Id, table.Info.HandNumber, -1));
+            Assert.Equal((ranks.ned, ranks.max), (table.FindPlayer(max.Id).Rank, table.Me.Rank));
+            await max.CloseAsync();
+            await ned.CloseAsync();
+            await app.StopAsync();
         }
 
         [Fact]
@@ -658,6 +701,35 @@ namespace CyneNor.Tests
             var again = await Client.LoginAsync(name, "renewed");
             Assert.Equal(name, again.Profile?.Username);
             await again.CloseAsync();
+        }
+
+        [Fact]
+        public async Task TheCasinoListsItsGamesAndOpensAGamesPage()
+        {
+            var kay = await Client.LoginThroughFlowAsync(Names.New("kay"), "secret");
+            OBROZO.ChangeCurrent((OBROZO)kay.Connection);
+            // the calls ucCasino makes (SettingsLocal's real money, which needs WPF, is the stand-in's USD);
+            // a first call, or one answered 404, asks the server for the auth token over the connection
+            Task<T> Get<T>(string path, string gameCode = null) => RestApiClientService.Current.GetAsyncRaw<T>(path, gameCode == null
+                ? new Dictionary<string, string> { { "casinoName", "Hub88" }, { "limit", "0" } }
+                : new Dictionary<string, string> { { "casinoName", "Hub88" }, { "gameCode", gameCode }, { "currency", Currency.USD.ToString() }, { "isMobile", "false" } }, true);
+            // CasinoCategory holds a WPF view, so the list is read as JSON
+            var pending = Get<JObject>("v1/casino/games");
+            kay.Next(ServerMsgType.AuthToken);
+            var categories = (await pending)["CategoriesWithGames"];
+            var expected = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "lobby.json")))["Casino"]["CategoriesWithGames"];
+            Assert.Equal(expected.Select(c => (string)c["CategoryName"]), categories.Select(c => (string)c["CategoryName"]));
+            var games = categories.SelectMany(c => c["Games"].ToObject<List<CasinoGame>>()).ToList();
+            Assert.Equal(expected.SelectMany(c => c["Games"]).Select(g => (string)g["GameCode"]), games.Select(g => g.GameCode));
+
+            var launch = await Get<CasinoGameLaunchUrl>("v1/casino/games/launchUrl", games[0].GameCode);
+            using (var http = new HttpClient())
+                Assert.StartsWith(games[0].Name + ":", await http.GetStringAsync(launch.Url));
+
+            var unknown = Get<CasinoGameLaunchUrl>("v1/casino/games/launchUrl", "no-such-game");
+            kay.Next(ServerMsgType.AuthToken);
+            Assert.Null(await unknown);
+            await kay.CloseAsync();
         }
     }
 }
