@@ -8,6 +8,9 @@ namespace CyneNorServer
     /// </summary>
     public static class Avatar
     {
+        private static readonly Random SharedRandom = new Random();
+        private static readonly object SharedRandomLock = new object();
+
         public static string GetRandomAvatar()
         {
             List<string> avatars = new List<string>();
@@ -41,10 +44,11 @@ namespace CyneNorServer
             {
                 avatars.Add(string.Format("3af1_{0}.png", i.ToString().PadLeft(4, '0')));
             }
-            // A new Random per call is seeded from the clock, so calls close together can return
-            // the same avatar.
-            var r = new Random();
-            return avatars[r.Next(avatars.Count)];
+            // One shared Random is used, so calls close together still get independent picks.
+            lock (SharedRandomLock)
+            {
+                return avatars[SharedRandom.Next(avatars.Count)];
+            }
 
         }
     }
