@@ -22,8 +22,9 @@ namespace CyneNorServer
 
                 try
                 {
-                    var w = new WebClient();
-                    var str = w.DownloadString("https://blockchain.info/q/24hrprice");
+                    string str;
+                    using (var w = new WebClient())
+                        str = w.DownloadString("https://blockchain.info/q/24hrprice");
                     var doubleValue = Utility.StrToDouble(str);
                     var valueConverted = (decimal)doubleValue;
 
