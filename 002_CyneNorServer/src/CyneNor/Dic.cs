@@ -17,6 +17,7 @@ namespace CyneNor
         private const string DicLocker = "DicLocker";
         private const string DefaultLang = "en";
         private static Dictionary<string, Dictionary<string, string>> _dictionnaries;
+        private static volatile bool _loaded;
         private const string TranslationsFilePath = "Resources/translation.txt";
         private const string TranslationsFilePathOverride = "Resources/translation-override.txt";
 
@@ -61,11 +62,11 @@ namespace CyneNor
         /// </summary>
         private static void LoadIfNeeded()
         {
-            if (_dictionnaries == null)
+            if (!_loaded)
             {
                 lock (DicLocker)
                 {
-                    if (_dictionnaries == null)
+                    if (!_loaded)
                     {
                         if (!File.Exists(TranslationsFilePath))
                             return;
@@ -94,6 +95,7 @@ namespace CyneNor
                                 }
                             }
                         }
+                        _loaded = true;
                     }
                 }
             }
