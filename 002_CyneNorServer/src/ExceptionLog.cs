@@ -34,7 +34,13 @@ namespace CyneNorServer
                 sb.AppendLine(message);
                 if (ex != null)
                     DumpException(sb, ex);
-                File.AppendAllText(AppDomain.CurrentDomain.BaseDirectory + LogFileFilename, sb.ToString());
+                try
+                {
+                    File.AppendAllText(AppDomain.CurrentDomain.BaseDirectory + LogFileFilename, sb.ToString());
+                }
+                catch
+                {
+                }
 
                 if (OnException != null)
                     OnException(message, ex, critical);
