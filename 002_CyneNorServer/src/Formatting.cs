@@ -412,10 +412,10 @@ namespace CyneNorServer
 			Currency currencyDisplay;
 			// Unlike the decimal overload this checks only the conversion result, and the
 			// converted value is cast to long and reformatted in the display currency's stored
-			// units without its mode.
+			// units with the same mode.
 			if (CurrencyConversion(currency, amount, out currencyDisplay, out amountDisplay, false))
 			{
-				return FormatNumberWithUnit((long) amountDisplay, currencyDisplay);
+				return FormatNumberWithUnit((long) amountDisplay, currencyDisplay, mode);
 			}
 			return FormatNumberWithUnit(NumberToDouble(amount, currency), currency, mode);
 		}
