@@ -674,7 +674,7 @@ namespace CyneNorServer
           sb.Append(" ");
         sb.Append(card);
       }
-      sb.Insert(sb.Length, " ", 30 - sb.Length);
+      sb.Insert(sb.Length, " ", Math.Max(0, 30 - sb.Length));
       sb.Append(" " + Type.ToString().PadRight(9) + " ");
       foreach (Card card in Best)
         sb.Append(" " + card);
