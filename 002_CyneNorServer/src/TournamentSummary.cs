@@ -400,19 +400,19 @@ namespace CyneNorServer
         public bool IsBounty { get { return Bounty > 0; } }
 
         /// <summary>
-        /// Options is sent as a whole, and these getter-only members are also emitted as
-        /// conveniences; without setters they carry nothing back into the receiver.
+        /// Options is sent as a whole, and these computed members are also emitted as
+        /// conveniences; their empty setters carry nothing back into the receiver.
         /// </summary>
         [DataMember(EmitDefaultValue = false)]
-        public bool OptionNoFeesOnRebuyAndAddOn { get { return Options.HasFlag(TableSummary.TableOption.NoFeesOnRebuyAndAddOn); } }
+        public bool OptionNoFeesOnRebuyAndAddOn { get { return Options.HasFlag(TableSummary.TableOption.NoFeesOnRebuyAndAddOn); } private set { } }
         [DataMember(EmitDefaultValue = false)]
-        public bool OptionOnlyTicket { get { return Options.HasFlag(TableSummary.TableOption.OnlyTicket); } }
+        public bool OptionOnlyTicket { get { return Options.HasFlag(TableSummary.TableOption.OnlyTicket); } private set { } }
         [DataMember(EmitDefaultValue = false)]
-        public bool OptionCannotUnregister { get { return Options.HasFlag(TableSummary.TableOption.CannotUnregister); } }
+        public bool OptionCannotUnregister { get { return Options.HasFlag(TableSummary.TableOption.CannotUnregister); } private set { } }
         [DataMember(EmitDefaultValue = false)]
-        public bool OptionReEntry { get { return Options.HasFlag(TableSummary.TableOption.ReEntry); } }
+        public bool OptionReEntry { get { return Options.HasFlag(TableSummary.TableOption.ReEntry); } private set { } }
         [DataMember(EmitDefaultValue = false)]
-        public bool OptionSyncronizedBreak { get { return Options.HasFlag(TableSummary.TableOption.SyncronizedBreak); } }
+        public bool OptionSyncronizedBreak { get { return Options.HasFlag(TableSummary.TableOption.SyncronizedBreak); } private set { } }
         /// <summary>
         /// The percentage is a fraction of the entry fee, e.g. 1000 at 0.1 gives 100; the cast
         /// truncates toward zero, so 1005 at 0.1 gives 100.
@@ -460,9 +460,9 @@ namespace CyneNorServer
         /// Rebuy and add-on are always priced the same, both from RebuyFeeWithHouseFee.
         /// </summary>
         [DataMember]
-        public long RebuyFee { get { return RebuyFeeWithHouseFee; } }
+        public long RebuyFee { get { return RebuyFeeWithHouseFee; } private set { } }
         [DataMember]
-        public long AddOnFee { get { return RebuyFeeWithHouseFee; } }
+        public long AddOnFee { get { return RebuyFeeWithHouseFee; } private set { } }
 
         public string RebuyFeeStr
         {
