@@ -100,7 +100,7 @@ namespace CyneNor
 
         public static void LogoffNow()
         {
-            LogoffNow(true);
+            LogoffNow(false);
         }
 
         public static void LogoffNow(bool isAutoLogoff)
