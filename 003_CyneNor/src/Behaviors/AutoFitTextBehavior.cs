@@ -76,9 +76,9 @@ namespace CyneNor.Behaviors
         // 🔹 Adjusts font size dynamically based on width
         private static void AdjustFontSize(TextBlock textBlock)
         {
-            // The width target is MaxWidth when it is positive, otherwise the rendered
+            // The width target is MaxWidth when it is positive and finite, otherwise the rendered
             // ActualWidth.
-            double maxWidth = textBlock.MaxWidth > 0 ? textBlock.MaxWidth : textBlock.ActualWidth;
+            double maxWidth = textBlock.MaxWidth > 0 && !double.IsInfinity(textBlock.MaxWidth) ? textBlock.MaxWidth : textBlock.ActualWidth;
 
             // Before the first layout ActualWidth can be 0, so nothing is measured until a later
             // size change.
