@@ -22,29 +22,33 @@ namespace CyneNor.Behaviors
                         // throws InvalidCastException.
                         var slider = (Slider) obj;
 
+                        slider.MouseMove -= OnSliderMouseMove;
                         if ((bool) changeEvent.NewValue)
                         {
-                            slider.MouseMove += (obj2, mouseEvent) =>
-                            {
-                                // Moves without the left button held are ignored, so hovering
-                                // never changes the value.
-                                if (mouseEvent.LeftButton == MouseButtonState.Pressed)
-                                {
-                                    // The synthetic press reuses the move's mouse device and
-                                    // timestamp, so the slider's own press handling decides where
-                                    // the value lands.
-                                    slider.RaiseEvent(
-                                        new MouseButtonEventArgs(mouseEvent.MouseDevice, mouseEvent.Timestamp,
-                                            MouseButton.Left)
-                                        {
-                                            RoutedEvent = UIElement.PreviewMouseLeftButtonDownEvent,
-                                            Source = mouseEvent.Source
-                                        });
-                                }
-                            };
+                            slider.MouseMove += OnSliderMouseMove;
                         }
                     }
                 });
+
+        private static void OnSliderMouseMove(object sender, MouseEventArgs mouseEvent)
+        {
+            var slider = (Slider) sender;
+            // Moves without the left button held are ignored, so hovering
+            // never changes the value.
+            if (mouseEvent.LeftButton == MouseButtonState.Pressed)
+            {
+                // The synthetic press reuses the move's mouse device and
+                // timestamp, so the slider's own press handling decides where
+                // the value lands.
+                slider.RaiseEvent(
+                    new MouseButtonEventArgs(mouseEvent.MouseDevice, mouseEvent.Timestamp,
+                        MouseButton.Left)
+                    {
+                        RoutedEvent = UIElement.PreviewMouseLeftButtonDownEvent,
+                        Source = mouseEvent.Source
+                    });
+            }
+        }
 
         public static bool GetMoveToPointOnDrag(DependencyObject obj)
         {
