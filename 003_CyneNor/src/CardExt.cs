@@ -232,15 +232,23 @@ namespace CyneNor {
 									var request = WebRequest.Create(SettingsLocal.Current.UrlResources
 											+ "/Images/Cards/" + Uri.EscapeDataString(fold) + "/"
 											+ Uri.EscapeDataString(shortNotation) + ".png");
-									var stream = request.GetResponse().GetResponseStream();
-									byte[] buffer = new byte[4096];
-									CyneNor.Server.Utility.CreateFolderIfNeeded(cardFilePath);
-									System.IO.FileStream file = new System.IO.FileStream(cardFilePath, System.IO.FileMode.Create);
-									int bytesRead;
-									while ((bytesRead = stream.Read(buffer, 0, buffer.Length)) != 0) {
-										file.Write(buffer, 0, bytesRead);
+									using (var response = request.GetResponse())
+									using (var stream = response.GetResponseStream()) {
+										byte[] buffer = new byte[4096];
+										CyneNor.Server.Utility.CreateFolderIfNeeded(cardFilePath);
+										try {
+											using (System.IO.FileStream file = new System.IO.FileStream(cardFilePath, System.IO.FileMode.Create)) {
+												int bytesRead;
+												while ((bytesRead = stream.Read(buffer, 0, buffer.Length)) != 0) {
+													file.Write(buffer, 0, bytesRead);
+												}
+											}
+										}
+										catch {
+											System.IO.File.Delete(cardFilePath);
+											throw;
+										}
 									}
-									file.Close();
 								}
 							}
 						}
