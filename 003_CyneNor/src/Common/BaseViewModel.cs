@@ -119,8 +119,9 @@ namespace CyneNor.Common
             {
                 await execute((T)parameter);
             }
-            catch (Exception )
+            catch (Exception ex)
             {
+                System.Diagnostics.Trace.TraceError(ex.ToString());
             }
             finally
             {
