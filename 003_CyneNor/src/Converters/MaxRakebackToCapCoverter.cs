@@ -14,6 +14,9 @@ namespace CyneNor.Converters
             if (values.Length == 0)
                 return null;
 
+            if (values.Length < 3 || !(values[0] is decimal) || !(values[1] is decimal))
+                return DependencyProperty.UnsetValue;
+
             decimal amount = (decimal)values[0];
             decimal maxAmount = (decimal)values[1];
             int capPercentage = values[2] is int ? (int)values[2] : 0;
