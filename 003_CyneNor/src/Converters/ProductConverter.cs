@@ -68,7 +68,7 @@ namespace CyneNor.Converters
 
             var tmp = (long)value[0];
             var v = Formatting.FormatNumberWithUnit(tmp, Currency, FormatingMode.None);
-            var state = (int)value[1];
+            var state = value.Length > 1 && value[1] is int st ? st : 0;
             if (tmp == TokenValue && (tmp != 0))
             {
                 v = $"Token ({v})";
