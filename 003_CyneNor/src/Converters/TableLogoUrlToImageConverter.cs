@@ -56,18 +56,22 @@ namespace CyneNor.Converters
                     if (!File.Exists(logoFile))
                     {
                         var request = (HttpWebRequest)WebRequest.Create(logoIconUrl);
-                        var response = request.GetResponse();
-                        var responseStream = response.GetResponseStream();
-                        var buffer = new byte[4096];
-                        // check folder exists.
-                        Utility.CreateFolderIfNeeded(logoFile);
-                        var fileStream = new FileStream(logoFile, FileMode.Create);
-                        int read;
-                        while ((read = responseStream.Read(buffer, 0, buffer.Length)) != 0)
+                        using (var response = request.GetResponse())
+                        using (var responseStream = response.GetResponseStream())
                         {
-                            fileStream.Write(buffer, 0, read);
+                            var buffer = new byte[4096];
+                            // check folder exists.
+                            Utility.CreateFolderIfNeeded(logoFile);
+                            using (var fileStream = new FileStream(logoFile, FileMode.Create))
+                            {
+                                int read;
+                                while ((read = responseStream.Read(buffer, 0, buffer.Length)) != 0)
+                                {
+                                    fileStream.Write(buffer, 0, read);
+                                }
+                                fileStream.Close();
+                            }
                         }
-                        fileStream.Close();
                     }
                 }
                 catch (Exception ex)
