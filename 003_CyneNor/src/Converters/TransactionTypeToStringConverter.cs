@@ -9,7 +9,7 @@ namespace CyneNor.Converters
         public object Convert(object[] values, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             string transactionType = string.Empty;
-            if (values.Length < 2 || values[0] == null)
+            if (values.Length < 2 || values[0] == null || values[0] == System.Windows.DependencyProperty.UnsetValue)
             {
                 return transactionType;
             }
