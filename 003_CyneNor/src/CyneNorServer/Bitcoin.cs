@@ -12,8 +12,9 @@ namespace CyneNorServer {
 			get {
 				if (_dateExchangeRateUsd.AddMinutes(5) > DateTime.Now) return _lastExchangeRateUsd.Value;
 				try {
-					var wc = new System.Net.WebClient();
-					decimal successValue = (decimal)wc.DownloadString("https://blockchain.info/q/24hrprice").StrToDouble();
+					decimal successValue;
+					using (var wc = new System.Net.WebClient())
+						successValue = (decimal)wc.DownloadString("https://blockchain.info/q/24hrprice").StrToDouble();
 					if (successValue != 0) {
 						_lastExchangeRateUsd = successValue;
 						_dateExchangeRateUsd = DateTime.Now;
