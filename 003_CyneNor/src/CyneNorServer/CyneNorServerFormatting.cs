@@ -297,7 +297,7 @@ namespace CyneNorServer
 
             if (CurrencyConversion(currency, amount, out currencyDisplay, out amountDisplay))
             {
-                return FormatNumberWithUnit((long)amountDisplay, currencyDisplay, FormatingMode.None);
+                return FormatNumberWithUnit((long)amountDisplay, currencyDisplay, mode);
             }
 
             return FormatNumberWithUnit(RawNumberToDecimalForCurrency(amount, currency), currency, mode);
