@@ -97,6 +97,7 @@ namespace CyneNor
         #region Private members
 
         private static Dictionary<string, Dictionary<string, string>>  _dictionnaries;
+        private static volatile bool _loaded;
         private const string DicLocker = "DicLocker";
         private const string DefaultLang = "en";
         private const string TranslationsFilePath = "Resources/translation.txt";
@@ -105,7 +106,7 @@ namespace CyneNor
         private static void LoadIfNeeded() 
         {
             // try to load if needed 
-            if (_dictionnaries == null)
+            if (!_loaded)
             {
                 // The lock lets only one thread build the map; because the map stays null when the
                 // file is missing, every later call checks for the file again.
@@ -140,6 +141,7 @@ namespace CyneNor
                             ImportFile(sr);
                         }
                     }
+                    _loaded = true;
                 }
             }
         }
