@@ -34,19 +34,20 @@ namespace CyneNor
         {
             try
             {
-                ManagementObjectSearcher mos = new ManagementObjectSearcher("Select " + wmiProperty + " From " + wmiClass);
-                ManagementObjectCollection moc = mos.Get();
-
-                string result = "";
-                foreach (ManagementObject mo in moc)
+                using (ManagementObjectSearcher mos = new ManagementObjectSearcher("Select " + wmiProperty + " From " + wmiClass))
+                using (ManagementObjectCollection moc = mos.Get())
                 {
-                    result = mo[wmiProperty]?.ToString();
-                    if (result == null)
-                        break;
-                    else
-                        return result; // only the first value will be returned
+                    string result = "";
+                    foreach (ManagementObject mo in moc)
+                    {
+                        result = mo[wmiProperty]?.ToString();
+                        if (result == null)
+                            break;
+                        else
+                            return result; // only the first value will be returned
+                    }
+                    return result;
                 }
-                return result;
             }
             catch (Exception)
             {
