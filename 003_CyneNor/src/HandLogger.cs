@@ -82,7 +82,7 @@ namespace CyneNor
 
             // Gives one file per table and local player name, so later writes for the same pair
             // overwrite it.
-            _fileName = Util.CleanString($"{table.SummaryRing.Id}") + "_" + me.Name;
+            _fileName = Util.CleanString($"{table.SummaryRing.Id}") + "_" + string.Join("_", (me.Name ?? "").Split(Path.GetInvalidFileNameChars()));
 
             _td.HandID = table.Info.HandNumber;
             // FindIndex returns -1 when no player is the dealer, and GetMappedIndex passes -1
