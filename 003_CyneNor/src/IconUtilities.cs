@@ -19,7 +19,11 @@ namespace CyneNor
 
         public static ImageSource ToImageSource(this Icon icon)
         {
-            IntPtr hBitmap = icon.ToBitmap().GetHbitmap();
+            IntPtr hBitmap;
+            using (Bitmap bitmap = icon.ToBitmap())
+            {
+                hBitmap = bitmap.GetHbitmap();
+            }
 
             ImageSource wpfBitmap =
                 Imaging.CreateBitmapSourceFromHBitmap(
