@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
+using System.ComponentModel;
 using System.Windows.Threading;
 
 namespace CyneNor
@@ -71,6 +72,9 @@ namespace CyneNor
             {
                 Items.Add(element);
             }
+
+            OnPropertyChanged(new PropertyChangedEventArgs("Count"));
+            OnPropertyChanged(new PropertyChangedEventArgs("Item[]"));
 
             // Calling this Event Reset will force the Listview that handle our ObservableCollection 
             // to redraw all elements 
