@@ -341,6 +341,10 @@ namespace CyneNor.Models
 			{
 				_streakBroken = true;
 			}
+			else if (player?.Progress != 0)
+			{
+				_streakBroken = false;
+			}
 			Player = player;
 			_synchronized = true;
 			_receivedAt = receivedAt;
@@ -355,6 +359,11 @@ namespace CyneNor.Models
 
 		public void Update(MissionDefinition definition, long receivedAt, int number, bool sequential)
 		{
+			if (definition.Id != Definition.Id)
+			{
+				_streakBroken = false;
+				Player = null;
+			}
 			Definition = definition;
 			Number = number;
 			_sequential = sequential;
