@@ -352,15 +352,16 @@ namespace CyneNor
             {
                 string fingerPrint = FingerPrint.Value();
 
-                string osVersion = new ManagementObjectSearcher("SELECT Caption FROM Win32_OperatingSystem")
-                    .Get().Cast<ManagementObject>()
+                using var osSearcher = new ManagementObjectSearcher("SELECT Caption FROM Win32_OperatingSystem");
+                using var osResults = osSearcher.Get();
+                string osVersion = osResults.Cast<ManagementObject>()
                     .Select(x => x.GetPropertyValue("Caption"))
                     .FirstOrDefault()?.ToString()
                     ?? Environment.OSVersion.ToString();
 
                 osVersion = osVersion.Replace("Microsoft", "");
 
-                RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Windows NT\CurrentVersion");
+                using RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Windows NT\CurrentVersion");
                 string releaseId = key.GetValue("UBR")?.ToString() ?? "Unknown";
                 string buildVersion = key.GetValue("CurrentBuild")?.ToString() ?? "Unknown";
 
@@ -790,12 +791,12 @@ namespace CyneNor
                             // Trigger event
                             OnConnected?.Invoke(this, Profile);
 
-                            if (CyneNor.SettingsUser.Current.AutoRebuyTournament)
+                            if (CyneNor.SettingsUser.Current.AutoRebuyTournament || CyneNor.SettingsUser.Current.AutoRebuy2XTournament)
                             {
                                 ClientMsg m = new ClientMsg()
                                 {
                                     Type = ClientMsgType.SetMTTAutoRebuy,
-                                    Value = 1
+                                    Value = CyneNor.SettingsUser.Current.AutoRebuy2XTournament ? 2 : 1
                                 };
                                 Send(m);
                             }
@@ -810,7 +811,6 @@ namespace CyneNor
                                 Send(m);
                             }
                         }
-                        OnCustomMessage?.Invoke(this, type, obj);
                         break;
 
                     case CustomMessageType.BlindInformation:
@@ -1637,11 +1637,12 @@ namespace CyneNor
 
         public void SendImage(int imageType, string filePath)
         {
+            using var image = Image.FromFile(filePath);
             Send(new ClientMsg
             {
                 Type = ClientMsgType.ImageUpload,
                 Value = imageType,
-                Str1 = Convert.ToBase64String(Util.CompressToJpg(Image.FromFile(filePath)))
+                Str1 = Convert.ToBase64String(Util.CompressToJpg(image))
             });
         }
 
