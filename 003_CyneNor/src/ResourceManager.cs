@@ -154,6 +154,7 @@ namespace CyneNor
         {
             _cancelationTokenSource?.Cancel();
             _cancelationTokenSource = new System.Threading.CancellationTokenSource();
+            var token = _cancelationTokenSource.Token;
 
             try
             {
@@ -172,6 +173,10 @@ namespace CyneNor
                     }
                     await Dispatcher.InvokeAsync(() =>
                     {
+                        if (token.IsCancellationRequested)
+                        {
+                            return;
+                        }
                         BitmapImage bi = new BitmapImage();
                         using (System.IO.MemoryStream ms = new System.IO.MemoryStream(buffer))
                         {
@@ -183,7 +188,7 @@ namespace CyneNor
                         }
                         this.Source = bi;
                         OnImageLoaded();
-                    }, System.Windows.Threading.DispatcherPriority.Background, _cancelationTokenSource.Token);
+                    }, System.Windows.Threading.DispatcherPriority.Background, token);
                 }
             }
             catch (System.Threading.Tasks.TaskCanceledException)
