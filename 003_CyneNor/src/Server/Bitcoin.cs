@@ -16,8 +16,9 @@ namespace CyneNor.Server
 
                 try
                 {
-                    var wc = new System.Net.WebClient();
-                    var currentValue = (decimal)Utility.StrToDouble(wc.DownloadString("https://blockchain.info/q/24hrprice"));
+                    decimal currentValue;
+                    using (var wc = new System.Net.WebClient())
+                        currentValue = (decimal)Utility.StrToDouble(wc.DownloadString("https://blockchain.info/q/24hrprice"));
                     if (currentValue != 0)
                     {                        
                         _lastExchangeRateUsd = currentValue;
