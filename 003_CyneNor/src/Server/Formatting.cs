@@ -435,7 +435,7 @@ namespace CyneNor.Server
             Currency currencyDisplay;
             if (CurrencyConversion(currency, amount, out currencyDisplay, out amountDisplay))
             {
-                return FormatNumberWithUnit((long)amountDisplay, currencyDisplay, FormatingMode.None);
+                return FormatNumberWithUnit(amountDisplay / Multiplier(currencyDisplay), currencyDisplay, mode);
             }
 
             return FormatNumberWithUnit(RawNumberToDecimalForCurrency(amount, currency), currency, mode);
