@@ -541,7 +541,7 @@ namespace CyneNor.Server
 
         public bool IsHiLo
         {
-            get { return Variant == VariantType2.OmahaHiLo || Variant == VariantType2.Omaha5HiLo || Variant == VariantType2.SevenStudHiLo; }
+            get { return Variant == VariantType2.OmahaHiLo || Variant == VariantType2.Omaha5HiLo || Variant == VariantType2.CapOmaha5HiLo || Variant == VariantType2.SevenStudHiLo; }
         }
 
         public static Hand FindBestHand(IEnumerable<Hand> hands)
