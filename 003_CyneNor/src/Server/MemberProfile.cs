@@ -277,6 +277,7 @@ namespace CyneNor.Server
                 else
                 {
                     FirstName = value;
+                    LastName = null;
                 }
             }
         }
