@@ -96,7 +96,7 @@ namespace CyneNor
         /// Is this table a Mighty Tournament ?
         /// Otherwise this is a Regular Tournament
         /// </summary>
-        public bool IsMightyTournament { get { return Tour?.Summary.BountySpellConfiguration?.IdBountySpellTemplate != -1; } }
+        public bool IsMightyTournament { get { return (Tour?.Summary.BountySpellConfiguration?.IdBountySpellTemplate ?? -1) != -1; } }
 
 
         public Currency Currency { get { return Tour != null ? Tour.Summary.Currency : _ringSummary.Currency; } }
@@ -662,8 +662,11 @@ namespace CyneNor
                             break;
                         //return money
                         case ServerMsgType.ReturnBackMoney:
-                            player.Money = msg.Value2;
-                            player.MoneyBid -= msg.Value;
+                            if (player != null)
+                            {
+                                player.Money = msg.Value2;
+                                player.MoneyBid -= msg.Value;
+                            }
                             break;
                         //betting round complete,move chips to pot
                         case ServerMsgType.MoveToPot:
