@@ -54,7 +54,8 @@ namespace CyneNor
                 throw new NotImplementedException();
             }
 
-            _messageBoxWindow = new WPFMessageBoxWindow();
+            var messageBoxWindow = new WPFMessageBoxWindow();
+            _messageBoxWindow = messageBoxWindow;
             setOwner(_messageBoxWindow);
             if (_messageBoxWindow.Owner == null)
             {
@@ -77,7 +78,7 @@ namespace CyneNor
             _messageBoxWindow.Owner?.UpdateLayout();
             _messageBoxWindow.MatchOwnerSizeAndPosition();
             _messageBoxWindow.ShowDialog();
-            return _messageBoxWindow._viewModel.Result;
+            return messageBoxWindow._viewModel.Result;
         }
 
         /// <summary>
@@ -232,11 +233,16 @@ namespace CyneNor
             var padding = 0;
             // The temporal center coordinate of the window
             // If the window is too big, the edge might be out of current screen so use Center coordinate
-            var windowCenterX = (int)Math.Round(this.Left + this.Width / 2);
-            var windowCenterY = (int)Math.Round(this.Top + this.Height / 2);
+            var compositionTarget = PresentationSource.FromVisual(Owner)?.CompositionTarget;
+            var toDevice = compositionTarget?.TransformToDevice ?? Matrix.Identity;
+            var fromDevice = compositionTarget?.TransformFromDevice ?? Matrix.Identity;
+            var center = toDevice.Transform(new Point(this.Left + this.Width / 2, this.Top + this.Height / 2));
+            var windowCenterX = (int)Math.Round(center.X);
+            var windowCenterY = (int)Math.Round(center.Y);
 
             var screen = System.Windows.Forms.Screen.FromPoint(new System.Drawing.Point(windowCenterX, windowCenterY));
-            var rect = screen.WorkingArea;
+            var area = screen.WorkingArea;
+            var rect = new Rect(fromDevice.Transform(new Point(area.Left, area.Top)), fromDevice.Transform(new Point(area.Right, area.Bottom)));
 
             var minLeft = rect.Left + padding;
             var minTop = rect.Top + padding;
