@@ -52,7 +52,7 @@ namespace CyneNor
                     {
                         var pvValue = regKey.GetValue("pv");
 
-                        if (pvValue != null && new Version(pvValue as string).Major < 87)
+                        if (string.IsNullOrEmpty(pvValue as string) || new Version(pvValue as string).Major < 87)
                         {
                             DownloadAndInstallWebView2();
                         }
@@ -79,8 +79,8 @@ namespace CyneNor
 
                 WebClient wc = new WebClient();
 
-                wc.DownloadFileAsync(url, webView2SetupFileName);
                 wc.DownloadFileCompleted += new AsyncCompletedEventHandler(DownloadFileCompleted);
+                wc.DownloadFileAsync(url, webView2SetupFileName);
             }
             catch (Exception ex)
             {
@@ -89,6 +89,7 @@ namespace CyneNor
         }
         private static void DownloadFileCompleted(object sender, AsyncCompletedEventArgs e)
         {
+            (sender as WebClient)?.Dispose();
             // If there was an error, this will not be null.
             if (e.Error == null)
             {
