@@ -59,16 +59,18 @@ namespace CyneNor
             {
                 try
                 {
-                    RegistryKey key = Registry.LocalMachine.OpenSubKey(keys[i]);
-                    if (key == null)
-                        continue;
-
-                    object value = key.GetValue("pv");
-                    if (value != null)
+                    using (RegistryKey key = Registry.LocalMachine.OpenSubKey(keys[i]))
                     {
-                        if (Version.TryParse(value.ToString(), out Version version))
-                            if (version.Major >= 87)
-                                return true;
+                        if (key == null)
+                            continue;
+
+                        object value = key.GetValue("pv");
+                        if (value != null)
+                        {
+                            if (Version.TryParse(value.ToString(), out Version version))
+                                if (version.Major >= 87)
+                                    return true;
+                        }
                     }
                 }
                 catch
@@ -93,8 +95,8 @@ namespace CyneNor
                 if (File.Exists(bootstrapPath))
                     File.Delete(bootstrapPath);
 
-                WebClient client = new WebClient();
-                client.DownloadFile("https://go.microsoft.com/fwlink/p/?LinkId=2124703", bootstrapPath);
+                using (WebClient client = new WebClient())
+                    client.DownloadFile("https://go.microsoft.com/fwlink/p/?LinkId=2124703", bootstrapPath);
 
                 ProcessStartInfo psi = new ProcessStartInfo();
                 psi.FileName = bootstrapPath;
