@@ -342,6 +342,8 @@ namespace CyneNor
         private async Task ReceiveLoopAsync(ClientWebSocket socket, CancellationToken token)
         {
             var buffer = new byte[4096];
+            var decoder = Encoding.UTF8.GetDecoder();
+            var chars = new char[Encoding.UTF8.GetMaxCharCount(buffer.Length)];
             _isReceiveLoopRunning = true;
             try
             {
@@ -353,8 +355,8 @@ namespace CyneNor
                         do
                         {
                             result = await socket.ReceiveAsync(new ArraySegment<byte>(buffer), token);
-                            string segment = Encoding.UTF8.GetString(buffer, 0, result.Count);
-                            _receiveBuffer.Append(segment);
+                            int charCount = decoder.GetChars(buffer, 0, result.Count, chars, 0);
+                            _receiveBuffer.Append(chars, 0, charCount);
                         } while (!result.EndOfMessage);
 
                         if (result.MessageType == WebSocketMessageType.Close)
@@ -442,10 +444,20 @@ namespace CyneNor
                 if (start == -1) return;
 
                 int depth = 0, end = -1;
+                bool inString = false, escaped = false;
                 for (int i = start; i < text.Length; i++)
                 {
-                    if (text[i] == '{') depth++;
-                    if (text[i] == '}') depth--;
+                    char c = text[i];
+                    if (inString)
+                    {
+                        if (escaped) escaped = false;
+                        else if (c == '\\') escaped = true;
+                        else if (c == '"') inString = false;
+                        continue;
+                    }
+                    if (c == '"') inString = true;
+                    else if (c == '{') depth++;
+                    else if (c == '}') depth--;
                     if (depth == 0) { end = i; break; }
                 }
 
@@ -532,20 +544,22 @@ namespace CyneNor
 
             StopPongWatchdog();
 
-            _cts.Cancel();
+            bool loopRunning = _isReceiveLoopRunning;
             if (_socket?.State == WebSocketState.Open)
             {
                 try
                 {
-                    await _socket.CloseAsync(WebSocketCloseStatus.NormalClosure, reason, _cts.Token);
+                    await _socket.CloseOutputAsync(WebSocketCloseStatus.NormalClosure, reason, _cts.Token);
                 }
                 catch (Exception ex)
                 {
                     Logger.Log("Closing socket error: " + ex.Message);
                 }
             }
+            _cts.Cancel();
 
-            OnDisconnect?.Invoke();
+            if (!loopRunning)
+                OnDisconnect?.Invoke();
         }
 
         public void CancelPendingOperations()
