@@ -39,6 +39,7 @@ namespace CyneNor.Win
             Loaded += WinHandHistory_Loaded;
 
             OBROZO.Current.OnCustomMessage += Current_OnCustomMessage;
+            Closed += (s, args) => OBROZO.Current.OnCustomMessage -= Current_OnCustomMessage;
         }
 
         private void WinHandHistory_Loaded(object sender, RoutedEventArgs e)
