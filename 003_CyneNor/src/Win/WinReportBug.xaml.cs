@@ -23,6 +23,7 @@ namespace CyneNor.Win
             Loaded += Win_Loaded;
 
             OBROZO.Current.OnServerMsg += Current_OnServerMsg;
+            Closed += (s, e) => OBROZO.Current.OnServerMsg -= Current_OnServerMsg;
         }
 
         private void Win_Loaded(object sender, RoutedEventArgs e)
@@ -96,16 +97,19 @@ namespace CyneNor.Win
                     {
                         WPFMessageBox.Show(this, "Image size is larger then 5 MB!", Title, MessageBoxButton.OK, MessageBoxImage.Hand);
                         tbScreenshotPath.Focus();
+                        btnSubmit.IsEnabled = true;
                         return;
                     }
                     try
                     {
-                        img64 = Convert.ToBase64String(Util.CompressToJpg(System.Drawing.Image.FromFile(this.tbScreenshotPath.Text)));
+                        using (System.Drawing.Image image = System.Drawing.Image.FromFile(this.tbScreenshotPath.Text))
+                            img64 = Convert.ToBase64String(Util.CompressToJpg(image));
                     }
                     catch
                     {
                         WPFMessageBox.Show(this, "Invalid screenshot file. Please try again.", Title, MessageBoxButton.OK, MessageBoxImage.Hand);
                         tbScreenshotPath.Focus();
+                        btnSubmit.IsEnabled = true;
                         return;
                     }
                 }
