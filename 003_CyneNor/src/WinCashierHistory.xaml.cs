@@ -58,6 +58,7 @@ namespace CyneNor
                 colAction.Visibility = Visibility.Collapsed;
 
             OBROZO.Current.OnCustomMessage += Current_OnCustomMessage;
+            Closed += (s, e) => OBROZO.Current.OnCustomMessage -= Current_OnCustomMessage;
         }
 
         private void WinCashierHistory_Loaded(object sender, RoutedEventArgs e)
