@@ -102,7 +102,8 @@ namespace CyneNor
             }
             else
             {
-                if (SettingsUser.Current.AutoRebuyTriggerChoice == AutoRebuyTrigger.OutOfChips)
+                if (SettingsUser.Current.AutoRebuyTriggerChoice == null ||
+                    SettingsUser.Current.AutoRebuyTriggerChoice == AutoRebuyTrigger.OutOfChips)
                 {
                     rbIfIAmOutOfChips.IsChecked = true;
                 }
