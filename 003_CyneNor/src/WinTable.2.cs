@@ -185,7 +185,10 @@ namespace CyneNor
                         ucBidding1.HasBetThisRound = false;
                         publicCards.SetCards(null);
                         _bidsUi.ForEach(c => c.SetAmount(0, 0));
-                        SetJackPotText(msg.Values[5]);
+                        if (msg.Values.Count > 5)
+                        {
+                            SetJackPotText(msg.Values[5]);
+                        }
                         SetHandNumberText((int)msg.Value);
                         RemoveArtifacts();
                         RemoveFoldedCards();
@@ -214,8 +217,11 @@ namespace CyneNor
                         ucBidding1.Refresh(msg, Me);
                         break;
                     case ServerMsgType.Fold:
-                        ProcessFoldMessage(player);
-                        player.CAPMoney = msg.Value3;
+                        if (player != null)
+                        {
+                            ProcessFoldMessage(player);
+                            player.CAPMoney = msg.Value3;
+                        }
                         break;
                     case ServerMsgType.BidAnte:
                     case ServerMsgType.BidSmallBlind:
