@@ -79,6 +79,7 @@ namespace CyneNor
             }
             catch (Exception ex)
             {
+                Logger.Log("Table Init Exception", ex, true);
             }
         }
 
