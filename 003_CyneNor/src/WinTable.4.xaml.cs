@@ -198,6 +198,7 @@ namespace CyneNor
             int targetRank = GetPlayerTargetRank();
             int currentRank = (int)value;
             int difference = GetPlayerRankDifference(targetRank, currentRank);
+            availableIndexes.Clear();
 
             for (int index = 0; index < _playersUi.Count; index++)
             {
