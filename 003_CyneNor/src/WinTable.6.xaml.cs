@@ -693,9 +693,10 @@ namespace CyneNor
             string cardsToDiscard = null;
             for (int i = 0; i < Table.Me.SelectedCards.Count; i++)
             {
-                if (Table.Me.Cards.Count > i)
+                // The selected indices rise, and each card removed before shifts the rest down by one.
+                if (Table.Me.Cards.Count > Table.Me.SelectedCards[i] - i)
                 {
-                    Table.Me.Cards.RemoveAt(i);
+                    Table.Me.Cards.RemoveAt(Table.Me.SelectedCards[i] - i);
                 }
 
                 if (i == Table.Me.SelectedCards.Count - 1)
