@@ -268,7 +268,8 @@ namespace CyneNor
 
                     case ServerMsgType.Rock:
                         playerFinder = _table.FindPlayer(msg.IdPlayer);
-                        playerFinder.IsRock = true;
+                        if (playerFinder != null)
+                            playerFinder.IsRock = true;
                         break;
 
                     case ServerMsgType.BidSmallBlind:
@@ -420,7 +421,7 @@ namespace CyneNor
 
         private void btnPrevReplay_Click(object sender, RoutedEventArgs e)
         {
-            if (listBoxHandHistory.SelectedIndex < listBoxHandHistory.Items.Count - 2)
+            if (listBoxHandHistory.SelectedIndex < listBoxHandHistory.Items.Count - 1)
             {
                 listBoxHandHistory.SelectedIndex++;
             }
