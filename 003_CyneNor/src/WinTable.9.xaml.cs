@@ -145,6 +145,8 @@ namespace CyneNor
                                 AnimateChips(Table.Player, 0);
                         }, TimeSpan.FromMilliseconds(300));
                     }
+                    else
+                        AnimateChips(Table.Player, 0);
                 });
             }
             else
@@ -229,7 +231,7 @@ namespace CyneNor
                 if (Table.Player != null)
                 {
                     Table.Tournament = Tournament;
-                    Table.Custom = Table.Player.Custom = true;
+                    Table.Player.Custom = Table.Custom;
 
                     if (AmountOfRaiseChips > Table.Player.ChipAmount)
                         AmountOfRaiseChips = (int)(Table.Player?.ChipAmount ?? 0);
