@@ -556,7 +556,7 @@ namespace CyneNor
                 Player player = Table.FindPlayer(playerHand.IdPlayer);
                 if (player == null)
                 {
-                    return;
+                    continue;
                 }
 
                 ucPlayer ucPlayer = _playersUi[Table.GetPositionFromRank(player.Rank)];
@@ -605,10 +605,10 @@ namespace CyneNor
                 tbWinnerName.Text = playerWinner.Name;
                 if (potResult.Winners.Count > 1)
                 {
-                    tbWinnerName.Text = Table.FindPlayer(potResult.Winners[0].IdPlayer).Name + "";
+                    tbWinnerName.Text = Table.FindPlayer(potResult.Winners[0].IdPlayer)?.Name + "";
                     for (int i = 1; i < potResult.Winners.Count; i++)
                     {
-                        tbWinnerName.Text += ", " + Table.FindPlayer(potResult.Winners[i].IdPlayer).Name;
+                        tbWinnerName.Text += ", " + Table.FindPlayer(potResult.Winners[i].IdPlayer)?.Name;
                     }
                 }
 
