@@ -63,7 +63,7 @@ namespace CyneNor
             Util.BindRegistration(btnRegister, tour.Summary, ucRegisterTourConfirm);
           
             HookEvents();
-            Util.SetVisible(this.tabMightyBounty, tour.Summary.BountySpellConfiguration?.IdBountySpellTemplate != -1);
+            Util.SetVisible(this.tabMightyBounty, (tour.Summary.BountySpellConfiguration?.IdBountySpellTemplate ?? -1) != -1);
             Util.SetVisible(this.ucMultiDayTourInfo, tour.Summary.IsMultiDayTournament);
             
             if (tour.Summary.IsMultiDayTournament)
@@ -381,6 +381,11 @@ namespace CyneNor
             OBROZO.Current.OnServerMsg -= Current_OnServerMsg;
             OBROZO.Current.OnSettingChanged -= Current_OnSettingChanged;
             OBROZO.Current.OnCustomMessage -= Current_OnCustomMessage;
+            if (_timerWaitingMtt != null)
+            {
+                _timerWaitingMtt.Stop();
+                _timerWaitingMtt.Tick -= _timerWaitingMTT_Tick;
+            }
             if (Tour != null)
             {
                 OBROZO.Current.Send(ClientMsg.MTTView(Tour.Id, false));
