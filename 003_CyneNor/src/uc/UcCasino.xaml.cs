@@ -166,6 +166,8 @@ namespace CyneNor.uc
 		private void ApplyFilterForGames(string filterText)
 		{
 			string lowerFilterText = filterText.ToLower();
+			if (this.Categories == null)
+				return;
 			foreach (CasinoCategory category in this.Categories)
 			{
 				category.GamesView.Filter = obj => (obj as CasinoGame).Name.ToLower().Contains(lowerFilterText);
@@ -247,7 +249,17 @@ namespace CyneNor.uc
 					OBROZO.Current.ShouldRunCasinoGameAfterProfileUpdate)
 				{
 					OBROZO.Current.ShouldRunCasinoGameAfterProfileUpdate = false;
-					await RunCasinoGame();
+					try
+					{
+						await RunCasinoGame();
+					}
+					catch (Exception ex)
+					{
+						Logger.Log("Error launching casino game: " + ex.Message);
+						WPFMessageBox.Show(Application.Current.MainWindow,
+							"This game is currently unavailable.\n\nPlease try again later.",
+							Dic.Get("CasinoGames"), MessageBoxButton.OK, MessageBoxImage.Hand);
+					}
 				}
 			}));
 		}
@@ -296,6 +308,10 @@ namespace CyneNor.uc
 						return;
 					WinRegistrationAccount profileWindow = new WinRegistrationAccount(parentWindow);
 					profileWindow.Show();
+				}
+				else
+				{
+					OBROZO.Current.ShouldRunCasinoGameAfterProfileUpdate = false;
 				}
 				return;
 			}
