@@ -46,6 +46,8 @@ namespace CyneNor.uc
 
                     foreach (var c in OBROZO.Current.SkinSettings.contacts)
                     {
+                        try
+                        {
                         var i = Util.SafeCreateBitmapImage(new Uri(c.contactImage));
                         MenuItem m = new MenuItem()
                         {
@@ -57,6 +59,11 @@ namespace CyneNor.uc
                         m.Click += menuItem_Click;
 
                         Items.Add(m);
+                        }
+                        catch (Exception ex)
+                        {
+                            Logger.Log("Cannot create menu item for Contact!", ex);
+                        }
                     }
                 }
                 catch (Exception ex)
