@@ -30,6 +30,8 @@ namespace CyneNor.uc
 
         private void MiTrueRakeback_Loaded(object sender, RoutedEventArgs e)
         {
+            OBROZO.Current.OnSkinSettingsChanged -= Current_OnSkinSettingsChanged;
+            OBROZO.Current.OnSkinSettingsChanged += Current_OnSkinSettingsChanged;
             _startupRefreshAttempts = 0;
             _hasLoggedStartupFailure = false;
             if (OBROZO.Current.SkinSettings != null)
