@@ -27,6 +27,11 @@ namespace CyneNor.uc {
       _stacks.Add(ucStack2);
       _stacks.Add(ucStack1);
       SettingsUser.Current.SettingsUserSaving += Current_SettingsUserSaving;
+      Loaded += (s, e) => {
+        SettingsUser.Current.SettingsUserSaving -= Current_SettingsUserSaving;
+        SettingsUser.Current.SettingsUserSaving += Current_SettingsUserSaving;
+      };
+      Unloaded += (s, e) => SettingsUser.Current.SettingsUserSaving -= Current_SettingsUserSaving;
       borderPot.Visibility = Visibility.Hidden;
       if (HandLogger.EnableHandLogging) {
         canvasStacks.Visibility = Visibility.Collapsed;
@@ -305,8 +310,8 @@ namespace CyneNor.uc {
       lblAmountCurrency.Text = lblPotCurrency.Text =
         SettingsUser.Current.StacksInBBs ? "BB" : CurrencyInfo.GetCurrencyInfo(Context.CurrencyPlay)?.Symbol;
 
-      Util.SetVisible(panelPot, amount > 0 && AmountDisplay > 0 && DisplayTextForPot);
-      Util.SetVisible(panelAmount, amount > 0 && AmountDisplay > 0 && !DisplayTextForPot);
+      Util.SetVisible(panelPot, (amount > 0 || amountExtra > 0) && DisplayTextForPot);
+      Util.SetVisible(panelAmount, (amount > 0 || amountExtra > 0) && !DisplayTextForPot);
     }
 
     public void MoveTo(double left, double top, double left2, double top2) {
