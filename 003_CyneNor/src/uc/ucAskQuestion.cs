@@ -44,6 +44,7 @@ namespace CyneNor.uc
 
         public void Display(AskQuestion aq)
         {
+            _timer.Stop();
             _askQuestion = aq;
             lblQuestion.Text = aq.Text;
             // For yes/no questions, the question's own labels replace the translated defaults.
@@ -65,6 +66,7 @@ namespace CyneNor.uc
                 // AutoReset false makes the timer fire once per start.
                 _timer.AutoReset = false;
                 _timer.Interval = time;
+                _timer.Elapsed -= new ElapsedEventHandler(timer_Elapsed);
                 _timer.Elapsed += new ElapsedEventHandler(timer_Elapsed);
                 _timer.Start();
             }
