@@ -19,6 +19,7 @@ namespace CyneNor.uc
         long _bountyEarned = 0;
         int _bullets = 0;
         int? _recentlySunkShipId;
+        volatile int _askPlayerToHitVersion;
 
         public ucBattleShipsBoard()
         {
@@ -28,6 +29,8 @@ namespace CyneNor.uc
             IsVisibleChanged += ucBattleShipsBoard_IsVisibleChanged;
 
             OBROZO.Current.OnServerMsg += Current_OnServerMsg;
+            Loaded += (s, e) => { OBROZO.Current.OnServerMsg -= Current_OnServerMsg; OBROZO.Current.OnServerMsg += Current_OnServerMsg; };
+            Unloaded += (s, e) => OBROZO.Current.OnServerMsg -= Current_OnServerMsg;
         }
 
         public void UpdateBoard(BattleShipBoardInfo boardInfo, Table table, PlayerInfo playerInfo)
@@ -158,11 +161,14 @@ namespace CyneNor.uc
 
             StartCountdown(txtTimer, maxWaitingForBattleShipHit);
 
+            int askVersion = ++_askPlayerToHitVersion;
+
             _ = System.Threading.Tasks.Task.Factory.StartNew(() =>
             {
                 System.Threading.Thread.Sleep(maxWaitingForBattleShipHit * 1000);
 
-                Util.SetVisibleDispatch(spAskPlayerToHit, false);
+                if (askVersion == _askPlayerToHitVersion)
+                    Util.SetVisibleDispatch(spAskPlayerToHit, false);
             });
         }
 
@@ -543,9 +549,9 @@ namespace CyneNor.uc
             var animation = new StringAnimationUsingKeyFrames();
 
             // Countdown numbers
-            for (int i = seconds - 1; i > 0; i--)
+            for (int i = seconds; i > 0; i--)
             {
-                var time = TimeSpan.FromSeconds((seconds - 1) - i);
+                var time = TimeSpan.FromSeconds(seconds - i);
                 var frame = new DiscreteStringKeyFrame(i.ToString(), KeyTime.FromTimeSpan(time));
                 animation.KeyFrames.Add(frame);
             }
@@ -573,7 +579,7 @@ namespace CyneNor.uc
                     var idTournament = msg.IdTournament;
 
                     var winTable = Window.GetWindow(this) as WinTable;
-                    var myTable = winTable.Table;
+                    var myTable = winTable?.Table;
 
                     if ((myTable != null) && (myTable.Tour.Id == idTournament) && (myTable.Id == idTable))
                     {
