@@ -51,6 +51,7 @@ namespace CyneNor.uc
             }
 
             Loaded += UcBidding_Loaded;
+            Unloaded += UcBidding_Unloaded;
             SettingsUser.Current.SettingsUserSaving += Current_SettingsUserSaving;
         }
 
@@ -118,11 +119,17 @@ namespace CyneNor.uc
         #region Events
 
         System.Threading.Timer _botProtectionTimer;
+        int _botProtectionNumber;
         bool _askBidConfirm;
         bool _isBringIn;
 
         void UcBidding_Loaded(object sender, RoutedEventArgs e)
         {
+            SettingsUser.Current.SettingsUserSaving -= Current_SettingsUserSaving;
+            SettingsUser.Current.SettingsUserSaving += Current_SettingsUserSaving;
+            if (_botProtectionTimer == null && _botProtectionNumber > 0 && SettingsProgram.BotProtection)
+                StartBotProtectionTimer(_botProtectionNumber);
+
             sliderBid.AddHandler(PreviewMouseDownEvent, new MouseButtonEventHandler(sliderBid_PreviewMouseDown), true);
 
             if (SettingsProgram.UseColofulBidding)
@@ -140,6 +147,13 @@ namespace CyneNor.uc
                 chkRaiseAnyContainer.Background = (System.Windows.Media.Brush)Application.Current.Resources["PreBidAllInButtonBrush"];
                 chkAllInContainer.Background = (System.Windows.Media.Brush)Application.Current.Resources["PreBidAllInButtonBrush"];
             }
+        }
+
+        void UcBidding_Unloaded(object sender, RoutedEventArgs e)
+        {
+            SettingsUser.Current.SettingsUserSaving -= Current_SettingsUserSaving;
+            _botProtectionTimer?.Dispose();
+            _botProtectionTimer = null;
         }
 
         void Current_SettingsUserSaving(object sender, System.ComponentModel.CancelEventArgs e)
@@ -196,13 +210,7 @@ namespace CyneNor.uc
                 {
                     _botProtectionTimer?.Dispose();
                     var randomNumber = new Random().Next(1, 240);
-                    _botProtectionTimer = new System.Threading.Timer(a =>
-                    {
-                        Dispatcher.BeginInvoke(new Action(() =>
-                        {
-                            ChangeAlignmentForBiddingButtons(randomNumber);
-                        }));
-                    }, 0, TimeSpan.Zero, TimeSpan.FromSeconds(randomNumber));
+                    StartBotProtectionTimer(randomNumber);
                 }
 
                 //after muck/show , and cleaning. /all in rebuy / End of session/
@@ -477,7 +485,7 @@ namespace CyneNor.uc
             else
             {
                 var win = Window.GetWindow(this);
-                if(!win.IsFocused && !SettingsUser.Current.MuteYourTurnAlert)
+                if(!win.IsActive && !SettingsUser.Current.MuteYourTurnAlert)
                 {
                     SoundPlay.Play(SoundName.YourTurn, true, this);
                 }
@@ -996,7 +1004,7 @@ namespace CyneNor.uc
             if (e.Key == Key.Return && decimal.TryParse(txtBidValue.Text, out var value))
             {
                 sliderBid.Value = SettingsUser.Current.StacksInBBs ? double.Parse(txtBidValue.Text) * 2 * Context.BlindCurrent : Server.Formatting.ParseNumber(txtBidValue.Text, Context.CurrencyPlay);
-                Bid((int)sliderBid.Value);
+                Bid((long)sliderBid.Value);
             }
         }
 
@@ -1175,6 +1183,18 @@ namespace CyneNor.uc
                 }
             }
             _checkPoint = currentPoint;
+        }
+
+        private void StartBotProtectionTimer(int randomNumber)
+        {
+            _botProtectionNumber = randomNumber;
+            _botProtectionTimer = new System.Threading.Timer(a =>
+            {
+                Dispatcher.BeginInvoke(new Action(() =>
+                {
+                    ChangeAlignmentForBiddingButtons(randomNumber);
+                }));
+            }, 0, TimeSpan.Zero, TimeSpan.FromSeconds(randomNumber));
         }
 
         private void ChangeAlignmentForBiddingButtons(int randomNumber)
