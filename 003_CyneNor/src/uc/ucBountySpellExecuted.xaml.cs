@@ -32,6 +32,10 @@ namespace CyneNor.uc
         /// and SetSpellText, which pick their case from it.
         /// </summary>
         BountySpellVariant _spellVariant;
+        /// <summary>
+        /// Counts ExecuteSpell calls so only the latest delay hides the popup.
+        /// </summary>
+        int _hideToken;
         public ucBountySpellExecuted()
         {
             InitializeComponent();
@@ -112,12 +116,14 @@ namespace CyneNor.uc
             }
 
             // This runs on a thread-pool thread, so the hide goes through SetVisibleDispatch. Each
-            // call starts its own six-second delay, so a spell shown shortly after another is
-            // hidden when the earlier delay ends.
+            // call starts its own six-second delay, and only the delay of the latest call hides
+            // the popup.
+            var hideToken = System.Threading.Interlocked.Increment(ref _hideToken);
             Task.Factory.StartNew(delegate ()
             {
                 System.Threading.Thread.Sleep(6000);
-                Util.SetVisibleDispatch(this, false);
+                if (System.Threading.Volatile.Read(ref _hideToken) == hideToken)
+                    Util.SetVisibleDispatch(this, false);
             });
         }
 
