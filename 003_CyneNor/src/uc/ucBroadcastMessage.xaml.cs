@@ -21,6 +21,12 @@ namespace CyneNor.uc
             tbRegister.Text = Dic.Get("LobbyRegister");
 
             CyneNor.BroadcastMessage.MessageChanged += OnMessageChanged;
+
+            this.Loaded += (s, e) =>
+            {
+                CyneNor.BroadcastMessage.MessageChanged -= OnMessageChanged;
+                CyneNor.BroadcastMessage.MessageChanged += OnMessageChanged;
+            };
         }
 
         private void UserControl_Unloaded(object sender, RoutedEventArgs e)
@@ -53,6 +59,10 @@ namespace CyneNor.uc
                 if (first.IdTournamentTemplate != 0 && !HideTournamentButton)
                 {
                     btnOpenTournament.Visibility = Visibility.Visible;
+                }
+                else
+                {
+                    btnOpenTournament.Visibility = Visibility.Collapsed;
                 }
             }
         }
