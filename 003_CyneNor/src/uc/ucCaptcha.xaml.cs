@@ -76,6 +76,10 @@ namespace CyneNor.uc
                 txtSkipCountInfo.Visibility = Visibility.Visible;
                 txtSkipCount.Text = question.SkippedCount.ToString();
             }
+            else
+            {
+                txtSkipCountInfo.Visibility = Visibility.Collapsed;
+            }
         }
 
         /// <summary>
