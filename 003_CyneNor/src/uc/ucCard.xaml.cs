@@ -199,6 +199,9 @@ namespace CyneNor.uc
         {
             this.Dispatcher.BeginInvoke((Action)(() =>
             {
+                if (CurrentCard == null)
+                    return;
+
                 imageFace.Source = CurrentCard.GetImage();
                 imageBack.Source = CardExt.ImageBack;
             }));
