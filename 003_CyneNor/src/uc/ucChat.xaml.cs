@@ -164,7 +164,8 @@ namespace CyneNor.uc
 
         private void txtChat_GotFocus(object sender, RoutedEventArgs e)
         {
-            txtChat.Text = string.Empty;
+            if (txtChat.Text == Dic.Get("TableChatWatermark"))
+                txtChat.Text = string.Empty;
         }
 
         private void txtChat_LostFocus(object sender, RoutedEventArgs e)
