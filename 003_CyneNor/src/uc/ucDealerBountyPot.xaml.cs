@@ -21,6 +21,12 @@ namespace CyneNor.uc
             Translate();
             DataContext = this;
             SettingsUser.Current.SettingsUserSaving += Current_SettingsUserSaving;
+            Loaded += (s, e) =>
+            {
+                SettingsUser.Current.SettingsUserSaving -= Current_SettingsUserSaving;
+                SettingsUser.Current.SettingsUserSaving += Current_SettingsUserSaving;
+            };
+            Unloaded += (s, e) => SettingsUser.Current.SettingsUserSaving -= Current_SettingsUserSaving;
         }
 
         void Current_SettingsUserSaving(object sender, System.ComponentModel.CancelEventArgs e)
@@ -138,7 +144,7 @@ namespace CyneNor.uc
             Storyboard sbMaster = new Storyboard();
             sbMaster.Completed += sbMaster_Completed;
 
-            if (left != 0 && top != 0)
+            if (left != 0 || top != 0)
             {
                 Storyboard sbLeft = new Storyboard();
                 sbMaster.Children.Add(sbLeft);
