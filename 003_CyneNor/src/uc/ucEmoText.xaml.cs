@@ -27,6 +27,12 @@ namespace CyneNor.uc
             txtEmoticonIsPlaying.Text = Dic.Get("EmoticonIsPlaying");
             txtDisableReason.Text = Dic.Get("TableChatDisabledEmoticonsExceeded");
             OBROZO.Current.OnCustomMessage += new OBROZO.OnCustomMessageHandler(Current_OnCustomMessage);
+            Loaded += (s, e) =>
+            {
+                OBROZO.Current.OnCustomMessage -= Current_OnCustomMessage;
+                OBROZO.Current.OnCustomMessage += Current_OnCustomMessage;
+            };
+            Unloaded += (s, e) => OBROZO.Current.OnCustomMessage -= Current_OnCustomMessage;
 
             if (OBROZO.Current.Emoticons != null)
             {
