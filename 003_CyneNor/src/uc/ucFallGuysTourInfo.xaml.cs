@@ -22,7 +22,18 @@ namespace CyneNor.uc
 
             lblNextLevel.Visibility = txtNextLevel.Visibility = lblPlayersNextLevel.Visibility = txtPlayersNextLevel.Visibility = Visibility.Collapsed;
 
+            Loaded += UcFallGuysTourInfo_Loaded;
             Unloaded += UcFallGuysTourInfo_Unloaded;
+        }
+
+        void UcFallGuysTourInfo_Loaded(object sender, RoutedEventArgs e)
+        {
+            if (_mtt != null)
+            {
+                _mtt.Summary.PropertyChanged -= Summary_PropertyChanged;
+                _mtt.Summary.PropertyChanged += Summary_PropertyChanged;
+                SetLevels();
+            }
         }
 
         public void SetMtt(Tournament mtt)
