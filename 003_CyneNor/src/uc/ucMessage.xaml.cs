@@ -33,6 +33,7 @@ namespace CyneNor.uc
             OBROZO.Current.OnServerMsg -= Current_OnServerMsg;
         }
         private MessageType MsgType { get; set; }
+        private int _msgVersion;
         private void Current_OnServerMsg(OBROZO sender, ServerMsg msg)
         {
             switch (msg.Type)
@@ -84,6 +85,7 @@ namespace CyneNor.uc
         public void SetMessage(string messageText, string buttonText, MessageType messageType, TimeSpan? timeVisible = null)
         {
             MsgType = messageType;
+            var version = Interlocked.Increment(ref _msgVersion);
             this
                 .Dispatcher
                 .BeginInvoke(new Action(() =>
@@ -107,7 +109,7 @@ namespace CyneNor.uc
                 Task.Factory.StartNew(() =>
                 {
                     Thread.Sleep(timeVisible.Value);
-                    if (MsgType == messageType)
+                    if (MsgType == messageType && version == Volatile.Read(ref _msgVersion))
                     {
                         HideDispatch();
                     }
