@@ -59,6 +59,7 @@ namespace CyneNor.uc
             StartAnimation(timeMS);
             timer.AutoReset = false;
             timer.Interval = timeMS;
+            timer.Elapsed -= new ElapsedEventHandler(timer_Elapsed);
             timer.Elapsed += new ElapsedEventHandler(timer_Elapsed);
             timer.Start();
         }
