@@ -522,6 +522,10 @@ namespace CyneNor.uc
         private void btnReset_Click(object sender, System.Windows.RoutedEventArgs e)
         {
             SetDefaultValues();
+            NLPostFlopCustomPercents = new List<int> { 10, 10, 10, 10 };
+            PLPostFlopCustomPercents = new List<int> { 10, 10, 10, 10 };
+            OnPropertyChanged(nameof(NLPostFlopCustomPercents));
+            OnPropertyChanged(nameof(PLPostFlopCustomPercents));
         }
 
         private void NumberOnly_PreviewTextInput(object sender, TextCompositionEventArgs e)
