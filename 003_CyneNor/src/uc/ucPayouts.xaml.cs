@@ -18,6 +18,11 @@ namespace CyneNor.uc {
 			_timer = new System.Windows.Threading.DispatcherTimer();
 			_timer.Interval = TimeSpan.FromSeconds(1);
 			_timer.Tick += _timerNextBlind_Tick;
+			Loaded += (s, a) => {
+				_timer.Tick -= _timerNextBlind_Tick;
+				_timer.Tick += _timerNextBlind_Tick;
+				if (_dateNextBlind != DateTime.MinValue || _dateNextBreak != DateTime.MinValue) _timer.Start();
+			};
 
 			if (!DesignerProperties.GetIsInDesignMode(this)) {
 				Translate();
@@ -25,6 +30,7 @@ namespace CyneNor.uc {
 		}
 
 		private void UserControl_Unloaded(object sender, System.Windows.RoutedEventArgs e) {
+			_timer.Stop();
 			_timer.Tick -= _timerNextBlind_Tick;
 			if (_mtt != null) {
 				_mtt.PropertyChanged -= mtt_PropertyChanged;
@@ -64,7 +70,7 @@ namespace CyneNor.uc {
 				if (ts.TotalSeconds < 0) {
 					lblBlindIncrease.Text = Dic.Get("TournamentBlindIncreaseNextHand");
 				} else {
-					lblBlindIncrease.Text = Dic.Get("TournamentBlindIncreaseIn") + string.Format(" {0}:{1}", ts.Minutes, ts.Seconds.ToString().PadLeft(2, '0'));
+					lblBlindIncrease.Text = Dic.Get("TournamentBlindIncreaseIn") + string.Format(" {0}:{1}", (int)ts.TotalMinutes, ts.Seconds.ToString().PadLeft(2, '0'));
 				}
 			}
 			if (_dateNextBreak != DateTime.MinValue) {
@@ -72,7 +78,7 @@ namespace CyneNor.uc {
 				if (ts.TotalSeconds < 0) {
 					lblBreak.Text = Dic.Get("TournamentGameBreakNextHand");
 				} else {
-					lblBreak.Text = Dic.Get("TournamentGameBreakIn") + string.Format(" {0}:{1}", ts.Minutes, ts.Seconds.ToString().PadLeft(2, '0'));
+					lblBreak.Text = Dic.Get("TournamentGameBreakIn") + string.Format(" {0}:{1}", (int)ts.TotalMinutes, ts.Seconds.ToString().PadLeft(2, '0'));
 				}
 			}
 		}
