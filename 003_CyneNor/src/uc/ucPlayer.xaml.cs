@@ -600,7 +600,6 @@ namespace CyneNor.uc
                     }
                     case ServerMsgType.RevealCard:
                     {
-                        this._isWinnerByFold = true;
                         this.SetCards(player.Cards, true);
                         this.SetCardsR2T(player.CardsR2T, true);
                         if (this._isWinnerByFold)
@@ -1137,6 +1136,8 @@ namespace CyneNor.uc
                     this._timerSetBackCashText.Elapsed += this._timerSetBackCashText_Elapsed;
                 }
 
+                this._timerSetBackCashText.Stop();
+                this._timerSetBackCashText.Interval = nbSecondKeep * 1000;
                 this._timerSetBackCashText.Start();
             }
         }
