@@ -113,6 +113,7 @@ namespace CyneNor.uc
 
             timer.AutoReset = false;
             timer.Interval = time;
+            timer.Elapsed -= timer_Elapsed;
             timer.Elapsed += timer_Elapsed;
             timer.Start();
         }
