@@ -76,12 +76,12 @@ public partial class ucReload
                 _buyInDefault = ss.BB * ss.TakeSeatDefault;
             }
 
-            if (_buyInMin > chipsAvailable) {
+            if (_buyInMin - playerMoney > chipsAvailable) {
                 _buyInMin = 0;
             }
 
-            if (_buyInMax > chipsAvailable) {
-                _buyInMax = chipsAvailable;
+            if (_buyInMax - playerMoney > chipsAvailable) {
+                _buyInMax = chipsAvailable + playerMoney;
             }
 
             if (_buyInMin > playerMoney) {
@@ -113,6 +113,7 @@ public partial class ucReload
             // Cannot exceed available chips
             amountProposed = Math.Min(chipsAvailable + playerMoney, amountProposed);
 
+            _timer?.Stop();
             _remainingSeconds = remainingSeconds;
             // If given, set timer
             if (remainingSeconds > 0) {
