@@ -19,6 +19,7 @@ namespace CyneNor.uc
         public void Spin(List<long> values, long value)
         {
             Visibility = Visibility.Visible;
+            _spinBars = new List<SpinBar>();
             var vals = values.OrderBy(x=>System.Guid.NewGuid()).ToList();
             var valsAll = new List<long>();
             for (var i = 0; i < 7; i++)
@@ -32,6 +33,7 @@ namespace CyneNor.uc
             _spinBars.Add(new SpinBar() { BarBrush = Resources["BarBrush1"] as Brush, BarValue = $"X{value}" });
 
             var storyboard = Resources["RootScaleInAnimation"] as System.Windows.Media.Animation.Storyboard;
+            storyboard.Completed -= RootScaleInAnimation_Completed;
             storyboard.Completed += RootScaleInAnimation_Completed;
             storyboard.Begin(this);
         }
@@ -50,6 +52,7 @@ namespace CyneNor.uc
             var storyboard = Resources["SpinNGoAnimation"] as System.Windows.Media.Animation.Storyboard;
             var animation = (storyboard.Children[0] as System.Windows.Media.Animation.DoubleAnimation);
             animation.To = -yValue / 2; 
+            storyboard.Completed -= Sb_Completed;
             storyboard.Completed += Sb_Completed;
             storyboard.Begin(icBars);
         }
