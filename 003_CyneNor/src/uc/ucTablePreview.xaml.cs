@@ -15,7 +15,12 @@ namespace CyneNor.uc
         public ucTablePreview()
         {
             this.InitializeComponent();
-            OBROZO.Current.OnServerMsg += OnServerMessage;
+            Loaded += (s, e) =>
+            {
+                OBROZO.Current.OnServerMsg -= OnServerMessage;
+                OBROZO.Current.OnServerMsg += OnServerMessage;
+            };
+            Unloaded += (s, e) => OBROZO.Current.OnServerMsg -= OnServerMessage;
             
             if (_playersUi.Count == 0)
             {
@@ -117,6 +122,11 @@ namespace CyneNor.uc
             foreach (var player in _playersUi)
             {
                 player.Visibility = System.Windows.Visibility.Hidden;
+            }
+
+            if (_tableSummary == null)
+            {
+                return;
             }
 
             for (int rank = 0; rank < info.Players.Count; rank++)
