@@ -40,7 +40,13 @@ namespace CyneNor.uc
                 Util.SetVisible(lblStartTime, true);
                 Util.SetVisible(txtStartTime, true);
                 var localTime = tournamentSummary.DateStarting.ToLocalTime();
-                txtStartTime.Text = localTime == DateTime.MinValue ? "" : $"{localTime:MMMM d} {localTime.ToLongTimeString()}";
+                txtStartTime.Text = tournamentSummary.DateStarting == DateTime.MinValue ? "" : $"{localTime:MMMM d} {localTime.ToLongTimeString()}";
+            }
+            else
+            {
+                Util.SetVisible(lblStartTime, false);
+                Util.SetVisible(txtStartTime, false);
+                txtStartTime.Text = "";
             }
             txtBuyIn.Text = tournamentSummary.EntryFeeStr;
             var currency = SettingsLocal.Current.RealMoney;
