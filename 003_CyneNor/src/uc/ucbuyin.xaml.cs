@@ -161,6 +161,7 @@ namespace CyneNor.uc
                 }
                 else
                 {
+                    _timer?.Stop();
                     gridTimer.Visibility = Visibility.Hidden;
                 }
 
@@ -200,7 +201,10 @@ namespace CyneNor.uc
                 UpdateOkButtonStatus();
                 UpdateIncrementButtons();
                 // On montre la fenêtre
-                this.Visibility = Visibility.Visible;
+                if (player != null || Context.Type != TableType.Ring)
+                {
+                    this.Visibility = Visibility.Visible;
+                }
             });
         }
 
