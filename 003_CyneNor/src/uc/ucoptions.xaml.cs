@@ -224,7 +224,8 @@ namespace CyneNor.uc
         private void SetTheme()
         {
             // For the three named themes, the card-back picker and the background and table
-            // pickers are hidden; any other theme shows both again.
+            // pickers are hidden; any other theme shows the background and table pickers again,
+            // and the card-back picker when the program allows it.
             if ("Christmas".Equals(SettingsUser.Current.ThemeName) || "StarWars".Equals(SettingsUser.Current.ThemeName) || "Ice".Equals(SettingsUser.Current.ThemeName))
             {
                 // hide some noise
@@ -234,7 +235,7 @@ namespace CyneNor.uc
             else
             {
                 // restore
-                Util.SetVisible(spCardsBack, true);
+                Util.SetVisible(spCardsBack, SettingsProgram.CanChangeCardBack);
                 Util.SetVisible(spBackgroundsAndTables, true);
             }
         }
@@ -470,7 +471,8 @@ namespace CyneNor.uc
         }
 
         /// <summary>
-        /// Turning ring auto rebuy on rebuilds the trigger as the fall-under combo index plus two.
+        /// Turning ring auto rebuy on rebuilds the trigger from the selected trigger radio button,
+        /// using the fall-under combo index plus two for a threshold.
         /// Turning it off first copies the current trigger into AutoRebuyTriggerChoiceOld for the
         /// constructor to show later, then stores Off. Either way the add-chips buttons are
         /// refreshed and OBROZO updates its auto-reload option before the result is saved.
@@ -481,7 +483,7 @@ namespace CyneNor.uc
 
             if (chkAutoRebuyRing.IsChecked == true)
             {
-                SettingsUser.Current.AutoRebuyTriggerChoice = (AutoRebuyTrigger)cbIfIFallUnder.SelectedIndex + 2;
+                SettingsUser.Current.AutoRebuyTriggerChoice = rbIfIAmOutOfChips.IsChecked == true ? AutoRebuyTrigger.OutOfChips : (AutoRebuyTrigger)cbIfIFallUnder.SelectedIndex + 2;
             }
             else
             {
@@ -508,7 +510,8 @@ namespace CyneNor.uc
 
             if ((sender as RadioButton).Name == rbIfIAmOutOfChips.Name)
             {
-                SettingsUser.Current.AutoRebuyTriggerChoice = AutoRebuyTrigger.OutOfChips;
+                if (chkAutoRebuyRing.IsChecked == true) SettingsUser.Current.AutoRebuyTriggerChoice = AutoRebuyTrigger.OutOfChips;
+                else SettingsUser.Current.AutoRebuyTriggerChoiceOld = AutoRebuyTrigger.OutOfChips;
                 // RefreshRadioButtonsAddChipsTo has no case for OutOfChips, so the three targets
                 // are re-enabled here, after an earlier fall-under choice may have disabled them.
                 rbTableMinimum.IsEnabled = true;
@@ -519,7 +522,8 @@ namespace CyneNor.uc
             {
                 // This reverses the constructor's arithmetic: combo index 0 becomes trigger value
                 // 2.
-                SettingsUser.Current.AutoRebuyTriggerChoice = (AutoRebuyTrigger)cbIfIFallUnder.SelectedIndex + 2;
+                if (chkAutoRebuyRing.IsChecked == true) SettingsUser.Current.AutoRebuyTriggerChoice = (AutoRebuyTrigger)cbIfIFallUnder.SelectedIndex + 2;
+                else SettingsUser.Current.AutoRebuyTriggerChoiceOld = (AutoRebuyTrigger)cbIfIFallUnder.SelectedIndex + 2;
                 RefreshRadioButtonsAddChipsTo();
             }
 
@@ -560,9 +564,11 @@ namespace CyneNor.uc
         private void cbIfIFallUnder_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             if (_isBinding) return;
+            if (rbIfIFallUnder.IsChecked != true) return;
             // Picking a new threshold, for example index 2 ("Table maximum"), stores trigger value
             // 4 and then narrows the allowed targets.
-            SettingsUser.Current.AutoRebuyTriggerChoice = (AutoRebuyTrigger)cbIfIFallUnder.SelectedIndex + 2;
+            if (chkAutoRebuyRing.IsChecked == true) SettingsUser.Current.AutoRebuyTriggerChoice = (AutoRebuyTrigger)cbIfIFallUnder.SelectedIndex + 2;
+            else SettingsUser.Current.AutoRebuyTriggerChoiceOld = (AutoRebuyTrigger)cbIfIFallUnder.SelectedIndex + 2;
 
             RefreshRadioButtonsAddChipsTo();
 
