@@ -52,6 +52,7 @@ namespace CyneNor.uc
             else if (!_isPlayerOutOfMoney)
                 _untilLocal = _table.Tour.Summary.DateRebuyUntil;
             cmdReEntry.Visibility = Visibility.Hidden;
+            cmdRebuy.Visibility = Visibility.Visible;
             Display(ActionType.Rebuy);
             lblNbRebuyUsed.Content = me.NbRebuy;
             var summary = table.Tour.Summary;
@@ -90,9 +91,9 @@ namespace CyneNor.uc
             if (_isPlayerOutOfMoney)
             {
                 if (SettingsUser.Current.AutoRebuy2XTournament)
-                    cmdRebuy2X_Click(null, null);
+                    Dispatcher.BeginInvoke(new Action(() => cmdRebuy2X_Click(null, null)));
                 else if (SettingsUser.Current.AutoRebuyTournament)
-                    cmdRebuy_Click(null, null);
+                    Dispatcher.BeginInvoke(new Action(() => cmdRebuy_Click(null, null)));
             }
 
             if (!_isPlayerOutOfMoney && summary.ReBuyPeriod < summary.BlindLevel)
@@ -117,10 +118,10 @@ namespace CyneNor.uc
             _table = table;
             cmdRebuy.Visibility = Visibility.Hidden;
             cmdRebuy2X.Visibility = Visibility.Hidden;
+            cmdReEntry.Visibility = Visibility.Visible;
             Display(ActionType.ReEntry);
             lblNbRebuyUsed.Content = nbReEntryAlreadyUsed;
             lblThreshold.Visibility = Visibility.Hidden;
-            cmdReEntry.IsEnabled = !_timerOver;
             _untilLocal = _table.Tour.Summary.DateRegisterUntil;
             _timer?.Stop();
             if (_untilLocal != DateTime.MinValue)
@@ -131,6 +132,7 @@ namespace CyneNor.uc
                 else
                     _timer = new DispatcherTimer(TimeSpan.FromSeconds(1), DispatcherPriority.Render, (o, args) => { Timer_Tick(); }, Dispatcher);
             }
+            cmdReEntry.IsEnabled = !_timerOver;
             lblTimeRemaining.Foreground = _timerOver ? Brushes.Red : Brushes.White;
         }
 
