@@ -24,6 +24,8 @@ namespace CyneNor.uc
         public void BindPrizePool(Tournament tour)
         {
             // keep reference
+            if (this._tour != null)
+                this._tour.PropertyChanged -= this._tour_PropertyChanged;
             this._tour = tour;
             this._tour.PropertyChanged -= this._tour_PropertyChanged;
             this._tour.PropertyChanged += new PropertyChangedEventHandler(this._tour_PropertyChanged);
