@@ -61,6 +61,11 @@ namespace CyneNor
 
             OBROZO.Current.OnServerMsg += Current_OnServerMsg;
             OBROZO.Current.OnCustomMessage += Current_OnCustomMessage;
+            this.Closed += (s, e) =>
+            {
+                OBROZO.Current.OnServerMsg -= Current_OnServerMsg;
+                OBROZO.Current.OnCustomMessage -= Current_OnCustomMessage;
+            };
 
             UpdateBalances(OBROZO.Current.GetMoneyBalance(Currency.Emotiken, AccountType.CashAvailable),
                 OBROZO.Current.GetMoneyBalance(SettingsLocal.Current.RealMoney, AccountType.CashAvailable),
@@ -160,6 +165,7 @@ namespace CyneNor
                         long realMoneyBalance = msg.Values[3];
 
                         UpdateBalances(0, realMoneyBalance, realMoney);
+                        UpdateEmotikensBalance(emotikensCount);
                         UpdateRingChipsBalance(ringChipsBalance);
 
                         SoundPlay.Play(SoundName.Bonus);
