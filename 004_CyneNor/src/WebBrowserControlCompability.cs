@@ -53,9 +53,9 @@ namespace CyneNor
             SetBrowserFeatureControlKey("FEATURE_AJAX_CONNECTIONEVENTS", appName, 1);
             SetBrowserFeatureControlKey("FEATURE_ENABLE_CLIPCHILDREN_OPTIMIZATION", appName, 1);
             SetBrowserFeatureControlKey("FEATURE_MANAGE_SCRIPT_CIRCULAR_REFS", appName, 1);
-            SetBrowserFeatureControlKey("FEATURE_DOMSTORAGE ", appName, 1);
-            SetBrowserFeatureControlKey("FEATURE_GPU_RENDERING ", appName, 1);
-            SetBrowserFeatureControlKey("FEATURE_IVIEWOBJECTDRAW_DMLT9_WITH_GDI  ", appName, 0);
+            SetBrowserFeatureControlKey("FEATURE_DOMSTORAGE", appName, 1);
+            SetBrowserFeatureControlKey("FEATURE_GPU_RENDERING", appName, 1);
+            SetBrowserFeatureControlKey("FEATURE_IVIEWOBJECTDRAW_DMLT9_WITH_GDI", appName, 0);
             SetBrowserFeatureControlKey("FEATURE_DISABLE_LEGACY_COMPRESSION", appName, 1);
             SetBrowserFeatureControlKey("FEATURE_LOCALMACHINE_LOCKDOWN", appName, 0);
             SetBrowserFeatureControlKey("FEATURE_BLOCK_LMZ_OBJECT", appName, 0);
@@ -71,7 +71,7 @@ namespace CyneNor
             SetBrowserFeatureControlKey("FEATURE_WEBOC_MOVESIZECHILD", appName, 1);
             SetBrowserFeatureControlKey("FEATURE_ADDON_MANAGEMENT", appName, 0);
             SetBrowserFeatureControlKey("FEATURE_WEBSOCKET", appName, 1);
-            SetBrowserFeatureControlKey("FEATURE_WINDOW_RESTRICTIONS ", appName, 0); 
+            SetBrowserFeatureControlKey("FEATURE_WINDOW_RESTRICTIONS", appName, 0); 
             SetBrowserFeatureControlKey("FEATURE_XMLHTTP", appName, 1);
         }
 
