@@ -24,6 +24,7 @@ namespace CyneNor
             (this.FindResource("MoneyConverter") as MoneyConvertor).Currency = _currency;
 
             OBROZO.Current.OnCustomMessage += Current_OnCustomMessage;
+            this.Closed += (s, e) => OBROZO.Current.OnCustomMessage -= Current_OnCustomMessage;
 
             OBROZO.Current.Send(new ClientMsg { Type = ClientMsgType.TransactionsHistory, Currency = _currency });
         }
