@@ -553,6 +553,8 @@ namespace CyneNor
             AnimationUtil.TypewriteTextblock(SettingsLocal.Current.Welcome, txtMessage, anim);
             int delayMilliseconds = ((int)anim.TotalSeconds + 2) * 1000;
 
+            if (_timerDelayHideMessage != null)
+                _timerDelayHideMessage.Dispose();
             _timerDelayHideMessage = new Timer((obj) => { HideMessage(); }, null, delayMilliseconds, -1);
 
             SetPopup();
