@@ -128,6 +128,12 @@ namespace CyneNor
 
       if (Tour != null)
         OBROZO.Current.Send(ClientMsg.MTTView(Tour.Id, false));
+
+      if (_timerWaitingMTT != null)
+      {
+        _timerWaitingMTT.Stop();
+        _timerWaitingMTT.Tick -= _timerWaitingMTT_Tick;
+      }
     }
 
     private void DisplayAdd()
@@ -213,7 +219,7 @@ namespace CyneNor
           if (Tour.Summary.Status2 == TournamentStatus2.RegistrationLate && Tour.Summary.CanRegister())
           {
             lblCountdownContext.Content = Dic.Get("TournamentLobbyLateRegistrationCountdown");
-            lblTimeRemaining.Content = Util.TimeSpanToString(Tour.Summary.DateRegisterUntil.Subtract(DateTime.Now));
+            lblTimeRemaining.Content = Util.TimeSpanToString(Tour.Summary.DateRegisterUntil.Subtract(DateTime.UtcNow));
             lblTimeRemaining.Visibility = Visibility.Visible;
           }
           else
