@@ -297,6 +297,7 @@ namespace CyneNor.uc
             this.chkCallAny.IsChecked = false;
             this.chkCall.IsChecked = false;
             this.chkFold.IsChecked = false;
+            this.chkCheck.IsChecked = false;
         }
 
         private void cmdFold_Click(object sender, RoutedEventArgs e)
@@ -596,17 +597,17 @@ namespace CyneNor.uc
 
         private void cmdBidQuarterPot_Click(object sender, RoutedEventArgs e)
         {
-            this.sliderBid.Value = Math.Round((double)(_context.PotBet / 4), 2, MidpointRounding.AwayFromZero);
+            this.sliderBid.Value = Math.Round(Math.Ceiling(_context.PotBet / 4.0), 2, MidpointRounding.AwayFromZero);
         }
 
         private void cmdBidHalfPot_Click(object sender, RoutedEventArgs e)
         {
-            this.sliderBid.Value = Math.Round((double)(_context.PotBet / 2), 2, MidpointRounding.AwayFromZero);
+            this.sliderBid.Value = Math.Round(Math.Ceiling(_context.PotBet / 2.0), 2, MidpointRounding.AwayFromZero);
         }
 
         private void cmdBidTreeQuarterPot_Click(object sender, RoutedEventArgs e)
         {
-            this.sliderBid.Value = Math.Round((double)(_context.PotBet * 3 / 4), 2, MidpointRounding.AwayFromZero);
+            this.sliderBid.Value = Math.Round(Math.Ceiling(_context.PotBet * 3.0 / 4.0), 2, MidpointRounding.AwayFromZero);
         }
 
         private void cmdBidFullPot_Click(object sender, RoutedEventArgs e)
