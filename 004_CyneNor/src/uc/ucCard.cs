@@ -19,7 +19,7 @@ namespace CyneNor.uc
         {
             this.Dispatcher.BeginInvoke(new Action(() =>
             {
-                image.Source = CurrentCard.GetImage();
+                image.Source = CurrentCard == null ? null : CurrentCard.GetImage();
             }));
         }
 
