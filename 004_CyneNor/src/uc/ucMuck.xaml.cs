@@ -77,6 +77,7 @@ namespace CyneNor.uc
       this.StartAnimation(time);
       this.timer.AutoReset = false;
       this.timer.Interval = time;
+      this.timer.Elapsed -= this.timer_Elapsed;
       this.timer.Elapsed += this.timer_Elapsed;
       this.timer.Start();
     }
