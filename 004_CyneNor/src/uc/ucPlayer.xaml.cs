@@ -413,8 +413,10 @@ namespace CyneNor.uc
 
         private double CalculateChanceToWin()
         {
+            var player = _currentPlayer;
+            if (player == null) return 0;
             var h = new Hand(_context.Variant, _context.IsHiLo);
-            h.PlayerCards = _currentPlayer.Cards;
+            h.PlayerCards = player.Cards;
             h.PublicCards = _context.Info.PublicCards;
             int nbPlayers = this._context.Info.Players.Count(pl => pl != null && !pl.HasFold);
 
@@ -457,7 +459,7 @@ namespace CyneNor.uc
 
         private void MpTimeBankMediaEnded(object sender, EventArgs e)
         {
-            if (!SettingsUser.Current.Mute && _currentPlayer.Id == OBROZO.Current.MyId && _dateTimeBankOver > DateTime.Now)
+            if (!SettingsUser.Current.Mute && _currentPlayer != null && _currentPlayer.Id == OBROZO.Current.MyId && _dateTimeBankOver > DateTime.Now)
             {
                 // Play timebank sound as long as timebank is active
                 _mpTimeBank.Position = TimeSpan.Zero;
@@ -701,6 +703,7 @@ namespace CyneNor.uc
             if (display)
             {
                 cmdTakeSeat.IsHitTestVisible = true;
+                if (!(cmdTakeSeat.Content is TextBlock)) Translate();
                 Util.SetVisible(cmdTakeSeat, _currentPlayer == null);
             }
             else
@@ -814,12 +817,14 @@ namespace CyneNor.uc
         {
             if (_currentPlayer != null && Context.Info.Status != GameStatus.PRIVATE && _currentPlayer.Cards != null && _currentPlayer.Cards.Count > 0 && !_currentPlayer.Cards[0].IsHidden)
             {
+                var player = _currentPlayer;
                 System.Threading.Tasks.Task.Factory.StartNew(() =>
                 {
                     double chanceToWin = CalculateChanceToWin();
                     this.Dispatcher.BeginInvoke((Action)(() =>
                     {
-                        lblName.Text = string.Format("{0} {1:P0}", _currentPlayer.Name, chanceToWin);
+                        if (_currentPlayer != player) return;
+                        lblName.Text = string.Format("{0} {1:P0}", player.Name, chanceToWin);
                     }));
                 });
             }
