@@ -194,7 +194,7 @@ namespace CyneNor.uc
         }
         private void cmdCancel_Click(object sender, RoutedEventArgs e)
         {
-            if(Context.Me.Money == 0)
+            if(Context.Me != null && Context.Me.Money == 0)
             {
                 OBROZO.Current.ChangeStatus(Context.Id, PlayerStatus.NotSeat);
             }
@@ -211,7 +211,7 @@ namespace CyneNor.uc
         }
         private void lblMax_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            this.SetAmount(this.BuyInMax - this.Context.Me.Money);
+            this.SetAmount(this.BuyInMax - (this.Context.Me != null ? this.Context.Me.Money : 0));
         }
         private void SetAmount(long amt)
         {
