@@ -289,7 +289,9 @@ namespace CyneNor.uc
             if (_isBinding) return;
 
             if (chkAutoRebuyRing.IsChecked.GetValueOrDefault())
-                SettingsUser.Current.AutoRebuyTriggerChoice = (AutoRebuyTrigger)(cbIfIFallUnder.SelectedIndex + 2);
+                SettingsUser.Current.AutoRebuyTriggerChoice = rbIfIAmOutOfChips.IsChecked.GetValueOrDefault()
+                    ? AutoRebuyTrigger.When_they_are_out_of_chips
+                    : (AutoRebuyTrigger)(cbIfIFallUnder.SelectedIndex + 2);
             else {
                 SettingsUser.Current.AutoRebuyTriggerChoiceOld = SettingsUser.Current.AutoRebuyTriggerChoice;
                 SettingsUser.Current.AutoRebuyTriggerChoice = AutoRebuyTrigger.Never;
