@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Linq.Expressions;
+using System.Reflection;
 using System.Text;
 using System.Windows;
 using System.Windows.Controls;
@@ -29,6 +30,11 @@ namespace CyneNor
         public ucTournamentPrizeDisplay()
         {
             this.InitializeComponent();
+        }
+
+        private static T ShallowCopy<T>(T item)
+        {
+            return (T)typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(item, null);
         }
 
         public void BindPrizePool(Tournament tour)
@@ -70,8 +76,9 @@ namespace CyneNor
                 foreach (var prize in tour.Prizes)
                 {
                     // round down to whole hundreds
-                    prize.Amount = prize.Amount - (prize.Amount % 100);
-                    gPrize.Items.Add(prize);
+                    var shownPrize = ShallowCopy(prize);
+                    shownPrize.Amount = prize.Amount - (prize.Amount % 100);
+                    gPrize.Items.Add(shownPrize);
                 }
             }
         }
