@@ -35,7 +35,13 @@ namespace CyneNor.Server
                 {
                     DumpException(sb, ex);
                 }
-                File.AppendAllText(AppDomain.CurrentDomain.BaseDirectory + LogFileFilename, sb.ToString());
+                try
+                {
+                    File.AppendAllText(AppDomain.CurrentDomain.BaseDirectory + LogFileFilename, sb.ToString());
+                }
+                catch
+                {
+                }
                 OnException?.Invoke(message, ex, critical);
             }
             catch
