@@ -36,6 +36,13 @@ namespace CyneNor.Tests
             Assert.True(received.TryTake(out var second, 5000));
             Assert.Equal(CustomMessageType.Settings, second.Item1);
             Assert.False(received.TryTake(out _, 300));
+
+            // a lone brace inside a text, and a two-byte letter cut in two by the client's 4096-byte receive buffer
+            var head = $"{{\"Response\":\"ServerMsg\",\"ServerMsg\":[{{\"IdTable\":3,\"MsgType\":{(int)ServerMsgType.BidCall},\"Text\":\"";
+            var text = new string('x', 4095 - head.Length) + "é {";
+            await server.SendAsync(head + text + "\"}]}");
+            Assert.True(received.TryTake(out var third, 5000));
+            Assert.Equal(text, third.Item2.ToObject<List<ServerMsg>>().Single().Text);
             await connection.DisconnectAsync();
         }
     }
@@ -122,6 +129,7 @@ namespace CyneNor.Tests
         {
             Assert.Equal((2, 4, 5, 7), (VariantType2.TexasHoldem.NbCards(), VariantType2.Omaha.NbCards(), VariantType2.TripleDraw.NbCards(), VariantType2.SevenStud.NbCards()));
             Assert.True(VariantType2.OmahaHiLo.IsHiLo() && !VariantType2.Omaha.IsHiLo());
+            Assert.True(new Hand(VariantType2.CapOmaha5HiLo).IsHiLo);
             Assert.True(VariantType2.Badugi.IsDrawVariant() && VariantType2.Dramaha.IsDrawVariant() && !VariantType2.Razz.IsDrawVariant());
             Assert.True(VariantType2.Razz.IsSevenStudVariant());
             Assert.True(VariantTypeUtil.IsDrawVariantWithOnly1Draw(VariantType2.SingleDraw) && !VariantTypeUtil.isDramaDrawGame(VariantType2.SingleDraw));
