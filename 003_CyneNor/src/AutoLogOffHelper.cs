@@ -47,7 +47,7 @@ namespace CyneNor
             StopLogoutTimer();
 
             // Warning is shown 30s before logout. Keep logoff timeout above that and Timer.Interval range.
-            long warningIntervalMs = (long)logOffMinutes * 60L * 1000L - (long)WarningSeconds * 1000L;
+            long warningIntervalMs = logOffMinutes * 60L * 1000L - WarningSeconds * 1000L;
             // For example, 5 minutes gives 300000 - 30000 = 270000 ms. Timeouts of zero minutes or
             // fewer give a value at or below 0, and very large ones exceed the int range of
             // Timer.Interval. Both are rejected, and the helper stays inactive.

@@ -875,7 +875,7 @@ namespace CyneNor
         {
             int? pref = SettingsUser.Current.GetPreferredSeat(NbSeats);
             if (pref == null || Me == null) return 0;
-            return (int)Me.Rank - pref.Value;
+            return Me.Rank - pref.Value;
         }
 
         public int GetRankFromPosition(int position, bool adjustWithPreferedSeat = true)

@@ -396,7 +396,7 @@ namespace CyneNor
                 if (possibleDispatcher != null && possibleDispatcher.CheckAccess() == false)
                 {
                     possibleDispatcher.Invoke(DispatcherPriority.DataBind,
-                        (Action) (() => OnCollectionChanged(action)));
+                         () => OnCollectionChanged(action));
                     return;
                 }
 

@@ -8,7 +8,7 @@ namespace CyneNor
         public static MessageBoxResult Show(string messageBoxText, string caption = "", MessageBoxButton button = MessageBoxButton.OK,
             MessageBoxImage icon = MessageBoxImage.None, MessageBoxResult defaultResult = MessageBoxResult.None)
         {
-            return Show((Window)null, messageBoxText, caption, null, button, icon, defaultResult, MessageBoxOptions.None);
+            return Show(null, messageBoxText, caption, null, button, icon, defaultResult, MessageBoxOptions.None);
         }
 
         public static MessageBoxResult Show(Window owner, string messageBoxText, string caption = "", MessageBoxButton button = MessageBoxButton.OK,

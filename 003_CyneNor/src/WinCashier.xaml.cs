@@ -602,7 +602,7 @@ namespace CyneNor
 
         private void Current_OnServerMsg(OBROZO sender, ServerMsg msg)
         {
-            Dispatcher.BeginInvoke((Action) (() =>
+            Dispatcher.BeginInvoke(() =>
             {
                 switch (msg.Type)
                 {
@@ -613,12 +613,12 @@ namespace CyneNor
                         WithdrawalRequestResponse(msg);
                         break;
                 }
-            }));
+            });
         }
 
         private void Current_OnCustomMessage(OBROZO sender, CustomMessageType type, object msg)
         {
-            Dispatcher.BeginInvoke((Action) (() =>
+            Dispatcher.BeginInvoke(() =>
             {
                 if (type == CustomMessageType.MemberProfile &&
                     OBROZO.Current.Profile.ProfileUpdated &&
@@ -628,7 +628,7 @@ namespace CyneNor
                     Close();
                     ShowCashier(_currency, Deposit);
                 }
-            }));
+            });
         }
 
         private void SetMoneyConfiguration()

@@ -74,7 +74,7 @@ namespace CyneNor
 
         private void Current_OnServerMsg(OBROZO sender, ServerMsg msg)
         {
-            this.Dispatcher.BeginInvoke((System.Action)(() =>
+            this.Dispatcher.BeginInvoke(() =>
             {
                 if (msg.Type == ServerMsgType.TDSTransferResponse)
                 {
@@ -140,7 +140,7 @@ namespace CyneNor
                        
                     }
                 }
-            }), null);
+            }, null);
 
         }
 

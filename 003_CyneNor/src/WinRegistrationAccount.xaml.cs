@@ -55,11 +55,11 @@ namespace CyneNor
             if (type != CustomMessageType.MemberProfile || !_saving)
                 return;
             _saving = false;
-            Dispatcher.BeginInvoke((Action)(() =>
+            Dispatcher.BeginInvoke(() =>
             {
                 if (IsVisible)
                     Close();
-            }));
+            });
         }
     }
 }

@@ -156,7 +156,7 @@ namespace CyneNor
 
         private void Current_SettingUserSaving(object sender, System.ComponentModel.CancelEventArgs e)
         {
-            Dispatcher.BeginInvoke((Action)(() =>
+            Dispatcher.BeginInvoke(() =>
             {
                 UpdateTimebankToggleState();
 
@@ -193,7 +193,7 @@ namespace CyneNor
                 
                 bool isHsVisible = Table.Me != null && Table.Me.Status == PlayerStatus.Ready && Table.IsHandCurrentlyPlaying && _isHsVisible;
                 Util.SetVisible(ucHandStrength, isHsVisible);
-            }));
+            });
         }
 
         private void btnTimebank_Checked(object sender, RoutedEventArgs e)

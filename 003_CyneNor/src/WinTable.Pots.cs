@@ -486,7 +486,7 @@ namespace CyneNor
                 return;
             }
 
-            ucAmount uiPot = _potsUi[(int)potResult.IndexPot];
+            ucAmount uiPot = _potsUi[potResult.IndexPot];
 
             if (SettingsProgram.DisplayPotWithRakeIncluded)
             {

@@ -240,7 +240,7 @@ namespace CyneNor
                             _table.Info = new TableInfo();
                             _table.Info.FixMe();
                         }
-                        _table.Info.Players[(int)msg.PlayerData.Rank] = msg.PlayerData.Clone();
+                        _table.Info.Players[msg.PlayerData.Rank] = msg.PlayerData.Clone();
                         break;
 
                     case ServerMsgType.HandStart:
@@ -740,7 +740,7 @@ namespace CyneNor
         private void Window_SourceInitialized(object sender, EventArgs ea)
         {
             // hook event handler to the window
-            _hwndSource = (HwndSource)PresentationSource.FromVisual((System.Windows.Media.Visual)(Window)sender);
+            _hwndSource = (HwndSource)PresentationSource.FromVisual((Window)sender);
             _hwndSource.AddHook(WindowProc);
 
             // aspect ratio
@@ -812,7 +812,7 @@ namespace CyneNor
                         if (_adjustingHeight.Value)
                         {
                             // height
-                            pos.cy = (int)((double)pos.cx / _aspectRatio);
+                            pos.cy = (int)(pos.cx / _aspectRatio);
                         }
                         else 
                         {

@@ -99,7 +99,7 @@ namespace CyneNor
 
         private void Current_OnServerMsg(OBROZO sender, ServerMsg msg)
         {
-            Dispatcher.BeginInvoke((Action)(() =>
+            Dispatcher.BeginInvoke(() =>
             {
                 switch (msg.Type)
                 {
@@ -201,14 +201,14 @@ namespace CyneNor
                     _responseWaiter = 0;
                     Loading.Visibility = Visibility.Collapsed;
                 }
-            }));
+            });
         }
 
         private void Current_OnCustomMessage(OBROZO sender, CustomMessageType type, object msg)
         {
             if (type == CustomMessageType.EmoticonsInfo)
             {
-                Dispatcher.BeginInvoke((Action)(() =>
+                Dispatcher.BeginInvoke(() =>
                 {
                     var emoticons = msg as List<CyneNor.Models.Emoticon>;
 
@@ -218,7 +218,7 @@ namespace CyneNor
                     ItemsControlMyEmoticons.ItemsSource = emoticonLocked;
 
                     ItemsControlAllEmoticons.ItemsSource = emoticonsUpdate;
-                }));
+                });
             }
         }
 
@@ -388,12 +388,12 @@ namespace CyneNor
                 Task.Factory.StartNew(() =>
                 {
                     Thread.Sleep(5000);
-                    Dispatcher.BeginInvoke((Action)(() =>
+                    Dispatcher.BeginInvoke(() =>
                     {
                         emoticonImgController.Dispose();
                         ImageBehavior.SetAnimatedSource(ctrlImage, null);
                         ctrlImage.Source = GetEmoticonImage(emoticon);
-                    }));
+                    });
                 });
             }
         }

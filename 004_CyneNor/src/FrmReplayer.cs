@@ -52,7 +52,7 @@ namespace CyneNor
             // Removing the handler first sends the request only once, even if DocumentCompleted
             // fires again.
             webBrowser1.DocumentCompleted -= webBrowser1_DocumentCompleted;
-            ((WebsocketConnection)OBROZO.Current).Send(new ClientMsg() {Type = ClientMsgType.HandReplay, Value = HandNumber});
+            OBROZO.Current.Send(new ClientMsg() {Type = ClientMsgType.HandReplay, Value = HandNumber});
         }
 
         private void FrmReplayer_Load(object sender, EventArgs e)

@@ -81,7 +81,7 @@ namespace CyneNor
                 String.Concat(@"Software\Microsoft\Internet Explorer\Main\FeatureControl\", feature), 
                 RegistryKeyPermissionCheck.ReadWriteSubTree))
             {
-                key.SetValue(appName, (object)value, RegistryValueKind.DWord);
+                key.SetValue(appName, value, RegistryValueKind.DWord);
             }
         }
 

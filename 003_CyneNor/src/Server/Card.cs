@@ -138,7 +138,7 @@ namespace CyneNor.Server
 
         public override int GetHashCode()
         {
-            return ((int)Suit) * 100 + ((int)Number);
+            return ((int)Suit) * 100 + Number;
         }
         public static string ToShortNotations(IEnumerable<Card> cards)
         {

@@ -220,7 +220,7 @@ namespace CyneNor.Server
             if (div == 1)
                 return value;
 
-            return (long)(Math.Round(((decimal)value / (decimal)div)) * (decimal)div);
+            return (long)(Math.Round((value / (decimal)div)) * div);
         }
         #endregion
 
@@ -257,7 +257,7 @@ namespace CyneNor.Server
             foreach (Currency item in Enum.GetValues(typeof(Currency)))
             {
                 if (string.Equals(CurrencyIsoCode(item), iso, StringComparison.CurrentCultureIgnoreCase))
-                    return (Currency)item;
+                    return item;
             }
 
             Currency currency;
@@ -296,20 +296,20 @@ namespace CyneNor.Server
         /// <returns></returns>
         public static decimal RawNumberToDecimalForCurrency(long amountRaw, Currency currency)
         {
-            return (decimal)amountRaw / (decimal)Multiplier(currency);
+            return amountRaw / (decimal)Multiplier(currency);
         }
 
         public static Dictionary<Platform, decimal> RawNumberToDecimalForCurrency(Dictionary<Platform, decimal> amountsRaw, Currency currency)
         {
             Dictionary<Platform, decimal> res = new Dictionary<Platform, decimal>();
             foreach (Platform p in amountsRaw.Keys)
-                res.Add(p, ((decimal)amountsRaw[p] / (decimal)Multiplier(currency)));
+                res.Add(p, (amountsRaw[p] / Multiplier(currency)));
             return res;
         }
 
         public static long DoubleToNumber(this decimal amountRaw, Currency currency)
         {
-            return (long)(amountRaw * (decimal)Multiplier(currency));
+            return (long)(amountRaw * Multiplier(currency));
         }
 
         /// <summary>
@@ -573,7 +573,7 @@ namespace CyneNor.Server
         {
             if (amount == 0)
                 return 0;
-            return (decimal)amount / (decimal)Multiplier(currency);
+            return amount / (decimal)Multiplier(currency);
         }
         #endregion
     }

@@ -264,7 +264,7 @@ namespace CyneNor.Server
                 {
                     if (player != null && player.Id != 0)
                     {
-                        Players[(int)player.Rank] = player;
+                        Players[player.Rank] = player;
                     }
                 }
             }

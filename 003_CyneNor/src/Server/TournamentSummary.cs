@@ -594,7 +594,7 @@ public class TournamentSummary : INotifyPropertyChanged
 	[DataMember(EmitDefaultValue = false)]
 	public bool OptionSyncronizedBreak => Options.HasFlag(TableSummary.TableOption.SyncronizedBreak);
 
-	public long HouseFee => (long)((decimal)EntryFee * HouseFeePercentage);
+	public long HouseFee => (long)(EntryFee * HouseFeePercentage);
 
 	public long EntryFeeWithHouseFee
 	{

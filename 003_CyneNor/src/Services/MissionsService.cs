@@ -696,11 +696,11 @@ namespace CyneNor.Services
             if (dispatcher == null || dispatcher.HasShutdownStarted)
                 return;
             int generation = _generation;
-            dispatcher.BeginInvoke(DispatcherPriority.Background, (Action)(() =>
+            dispatcher.BeginInvoke(DispatcherPriority.Background, () =>
             {
                 if (generation == _generation && connection != null && ReferenceEquals(connection, _connection))
                     action();
-            }));
+            });
         }
 
         private void Notify() => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(string.Empty));

@@ -241,14 +241,14 @@ namespace CyneNor.Win
             }
 
             TrbSummary = summary;
-            decimal rakeback = (decimal)TrbSummary.VpipPercentage;
+            decimal rakeback = TrbSummary.VpipPercentage;
 
             if (SelectedTheme?.PayoutSchedules != null)
             {
                 foreach (var tr in SelectedTheme.PayoutSchedules)
                 {
-                    decimal min = (decimal)tr.Min;
-                    decimal max = (decimal)tr.Max;
+                    decimal min = tr.Min;
+                    decimal max = tr.Max;
                     if (rakeback >= min && rakeback <= max)
                     {
                         SelectedPayoutSchedule = tr;

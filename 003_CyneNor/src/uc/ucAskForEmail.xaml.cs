@@ -31,7 +31,7 @@ namespace CyneNor.uc
         private void Current_OnServerMsg(OBROZO sender, ServerMsg msg)
         {
             Dispatcher.BeginInvoke(
-                                (Action)(() =>
+                                () =>
                                 {
                                     switch (msg.Type)
                                     {
@@ -45,7 +45,7 @@ namespace CyneNor.uc
                                                 Util.OpenUrl(url.AbsoluteUri); //open url
                                             break;
                                     }
-                                }));
+                                });
         }
 
         private void ProcessAccountEmailUniqueResponse(ServerMsg msg)

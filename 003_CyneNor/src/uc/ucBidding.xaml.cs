@@ -672,11 +672,11 @@ namespace CyneNor.uc
             if (Context.Info != null)
             {
                 var amount = SettingsUser.Current.AdjustBetSizeWithBB ? (Context.BlindCurrent * 2) : Context.BlindCurrent;
-                sliderBid.TickFrequency = (double)amount;
-                sliderBid.LargeChange = (double)amount;
-                sliderBid.SmallChange = (double)amount;
-                sliderBid.Maximum = (double)MaximumBid;
-                sliderBid.Minimum = (double)Math.Min(MinimumRaise,MaximumBid);
+                sliderBid.TickFrequency = amount;
+                sliderBid.LargeChange = amount;
+                sliderBid.SmallChange = amount;
+                sliderBid.Maximum = MaximumBid;
+                sliderBid.Minimum = Math.Min(MinimumRaise, MaximumBid);
                 sliderBid.Value = sliderBid.Minimum;
             }
         }

@@ -36,7 +36,7 @@ namespace CyneNor.uc
 
         private void OnMessageChanged()
         {
-            this.Dispatcher.BeginInvoke((Action)DisplayMessageWithMostPriority);
+            this.Dispatcher.BeginInvoke(DisplayMessageWithMostPriority);
         }
 
         private void DisplayMessageWithMostPriority()

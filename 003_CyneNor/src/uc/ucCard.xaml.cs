@@ -77,14 +77,14 @@ namespace CyneNor.uc
 
             if (doFlipCardAnimation && this.IsLoaded && this.IsVisible)
             {
-                card.Dispatcher.BeginInvoke((Action)(() =>
+                card.Dispatcher.BeginInvoke(() =>
                 {
                     var storyboard = this.Resources["FlipCardAnimation"] as Storyboard;
                     if (storyboard != null)
                     {
                         storyboard.Begin(card);
                     }
-                }));
+                });
             }
 
             imageBack.Source = CardExt.ImageBack;
@@ -139,7 +139,7 @@ namespace CyneNor.uc
             if (seconds <= 0)
                 seconds = 1;
 
-            this.Dispatcher.BeginInvoke((Action)(() =>
+            this.Dispatcher.BeginInvoke(() =>
             {
                 Storyboard s = (Storyboard)this.Resources["PopUpAnimation"];
                 s.Children[1].BeginTime = TimeSpan.FromSeconds(seconds);
@@ -148,7 +148,7 @@ namespace CyneNor.uc
                 Storyboard s2 = (Storyboard)this.Resources["GlowAnimation"];
                 s2.Children[1].BeginTime = TimeSpan.FromSeconds(seconds);
                 s2.Begin(glow);
-            }));
+            });
         }
 
         public void SetNotInvolvingCards(List<Server.Card> notInvolvingCards)
@@ -187,24 +187,24 @@ namespace CyneNor.uc
 
             var seconds = 3;
 
-            card.Dispatcher.BeginInvoke((Action)(() =>
+            card.Dispatcher.BeginInvoke(() =>
             {
                 Storyboard s = (Storyboard)this.Resources["NotInvolvingAnimation"];
                 s.Children[1].BeginTime = TimeSpan.FromSeconds(seconds);
                 s.Begin(card);
-            }));
+            });
         }
 
         private void Current_SettingsUserSaving(object sender, System.ComponentModel.CancelEventArgs e)
         {
-            this.Dispatcher.BeginInvoke((Action)(() =>
+            this.Dispatcher.BeginInvoke(() =>
             {
                 if (CurrentCard == null)
                     return;
 
                 imageFace.Source = CurrentCard.GetImage();
                 imageBack.Source = CardExt.ImageBack;
-            }));
+            });
         }
 
         private void UserControl_Loaded(object sender, RoutedEventArgs e)

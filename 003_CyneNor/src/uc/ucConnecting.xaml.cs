@@ -89,10 +89,10 @@ namespace CyneNor.uc
 
                 if (OBROZO.Current.IsConnected)
                 {
-                    this.Dispatcher.BeginInvoke((Action)(() =>
+                    this.Dispatcher.BeginInvoke(() =>
                     {
                         ucLoading.Content = "Connected!";
-                    }));
+                    });
                 }
                 else
                 {
@@ -101,7 +101,7 @@ namespace CyneNor.uc
             }
             catch (Exception ex)
             {
-                this.Dispatcher.BeginInvoke((Action)(() =>
+                this.Dispatcher.BeginInvoke(() =>
                 {
                     // display the error message
                     lblError.Text = string.Format("#{0} {1}. {2}", _nbRetryCount, ex.Message, OBROZO.Current.LastError);
@@ -114,7 +114,7 @@ namespace CyneNor.uc
 
                     // ask for new connection retry
                     cmdRetry.Visibility = System.Windows.Visibility.Visible;
-                }));
+                });
             }
             finally
             {

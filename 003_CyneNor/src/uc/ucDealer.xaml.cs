@@ -53,7 +53,7 @@ namespace CyneNor.uc
         #region public methods
         public void OnTableMsg(ServerMsg msg)
         {
-            Dispatcher.BeginInvoke((Action)(() =>
+            Dispatcher.BeginInvoke(() =>
                 {
                     StackPanel panelLineText = new StackPanel();
                     panelLineText.Orientation = Orientation.Horizontal;
@@ -473,7 +473,7 @@ namespace CyneNor.uc
                     {
                         scroller.ScrollToEnd();
                     }
-                }));
+                });
         }
         #endregion
     }

@@ -103,9 +103,9 @@ namespace CyneNor.uc
         {
             if (type == CustomMessageType.EmoticonsInfo)
             {
-                this.Dispatcher.BeginInvoke((Action)(() =>
+                this.Dispatcher.BeginInvoke(() =>
                       {
-                      }));
+                      });
             }
         }
 
@@ -124,11 +124,11 @@ namespace CyneNor.uc
             Task.Factory.StartNew(() =>
             {
                 Thread.Sleep(SettingsLocal.Current.EmoDelayPerPlayer);
-                this.Dispatcher.BeginInvoke((Action)(() =>
+                this.Dispatcher.BeginInvoke(() =>
                 {
                     chatPanel.Opacity = 1;
                     Util.SetVisible(txtEmoticonIsPlaying, false);
-                }));
+                });
             });
         }
     }

@@ -188,7 +188,7 @@ namespace CyneNor.uc
                 return;
             }
 
-            this.Dispatcher.BeginInvoke((Action)(() => { this.UpdateCashDollarTooltip(this._currentPlayer); }));
+            this.Dispatcher.BeginInvoke(() => { this.UpdateCashDollarTooltip(this._currentPlayer); });
         }
 
         private void SetHat()
@@ -371,7 +371,7 @@ namespace CyneNor.uc
 
                 if (!this.Dispatcher.CheckAccess())
                 {
-                    this.Dispatcher.BeginInvoke((Action)SetUiElements);
+                    this.Dispatcher.BeginInvoke(SetUiElements);
                     return;
                 }
 
@@ -1155,7 +1155,7 @@ namespace CyneNor.uc
 
         private void _timerSetBackCashText_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
         {
-            this.Dispatcher.BeginInvoke((Action)this.HideStatusLabel);
+            this.Dispatcher.BeginInvoke(this.HideStatusLabel);
         }
 
         private void SetCurrentPlayerTurn(int totalSeconds = 0)
@@ -1299,7 +1299,7 @@ namespace CyneNor.uc
         {
             SoundPlay.Play(SoundName.TimeRunning, true, this);
             this.Dispatcher.BeginInvoke(
-                (Action)(() => { Util.ActivateWindow(Window.GetWindow(this)); }));
+                () => { Util.ActivateWindow(Window.GetWindow(this)); });
         }
 
         /// <summary>

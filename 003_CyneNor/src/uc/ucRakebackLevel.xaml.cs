@@ -164,7 +164,7 @@ namespace CyneNor.uc
                 var stat = (PlayerLevelStatus)obj;
                 if (stat.IdPlayer == OBROZO.Current.MyId && stat.Currency == MainCurrency)
                 {
-                    this.Dispatcher.BeginInvoke((Action)BindPlayerLevel);
+                    this.Dispatcher.BeginInvoke(BindPlayerLevel);
                 }
             }
         }
