@@ -81,8 +81,8 @@ namespace CyneNor
 				SetTimebankToggleStateForNewDecision();
 
 				//RestoreCurrentPlayerTurn after Refresh
-				var myselectedP = me != null ? _playersUi[Table.GetPositionFromRank(me.Rank)] : null;
-				myselectedP?.RestoreCurrentPlayerTurn();
+				var myPlayerUi = me != null ? _playersUi[Table.GetPositionFromRank(me.Rank)] : null;
+				myPlayerUi?.RestoreCurrentPlayerTurn();
 			}
 			#endregion
 
@@ -666,8 +666,8 @@ namespace CyneNor
 					if (me != null)
 					{
 						ucReplayer.HandCompleted(Table.Info.HandNumber);
-						var myselectedP = _playersUi[Table.GetPositionFromRank(me.Rank)];
-						myselectedP.DeselectTripleDrawCards();
+						var myPlayerUi = _playersUi[Table.GetPositionFromRank(me.Rank)];
+						myPlayerUi.DeselectTripleDrawCards();
 					}
 					break;
 				case GameStatus.Flop:

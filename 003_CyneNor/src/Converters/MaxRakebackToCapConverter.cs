@@ -10,7 +10,7 @@ namespace CyneNor.Converters
     public class MaxRakebackToCapConverter : MarkupExtension, IMultiValueConverter
     {
         private static readonly MaxRakebackToCapConverter _instance = new MaxRakebackToCapConverter();
-        private static readonly Brush _greenBrush = Application.Current.Resources["GoldBrush"] as Brush;
+        private static readonly Brush _goldBrush = Application.Current.Resources["GoldBrush"] as Brush;
         private static readonly Brush _whiteBrush = Application.Current.Resources["WhiteBrush"] as Brush;
         private static readonly Visibility _visible = Visibility.Visible;
         private static readonly Visibility _collapsed = Visibility.Collapsed;
@@ -28,26 +28,26 @@ namespace CyneNor.Converters
             if (!(values[0] is decimal)) return GetFallbackValue(targetType, parameter);
             var myRakebackCents = (decimal)values[0];
             if (!(values[1] is decimal)) return GetFallbackValue(targetType, parameter);
-            var jackpotWhCents = (decimal)values[1];
+            var maxAmount = (decimal)values[1];
             if (!(values[2] is int)) return GetFallbackValue(targetType, parameter);
             var cap = (int)values[2];
-            var genuine = jackpotWhCents > cap && cap != 0;
+            var rakeBelowCap = maxAmount > cap && cap != 0;
             if (parameter is string strParam)
             {
                 switch (strParam)
                 {
                     case "brush":
-                        return genuine ? _greenBrush : _whiteBrush;
+                        return rakeBelowCap ? _goldBrush : _whiteBrush;
                     case "visibility":
-                        return genuine ? _visible : _collapsed;
+                        return rakeBelowCap ? _visible : _collapsed;
                     case "inverted_visibility":
-                        return genuine
+                        return rakeBelowCap
                             && myRakebackCents >= cap
                             ? _collapsed : _visible;
                 }
             }
-            return genuine
-                ? cap : jackpotWhCents;
+            return rakeBelowCap
+                ? cap : maxAmount;
         }
         static object GetFallbackValue(Type targetType, object parameter)
         {

@@ -141,22 +141,22 @@ namespace CyneNor.uc
             Dispatcher.BeginInvoke(new Action(() =>
             {
                 TournamentSummary tournamentSummary = _table.Tour.Summary;
-                string rconditionSummaryLevelBuylabel = null;
+                string actionLabel = null;
                 switch (actionType)
                 {
                     case ActionType.Rebuy:
-                        rconditionSummaryLevelBuylabel = Dic.Get("GlobalRebuy");
+                        actionLabel = Dic.Get("GlobalRebuy");
                         break;
                     case ActionType.ReEntry:
-                        rconditionSummaryLevelBuylabel = Dic.Get("GlobalReEntry");
+                        actionLabel = Dic.Get("GlobalReEntry");
                         break;
                 }
 
                 lblNbRebuyAllowed.Content = tournamentSummary.ReBuyNbLimit;
-                lblTitle.Text = rconditionSummaryLevelBuylabel;
-                lblFeeText.Content = rconditionSummaryLevelBuylabel;
-                lblNbRebuyAllowedText.Content = "Nb " + rconditionSummaryLevelBuylabel + " allowed";
-                lblNbRebuyUsedText.Content = "Nb " + rconditionSummaryLevelBuylabel + " used";
+                lblTitle.Text = actionLabel;
+                lblFeeText.Content = actionLabel;
+                lblNbRebuyAllowedText.Content = "Nb " + actionLabel + " allowed";
+                lblNbRebuyUsedText.Content = "Nb " + actionLabel + " used";
                 lblEntryFee.Content = Formatting.FormatNumberWithUnit(tournamentSummary.EntryFee, _table.Currency, FormatingMode.None);
                 lblHouseFee.Content = Formatting.FormatNumberWithUnit(tournamentSummary.OptionNoFeesOnRebuyAndAddOn ? 0 : tournamentSummary.HouseFee, _table.Currency, FormatingMode.DisplayZero);
                 lblTotal.Content = Formatting.FormatNumberWithUnit(tournamentSummary.RebuyFeeWithHouseFee, _table.Currency, FormatingMode.None);
