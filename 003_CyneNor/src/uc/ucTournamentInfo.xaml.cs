@@ -145,7 +145,7 @@ namespace CyneNor.uc
                 }
                 else
                 {
-                    lblBlindIncrease.Text = Dic.Get("TournamentBlindIncreaseIn") + string.Format(" {0}:{1}", delta.Minutes, delta.Seconds.ToString().PadLeft(2, '0'));
+                    lblBlindIncrease.Text = Dic.Get("TournamentBlindIncreaseIn") + string.Format(" {0}:{1}", (int)delta.TotalMinutes, delta.Seconds.ToString().PadLeft(2, '0'));
                 }
             }
 
@@ -159,7 +159,7 @@ namespace CyneNor.uc
                 }
                 else
                 {
-                    lblBreak.Text = Dic.Get("TournamentGameBreakIn") + string.Format(" {0}:{1}", delta.Minutes, delta.Seconds.ToString().PadLeft(2, '0'));
+                    lblBreak.Text = Dic.Get("TournamentGameBreakIn") + string.Format(" {0}:{1}", (int)delta.TotalMinutes, delta.Seconds.ToString().PadLeft(2, '0'));
                 }
             }
 
@@ -173,7 +173,7 @@ namespace CyneNor.uc
                 }
                 else
                 {
-                    lblNextGameIn.Text = Dic.Get("TournamentNextGameIn") + string.Format(" {0}:{1}", delta.Minutes, delta.Seconds.ToString().PadLeft(2, '0'));
+                    lblNextGameIn.Text = Dic.Get("TournamentNextGameIn") + string.Format(" {0}:{1}", (int)delta.TotalMinutes, delta.Seconds.ToString().PadLeft(2, '0'));
                 }
             }
         }
