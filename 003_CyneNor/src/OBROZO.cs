@@ -793,12 +793,7 @@ namespace CyneNor
 
                             if (CyneNor.SettingsUser.Current.AutoRebuyTournament || CyneNor.SettingsUser.Current.AutoRebuy2XTournament)
                             {
-                                ClientMsg m = new ClientMsg()
-                                {
-                                    Type = ClientMsgType.SetMTTAutoRebuy,
-                                    Value = CyneNor.SettingsUser.Current.AutoRebuy2XTournament ? 2 : 1
-                                };
-                                Send(m);
+                                SendTournamentAutoRebuyToServer();
                             }
 
                             if (CyneNor.SettingsUser.Current.AutoAddOnTournament)
