@@ -249,17 +249,7 @@ namespace CyneNor.uc
 					OBROZO.Current.ShouldRunCasinoGameAfterProfileUpdate)
 				{
 					OBROZO.Current.ShouldRunCasinoGameAfterProfileUpdate = false;
-					try
-					{
-						await RunCasinoGame();
-					}
-					catch (Exception ex)
-					{
-						Logger.Log("Error launching casino game: " + ex.Message);
-						WPFMessageBox.Show(Application.Current.MainWindow,
-							"This game is currently unavailable.\n\nPlease try again later.",
-							Dic.Get("CasinoGames"), MessageBoxButton.OK, MessageBoxImage.Hand);
-					}
+					await RunCasinoGameOrShowUnavailable();
 				}
 			}));
 		}
@@ -316,6 +306,14 @@ namespace CyneNor.uc
 				return;
 			}
 
+			await RunCasinoGameOrShowUnavailable();
+		}
+
+		/// <summary>
+		/// Runs the chosen game; a failure is logged and shown as the game being unavailable.
+		/// </summary>
+		private async Task RunCasinoGameOrShowUnavailable()
+		{
 			try
 			{
 				await RunCasinoGame();
