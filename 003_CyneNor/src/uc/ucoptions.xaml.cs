@@ -510,8 +510,7 @@ namespace CyneNor.uc
 
             if ((sender as RadioButton).Name == rbIfIAmOutOfChips.Name)
             {
-                if (chkAutoRebuyRing.IsChecked == true) SettingsUser.Current.AutoRebuyTriggerChoice = AutoRebuyTrigger.OutOfChips;
-                else SettingsUser.Current.AutoRebuyTriggerChoiceOld = AutoRebuyTrigger.OutOfChips;
+                SetTriggerChoice(AutoRebuyTrigger.OutOfChips);
                 // RefreshRadioButtonsAddChipsTo has no case for OutOfChips, so the three targets
                 // are re-enabled here, after an earlier fall-under choice may have disabled them.
                 rbTableMinimum.IsEnabled = true;
@@ -522,8 +521,7 @@ namespace CyneNor.uc
             {
                 // This reverses the constructor's arithmetic: combo index 0 becomes trigger value
                 // 2.
-                if (chkAutoRebuyRing.IsChecked == true) SettingsUser.Current.AutoRebuyTriggerChoice = (AutoRebuyTrigger)cbIfIFallUnder.SelectedIndex + 2;
-                else SettingsUser.Current.AutoRebuyTriggerChoiceOld = (AutoRebuyTrigger)cbIfIFallUnder.SelectedIndex + 2;
+                SetTriggerChoice((AutoRebuyTrigger)cbIfIFallUnder.SelectedIndex + 2);
                 RefreshRadioButtonsAddChipsTo();
             }
 
@@ -561,14 +559,23 @@ namespace CyneNor.uc
             SaveSettings();
         }
 
+        /// <summary>
+        /// With ring auto rebuy on, the chosen trigger takes effect; with it off, the choice is kept in
+        /// AutoRebuyTriggerChoiceOld, from which reopening the options sets the trigger buttons.
+        /// </summary>
+        private void SetTriggerChoice(AutoRebuyTrigger trigger)
+        {
+            if (chkAutoRebuyRing.IsChecked == true) SettingsUser.Current.AutoRebuyTriggerChoice = trigger;
+            else SettingsUser.Current.AutoRebuyTriggerChoiceOld = trigger;
+        }
+
         private void cbIfIFallUnder_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             if (_isBinding) return;
             if (rbIfIFallUnder.IsChecked != true) return;
             // Picking a new threshold, for example index 2 ("Table maximum"), stores trigger value
             // 4 and then narrows the allowed targets.
-            if (chkAutoRebuyRing.IsChecked == true) SettingsUser.Current.AutoRebuyTriggerChoice = (AutoRebuyTrigger)cbIfIFallUnder.SelectedIndex + 2;
-            else SettingsUser.Current.AutoRebuyTriggerChoiceOld = (AutoRebuyTrigger)cbIfIFallUnder.SelectedIndex + 2;
+            SetTriggerChoice((AutoRebuyTrigger)cbIfIFallUnder.SelectedIndex + 2);
 
             RefreshRadioButtonsAddChipsTo();
 
