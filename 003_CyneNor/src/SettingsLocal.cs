@@ -4,6 +4,8 @@ using System.IO;
 using System.Linq;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Json;
+using System.Security.Cryptography;
+using System.Text;
 using Newtonsoft.Json;
 using Formatting = CyneNor.Server.Formatting;
 using CyneNor.Server;
@@ -42,8 +44,29 @@ namespace CyneNor
         [DataMember]
         public string Username { get; set; }
 
-        [DataMember]
-        public string Password { get; set; }
+        /// <summary>Kept in the settings file encrypted for this Windows user (DPAPI).</summary>
+        public string Password
+        {
+            get { return Unprotect(ProtectedPassword); }
+            set { ProtectedPassword = string.IsNullOrEmpty(value) ? value : Convert.ToBase64String(ProtectedData.Protect(Encoding.UTF8.GetBytes(value), null, DataProtectionScope.CurrentUser)); }
+        }
+
+        [DataMember(Name = "Password")]
+        private string ProtectedPassword { get; set; }
+
+        private static string Unprotect(string stored)
+        {
+            if (string.IsNullOrEmpty(stored))
+                return stored;
+            try
+            {
+                return Encoding.UTF8.GetString(ProtectedData.Unprotect(Convert.FromBase64String(stored), null, DataProtectionScope.CurrentUser));
+            }
+            catch (Exception ex) when (ex is FormatException || ex is CryptographicException)
+            {
+                return stored; // a settings file saved before the encryption holds it plain
+            }
+        }
 
         [DataMember]
         public string SkinId { get; set; }
