@@ -454,46 +454,47 @@ namespace CyneNor
                     return;
                             foreach (var tb in _textFields)
                             {
+                                var cache = ((Tags)tb.Tag).ShouldCacheIt ? SettingsUser.Current : new SettingsUser(); // a field not marked to cache is sent but not saved
                                 switch (tb.Name)
                                 {
                                     case "BankAccountHolderFullName":
-                                        details.BankAccountHolderFullName = SettingsUser.Current.BankAccountHolderFullName = tb.Text.Trim();
+                                        details.BankAccountHolderFullName = cache.BankAccountHolderFullName = tb.Text.Trim();
                                         break;
                                     case "BankAccountHolderNameFirst":
-                                        details.BankAccountHolderNameFirst = SettingsUser.Current.BankAccountHolderNameFirst = tb.Text.Trim();
+                                        details.BankAccountHolderNameFirst = cache.BankAccountHolderNameFirst = tb.Text.Trim();
                                         break;
                                     case "BankAccountHolderNameLast":
-                                        details.BankAccountHolderNameLast = SettingsUser.Current.BankAccountHolderNameLast = tb.Text.Trim();
+                                        details.BankAccountHolderNameLast = cache.BankAccountHolderNameLast = tb.Text.Trim();
                                         break;
                                     case "BankAccountNumber":
-                                        details.BankAccountNumber = SettingsUser.Current.BankAccountNumber = tb.Text.Trim();
+                                        details.BankAccountNumber = cache.BankAccountNumber = tb.Text.Trim();
                                         break;
                                     case "BankAccountType":
-                                        details.BankAccountType = SettingsUser.Current.BankAccountType = tb.Text.Trim();
+                                        details.BankAccountType = cache.BankAccountType = tb.Text.Trim();
                                         break;
                                     case "BankAddress":
-                                        details.BankAddress = SettingsUser.Current.BankAddress = tb.Text.Trim();
+                                        details.BankAddress = cache.BankAddress = tb.Text.Trim();
                                         break;
                                     case "BankCardNumber":
-                                        details.BankCardNumber = SettingsUser.Current.BankCardNumber = tb.Text.Trim();
+                                        details.BankCardNumber = cache.BankCardNumber = tb.Text.Trim();
                                         break;
                                     case "BankName":
-                                        details.BankName = SettingsUser.Current.BankName = tb.Text.Trim();
+                                        details.BankName = cache.BankName = tb.Text.Trim();
                                         break;
                                     case "BitCoinAddress":
-                                        details.BitCoinAddress = SettingsUser.Current.BitCoinAddress = tb.Text.Trim();
+                                        details.BitCoinAddress = cache.BitCoinAddress = tb.Text.Trim();
                                         break;
                                     case "CPF":
-                                        details.CPF = SettingsUser.Current.CPF = tb.Text.Trim();
+                                        details.CPF = cache.CPF = tb.Text.Trim();
                                         break;
                                     case "IFSCCode":
-                                        details.IFSCCode = SettingsUser.Current.IFSCCode = tb.Text.Trim();
+                                        details.IFSCCode = cache.IFSCCode = tb.Text.Trim();
                                         break;
                                     case "ShebaNumber":
-                                        details.ShebaNumber = SettingsUser.Current.ShebaNumber = tb.Text.Trim();
+                                        details.ShebaNumber = cache.ShebaNumber = tb.Text.Trim();
                                         break;
                                     case "ShetabNumber":
-                                        details.ShetabNumber = SettingsUser.Current.ShetabNumber = tb.Text.Trim();
+                                        details.ShetabNumber = cache.ShetabNumber = tb.Text.Trim();
                                         break;
                                 }
                             }
