@@ -40,6 +40,7 @@ namespace CyneNor
         public static void ShowCashier(Currency currency, bool deposit)
         {
             Deposit = deposit;
+            Gateway = null; // a gateway chosen in an earlier cashier is not this one's
             var winCashier = new WinCashier(currency);
             if (!string.IsNullOrEmpty(Gateway?.SubmitUrl))
             {
