@@ -44,6 +44,8 @@ namespace CyneNor
             var winCashier = new WinCashier(currency);
             if (!string.IsNullOrEmpty(Gateway?.SubmitUrl))
             {
+                OBROZO.Current.OnServerMsg -= winCashier.Current_OnServerMsg; // never shown, so never unloaded
+                OBROZO.Current.OnCustomMessage -= winCashier.Current_OnCustomMessage;
                 OpenWebPage(Gateway?.SubmitUrl);
                 return;
             }
