@@ -296,6 +296,7 @@ namespace CyneNor
                 // Clear children elements
                 spFields.Children.Clear();
                 _textFields = new List<TextBox>();
+                _amountField = null;
 
                 //Render fields for Deposit and Withdrawal
                 foreach (var field in Gateway.Fields)
