@@ -577,7 +577,7 @@ namespace CyneNor
                     }
                     else
                     {
-                        Util.DisplayUrlInInternalBrowser(msg.Text2, Owner, false, 800, 600);
+                        Util.DisplayUrlInInternalBrowser(msg.Text, Owner, false, 800, 600);
                     }
                 }
                 else
