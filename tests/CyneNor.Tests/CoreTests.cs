@@ -86,6 +86,8 @@ namespace CyneNor.Tests
             Assert.Null(0L.FormatNumberWithUnit(Currency.USD));
             Assert.Equal("$0.00", 0L.FormatNumberWithUnit(Currency.USD, FormatingMode.DisplayZero));
             Assert.Equal(15000L, Formatting.ParseNumber("1.5", Currency.USD));
+            Assert.Equal(Currency.Euro, Formatting.IsoCodeToCurrency("Euro"));
+            Assert.Equal(Currency.Invalid, Formatting.IsoCodeToCurrency("XYZ"));
         }
 
         [Fact]

@@ -55,7 +55,8 @@ namespace CyneNorServer
             {
                 _dic = All.ToDictionary(info => (Currency)info.Id, info => info);
             }
-            return _dic[currency];
+            _dic.TryGetValue(currency, out CurrencyInfo info);
+            return info;
         }
 
         public static List<CurrencyInfo> All = new List<CurrencyInfo>

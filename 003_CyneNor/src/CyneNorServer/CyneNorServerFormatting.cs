@@ -204,7 +204,7 @@ namespace CyneNorServer
         {
             foreach (Currency curr in Enum.GetValues(typeof(Currency)))
             {
-                if (CurrencyIsoCode(curr).Equals(iso, System.StringComparison.CurrentCultureIgnoreCase))
+                if (string.Equals(CurrencyIsoCode(curr), iso, System.StringComparison.CurrentCultureIgnoreCase))
                     return curr;
             }
 

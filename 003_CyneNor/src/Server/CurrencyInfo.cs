@@ -65,7 +65,7 @@ namespace CyneNor.Server
             CurrencyInfo currencyInfo;
             // Server value can be different from client value, could be used for conversion
             if (!OBROZO.Current.CurrencyInfo.TryGetValue(currency, out currencyInfo))
-                currencyInfo = _dic[currency];
+                _dic.TryGetValue(currency, out currencyInfo);
             return currencyInfo;
         }
 
