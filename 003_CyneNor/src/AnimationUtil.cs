@@ -84,11 +84,11 @@ namespace CyneNor
             // Bind the element to the MASTER storyboard. Otherwise this will fail for elements that are already being animated.
             Storyboard.SetTarget(sbMaster, element);
 
-            sbMaster.Begin();
             if(completeEvent != null)
             {
                 sbMaster.Completed += completeEvent;
             }
+            sbMaster.Begin();
         }
 
         private static void sbMasterMoveAndRemove_Completed(object sender, EventArgs e)
