@@ -234,7 +234,7 @@ namespace CyneNor
           if (Tour.Summary.DateEnded != DateTime.MinValue)
           {
             var start = SettingsLocal.Current.TimeToLocal(Tour.Summary.DateStarting);
-            lblTimeRemaining.Content = Util.TimeSpanToString(Tour.Summary.DateEnded.Subtract(start));
+            lblTimeRemaining.Content = Util.TimeSpanToString(SettingsLocal.Current.TimeToLocal(Tour.Summary.DateEnded).Subtract(start));
           }
           break;
         case TournamentStatus2.Cancel:
