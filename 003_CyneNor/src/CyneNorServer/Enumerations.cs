@@ -893,7 +893,7 @@ namespace CyneNorServer
         Second = 2,
         Third = 4,
         Fourth = 8,
-        Fifth = 15
+        Fifth = 16
     }
 
     /// <summary>

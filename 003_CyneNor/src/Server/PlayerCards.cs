@@ -6,6 +6,6 @@ namespace CyneNor.Server
         Second = 0x2,
         Third = 0x4,
         Fourth = 0x8,
-        Fifth = 0x0F
+        Fifth = 0x10
     }
 }
